@@ -1,0 +1,32 @@
+using System.Windows.Input;
+using EvriLia.Shared.Services.Interfaces;
+using EvriLia.Shared.ViewModels;
+
+namespace GarriTix.ViewModels.PointShop
+{
+    public class ScannerIntroViewModel(
+        IDialogService dialogService,
+        IAnalyticsService analyticsService,
+        IInternetConnectionHelper internetConnectionHelper,
+        ILogService logService,
+        IPlatformFunctions platformFunctions
+    ) : BaseViewModel(dialogService, analyticsService, internetConnectionHelper, logService, platformFunctions)
+    {
+        public ICommand CloseIntroCommand => new Command(async () => await CloseIntro());
+
+        /// <summary>
+        /// Manifest resource name of an embedded image, so it must match the assembly's resource
+        /// path.
+        /// </summary>
+        public string IntroImage => "GarriTix.Resources.EmbeddedImages.diaper_code_info.png";
+
+        #region Private methods
+
+        private async Task CloseIntro()
+        {
+            await RemoveModalPageAsync();
+        }
+
+        #endregion
+    }
+}

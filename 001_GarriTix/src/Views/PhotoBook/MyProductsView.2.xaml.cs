@@ -1,0 +1,6 @@
+namespace GarriTix.Views.PhotoBook
+{
+    public partial class MyProductsView : EvriLia.Maui.Views.BaseContentPage
+    {
+    }
+}

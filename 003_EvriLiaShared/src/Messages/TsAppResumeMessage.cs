@@ -1,0 +1,14 @@
+using CommunityToolkit.Mvvm.Messaging.Messages;
+
+namespace EvriLia.Shared.Messages;
+/// <summary>
+/// The flag passed in is read back through the Value property.
+/// </summary>
+public class TsAppResumeMessage : ValueChangedMessage<bool>
+{
+	public TsAppResumeMessage(bool isRunning)
+			: base(isRunning)
+	{
+	}
+
+}

@@ -1,0 +1,12 @@
+namespace EvriLia.Shared.Services.Interfaces;
+public interface IInternetConnectionHelper
+{
+	bool InternetAccess();
+
+	/// <summary>
+	/// showError defaults to true, so an error is shown unless disabled.
+	/// </summary>
+	bool InternetAccess(IDialogService dialogService, bool showError = true);
+
+	bool OnWifi();
+}

@@ -1,0 +1,13 @@
+namespace Valmebex.EvriLia.Shared.Resources.Translations
+{
+    public class TranslationDummy
+    {
+        /// <summary>
+        /// Parameterless constructor with nothing to initialise.
+        /// </summary>
+        public TranslationDummy()
+        {
+
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace EvriLia.Shared.ViewModels;
+
+/// <summary>
+/// Names the transition direction used when animating between views.
+/// </summary>
+public enum AnimationAction
+{
+    Back,
+    Forward,
+    FadeIn,
+    Up
+}
