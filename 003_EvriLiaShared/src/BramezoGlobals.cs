@@ -70,7 +70,11 @@ namespace EvriLia.Shared
 			{
                 freeSpaceAppDirDrive = -1.0f;
                 // Bytes to megabytes: 2147483648 bytes / 1024 / 1024 gives 2048.
+#if ANDROID
                 float externalPublicStorageFreeMbytes = Android.OS.Environment.ExternalStorageDirectory.UsableSpace / 1024f / 1024f;
+#else
+                float externalPublicStorageFreeMbytes = new DriveInfo(FileSystem.AppDataDirectory).AvailableFreeSpace / 1024f / 1024f;
+#endif
                 MainThread.BeginInvokeOnMainThread(() =>
                 {
                     Console.WriteLine("Free space external Native Drive:" + externalPublicStorageFreeMbytes.ToString() + " Mb");

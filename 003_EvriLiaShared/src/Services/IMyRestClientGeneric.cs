@@ -5,4 +5,6 @@ public interface IMyRestClientGeneric
 	/// navigateToLoginOnError defaults to false, so no navigation happens unless requested.
 	/// </summary>
 	Task<bool> SilentLogin(bool navigateToLoginOnError = false);
+
+	bool WaitForServerAvailable => false;
 }

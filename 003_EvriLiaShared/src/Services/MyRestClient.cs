@@ -330,7 +330,7 @@ public partial class MyRestClient : IMyRestClient
                         {
                             // Comes back as a success with Result false and the message "response
                             // = false", so callers can tell a false answer from a failed call.
-                            return new Result<T>("response = false", true) {Result = (T)(object)false};
+                            return new Result<T>("response = false", true) { Model = (T)(object)false };
                         }
                     }
                     else
@@ -624,7 +624,7 @@ public partial class MyRestClient : IMyRestClient
                         {
                             // As in GET, a false BoolModel is a success with Result false, not an
                             // error.
-                            return new Result<T>("response = false", true) { Result = (T)(object)false };
+                            return new Result<T>("response = false", true) { Model = (T)(object)false };
                         }
                     }
                     else
@@ -847,7 +847,7 @@ public partial class MyRestClient : IMyRestClient
                         tResult = (T)(object)boolModel.ApiResponse;
                         if (boolModel.ApiResponse == false)
                         {
-                            return new Result<T>("response = false", true) { Result = (T)(object)false };
+                            return new Result<T>("response = false", true) { Model = (T)(object)false };
                         }
                     }
                     else

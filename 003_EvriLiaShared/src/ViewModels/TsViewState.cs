@@ -10,5 +10,16 @@ public enum TsViewState
     Empty,
     Success,
     Error,
-    Saving
+    Saving,
+    Busy,
+    Content,
+    Initializing,
+    Loaded,
+    MainView,
+    None,
+    Normal,
+    Ok,
+    PreserveOld,
+    Ready,
+    Working
 }

@@ -91,7 +91,7 @@ public class ClubAppMembers : IClubAppMembers
             Password = password
         };
 
-        var result = await restClient.ExecutePostAsync<LoginResponse>("ClubApp.ful/api/v1/members/login", loginRequest, authenticationRequired: false);
+        var result = await restClient.ExecutePostAsync<LoginResponse>("ClubApp.ful/api/v1/members/login", loginRequest, shouldIncludeAuthorizationHeader: false);
 
         if (!result.WasSuccessful || result.Model == null)
         {
@@ -159,7 +159,7 @@ public class ClubAppMembers : IClubAppMembers
     /// </summary>
     public async Task<Result<UserDetails?>> Register(RegisterRequest registerRequest)
     {
-        var result = await restClient.ExecutePostAsync<UserDetails>("ClubApp.ful/api/v1/members/register", registerRequest, authenticationRequired: false);
+        var result = await restClient.ExecutePostAsync<UserDetails>("ClubApp.ful/api/v1/members/register", registerRequest, shouldIncludeAuthorizationHeader: false);
 
         if (!result.WasSuccessful || result.Model == null)
         {

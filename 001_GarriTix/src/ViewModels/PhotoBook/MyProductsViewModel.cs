@@ -193,7 +193,7 @@ namespace GarriTix.ViewModels.PhotoBook
                     SetCurrentState(TsViewState.Error);
                 }
             }
-            BramezoGlobals.SetFreeAvailableForAppFolder(ref BramezoGlobals.FreeSpaceAppDirDrive);
+            BramezoGlobals.SetFreeAvailableForAppFolder(out BramezoGlobals.FreeSpaceAppDirDrive);
 
             // A value of zero is excluded, so the toast is shown only for a positive value below
             // 300.

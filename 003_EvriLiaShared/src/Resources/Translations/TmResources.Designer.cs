@@ -666,4 +666,37 @@ public class TmResources
 			return ResourceManager.GetString("Done", resourceCulture);
 		}
 	}
+
+	/// <summary>
+	///   Looks up a localized string similar to Something went wrong. Please try again..
+	/// </summary>
+	public static string General_Error
+	{
+		get
+		{
+			return ResourceManager.GetString("General_Error", resourceCulture);
+		}
+	}
+
+	/// <summary>
+	///   Looks up a localized string similar to No internet connection..
+	/// </summary>
+	public static string No_Internet_Connection
+	{
+		get
+		{
+			return ResourceManager.GetString("No_Internet_Connection", resourceCulture);
+		}
+	}
+
+	/// <summary>
+	///   Looks up a localized string similar to Unable to read data from the server..
+	/// </summary>
+	public static string Unable_Read_Server_Data
+	{
+		get
+		{
+			return ResourceManager.GetString("Unable_Read_Server_Data", resourceCulture);
+		}
+	}
 }

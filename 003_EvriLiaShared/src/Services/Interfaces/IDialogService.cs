@@ -17,7 +17,7 @@ public interface IDialogService
 
 	Task<bool> ConfirmAsync(string message, string title, string ok, string cancel);
 
-	object GetProgress(string title);
+	IDisposable GetProgress(string title = "");
 
 	/// <summary>
 	/// The duration is in seconds, default three.

@@ -9,4 +9,6 @@ public interface IInternetConnectionHelper
 	bool InternetAccess(IDialogService dialogService, bool showError = true);
 
 	bool OnWifi();
+
+	Task<bool> IsInternetAvailable() => Task.FromResult(InternetAccess());
 }
