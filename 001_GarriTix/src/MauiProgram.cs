@@ -1,16 +1,28 @@
+#if ANDROID
 using Android.App;
 using Android.Runtime;
 using AndroidX.AppCompat.App;
+#endif
 using CommunityToolkit.Maui.Core;
 using Microsoft.Maui.Graphics.Platform;
 using EvriLia.Maui;
+#if ANDROID
 using EvriLia.Maui.Handlers;
+#endif
 using EvriLia.Maui.Resources.Theming;
 using GarriTix.Messages;
 using CommunityToolkit.Mvvm.Messaging;
+using EvriLia.Shared;
+using EvriLia.Shared.Helpers;
+using EvriLia.Shared.Models;
+using GarriTix.DiaperGame;
+using GarriTix.Services;
+using GarriTix.ViewModels;
+using GarriTix.Views;
 
 namespace GarriTix;
 
+#if ANDROID
 [Application]
 #pragma warning disable CA2252 // This API requires opting into preview features
 public class MainApplication : MauiApplication
@@ -24,10 +36,27 @@ public class MainApplication : MauiApplication
     protected override MauiApp CreateMauiApp() => MauiProgram.CreateMauiApp();
 }
 #pragma warning restore CA2252 // This API requires opting into preview features
+#endif
 
 [Microsoft.Maui.Controls.Xaml.XamlCompilation(Microsoft.Maui.Controls.Xaml.XamlCompilationOptions.Compile)]
 public static partial class MauiProgram
 {
+    public static MauiApp CreateMauiApp()
+    {
+        BramezoGlobals.AppSettings = JsonDataManger.GetAppSettings<BramezoAppSettings>("GarriTix.appsettings.json", typeof(MauiProgram).Assembly).Model;
+        var builder = MauiApp.CreateBuilder();
+        builder.UseMauiApp<App>()
+            .UseEvriLiaMaui()
+            .UseOrbitEngine()
+            .ConfigureServices()
+            .ConfigureViewModels()
+            .ConfigureViews();
+        SetupAppColors();
+        var app = builder.Build();
+        ServiceHelper.Initialize(app.Services);
+        return app;
+    }
+
     /// <summary>
     /// Maps each theme slot to a brand colour; several slots share one value on purpose of matching
     /// the palette.
