@@ -106,7 +106,7 @@ namespace GarriTix.Services.ApiService.Models
         /// Selection wins over the current-stage highlight; every other item falls back to the
         /// default beige and primary colours set in the field initialisers.
         /// </summary>
-        public void SetStageMenuColor(int currentStage, bool isSelected)
+        public void SetStageMenuColor(int currentStage, bool isSelected = false)
         {
 
             if (isSelected)
@@ -135,6 +135,8 @@ namespace GarriTix.Services.ApiService.Models
 
         public ChildStageType ChildStageType { get; set; }
         public ChildStageType ParentRangeStageType { get; set; }
+        public Enums.StageType? StageType { get; set; }
+        public bool IsSelected { get; set; }
         /// <summary>
         /// True when this item belongs to the same stage type as the range that lists it.
         /// </summary>

@@ -49,8 +49,7 @@ namespace GarriTix.Services.ApiService.Models
                 switch (BookTemplateType)
                 {
                     case BookTemplateType.PhotobookGeneric:
-                    case BookTemplateType.PhotobookX:
-                    case BookTemplateType.Photobook:
+                    case BookTemplateType.PhotobookStandard:
                         return ProductType.Photobook;
                     case BookTemplateType.NameTagStandard:
                         return ProductType.NameTag;
