@@ -1,0 +1,445 @@
+// Stand-in for the Android host: starts the MAUI app headless (UI thread, Essentials, handlers, lifecycle) and acts on it as the user does.
+using System.Collections;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Globalization;
+using System.Reflection;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Windows.Input;
+using BarcodeScanning;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.Controls.Internals;
+using Microsoft.Maui.Dispatching;
+using Microsoft.Maui.Graphics;
+using Microsoft.Maui.Hosting;
+
+namespace AndroidHost;
+
+public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, IDisposable
+{
+    sealed record Dialog(string Text, string[] Buttons, bool FreeText, Action<string> Resolve);
+
+    readonly List<string> lines = new();
+    readonly Queue<string> picks = new();
+    readonly Queue<Dialog> dialogs = new();
+    HostDispatcher ui;
+    MauiContext windowContext;
+    TextWriter console;
+    Page shown;
+
+    public event Action<string> Output;
+    public MauiApp MauiApp { get; private set; }
+    public IServiceProvider Services => MauiApp?.Services;
+    IApplication IPlatformApplication.Application => App;
+    public Application App { get; private set; }
+    public Window Window { get; private set; }
+    public bool Running { get; private set; }
+    public string[] Lines { get { lock (lines) return lines.ToArray(); } }
+    public Page CurrentPage => Run(CurrentOnScreen);
+    public string OpenDialog { get { lock (dialogs) return dialogs.Count > 0 ? dialogs.Peek().Text : null; } }
+
+    // As Android does: UI thread, platform services, CreateMauiApp, the app's handler, a window from the app, then Created (OnStart) and Activated.
+    public void Start(Func<MauiApp> create, string dataDir)
+    {
+        Directory.CreateDirectory(dataDir);
+        console = Console.Out;
+        Console.SetOut(new LineWriter(Emit));
+        ui = new HostDispatcher { OnError = Error, AfterEach = Sync };
+        DispatcherProvider.SetCurrent(ui);
+        HostEssentials.Install(dataDir, () => (App?.GetType() ?? create.Method.DeclaringType).Assembly, Emit, picks, ui);
+        IPlatformApplication.Current = this;
+        Run(() =>
+        {
+            MauiApp = create();
+            var app = MauiApp.Services.GetRequiredService<IApplication>();
+            App = (Application)app;
+            Attach(app, new HostElementHandler(), new MauiContext(new HostServices(MauiApp.Services, this)));
+            var scope = MauiApp.Services.CreateScope();
+            windowContext = new MauiContext(new HostServices(scope.ServiceProvider, this));
+            foreach (var service in scope.ServiceProvider.GetServices<IMauiInitializeScopedService>())
+                service.Initialize(scope.ServiceProvider);
+            Window = (Window)app.CreateWindow(new ActivationState(windowContext));
+            Attach(Window, new HostElementHandler(Sync), windowContext);
+            Sync();
+            ((IWindow)Window).Created();
+            ((IWindow)Window).Activated();
+            Running = true;
+        });
+    }
+
+    public T Run<T>(Func<T> work) => ui.Invoke(work);
+    public void Run(Action work) => ui.Invoke(() => { work(); return 0; });
+
+    // One input line; returns the output lines written while it ran.
+    public string Execute(string commandLine)
+    {
+        var from = Lines.Length;
+        var parts = commandLine.Trim().Split(' ', 2);
+        var (cmd, rest) = (parts[0], parts.Length > 1 ? parts[1].Trim() : "");
+        try
+        {
+            if (cmd == "wait" && rest != "")
+                Thread.Sleep(int.Parse(rest));
+            else if (cmd == "wait")
+                WaitIdle();
+            else if (cmd == "quit")
+                Dispose();
+            else if (cmd != "" && !cmd.StartsWith('#'))
+                Run(() => { Command(cmd, rest); Sync(); });
+        }
+        catch (Exception e)
+        {
+            Error(e);
+        }
+        return string.Join("\n", Lines.Skip(from));
+    }
+
+    // Until the UI loop has nothing queued, delayed or awaited, or a dialog waits for the user.
+    public bool WaitIdle(int timeoutMs = 15000)
+    {
+        var watch = Stopwatch.StartNew();
+        for (var calm = 0; watch.ElapsedMilliseconds < timeoutMs; Thread.Sleep(20))
+            if ((calm = ui.IsIdle || OpenDialog != null ? calm + 1 : 0) >= 3)
+                return true;
+        Emit($"wait: still busy after {timeoutMs} ms");
+        return false;
+    }
+
+    public void Dispose()
+    {
+        if (ui == null)
+            return;
+        Running = false;
+        ui.Stop();
+        Console.SetOut(console);
+        ui = null;
+    }
+
+    void Command(string cmd, string rest)
+    {
+        var args = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+        if (args.Length == 0 && cmd is "do" or "set" or "tap" or "touch" or "scan" or "push" or "pick")
+            throw new HostError($"{cmd}: missing argument");
+        var page = CurrentOnScreen();
+        switch (cmd)
+        {
+            case "page": ShowPage(page); break;
+            case "do": Do(page.BindingContext, args[0], args.Length > 1 ? rest[args[0].Length..].Trim() : null); break;
+            case "set": Set(page.BindingContext, args[0], rest[args[0].Length..].Trim()); break;
+            case "tap": Tap(page, rest); break;
+            case "touch": Touch(page, args); break;
+            case "back": if (!((IWindow)Window).BackButtonClicked()) Emit("back: not handled, the app would close"); break;
+            case "answer": Answer(rest); break;
+            case "sleep": ((IWindow)Window).Deactivated(); ((IWindow)Window).Stopped(); break;
+            case "resume": ((IWindow)Window).Resumed(); ((IWindow)Window).Activated(); break;
+            case "pick":
+                lock (picks)
+                    foreach (var file in args)
+                        picks.Enqueue(file);
+                NativeMedia.MediaGallery.QueueFiles(args.Select(Path.GetFullPath).ToArray()); // hook: stubs/Plugins NativeMedia
+                break;
+            case "push":
+                var data = args.Select(a => a.Split('=', 2)).ToDictionary(a => a[0], a => a.Length > 1 ? a[1] : "");
+                ((Plugin.Firebase.CloudMessaging.FirebaseCloudMessagingImplementation)Plugin.Firebase.CloudMessaging.CrossFirebaseCloudMessaging.Current).SimulateTap(data); // hook: stubs/Plugins Plugin.Firebase
+                break;
+            case "scan":
+                var camera = Tree(page).OfType<CameraView>().FirstOrDefault() ?? throw new HostError("scan: no camera on this page");
+                var format = args.Length > 1 ? Enum.Parse<BarcodeFormats>(args[1], true)
+                    : args[0].All(char.IsDigit) ? args[0].Length switch { 13 => BarcodeFormats.Ean13, 8 => BarcodeFormats.Ean8, 12 => BarcodeFormats.Upca, _ => BarcodeFormats.Code128 } : BarcodeFormats.QRCode;
+                camera.Detect(args[0], format); // hook: stubs/BarcodeScanning.Native.Maui
+                break;
+            default: Emit($"unknown command: {cmd}"); break;
+        }
+    }
+
+    // ---- what is on screen
+
+    void Attach(IElement element, IElementHandler handler, IMauiContext context)
+    {
+        handler.SetMauiContext(context);
+        element.Handler = handler;
+    }
+
+    // The window's page down to the page shown (modal, Shell section, NavigationPage, flyout detail, tab); each gets a handler as the platform renders it.
+    Page CurrentOnScreen()
+    {
+        var modals = Window.Navigation.ModalStack;
+        Page page = modals.Count > 0 ? modals[^1] : Window.Page, last = null;
+        while (page != null && page != last)
+        {
+            last = page;
+            if (page.Handler == null)
+                Attach(page, new HostPageHandler(ui), windowContext);
+            if (page is Shell shell && shell.CurrentItem?.CurrentItem?.CurrentItem is IShellContentController content && content.Page == null)
+                content.GetOrCreateContent();
+            page = page switch
+            {
+                Shell s => s.CurrentPage,
+                NavigationPage n => n.CurrentPage,
+                FlyoutPage f => f.Detail,
+                TabbedPage t => t.CurrentPage,
+                _ => page
+            };
+        }
+        return last;
+    }
+
+    void Sync()
+    {
+        if (Window == null)
+            return;
+        for (var i = 0; i < 5; i++)
+        {
+            var page = CurrentOnScreen();
+            if (page == shown)
+                return;
+            shown = page;
+            if (page != null)
+                Emit($"PAGE {page.GetType().Name} \"{Line(page.Title)}\"");
+        }
+    }
+
+    static IEnumerable<Element> Tree(Element root) =>
+        new[] { root }.Concat(((IVisualTreeElement)root).GetVisualChildren().OfType<Element>().SelectMany(Tree));
+
+    // By x:Name (the page's or a control's name scope), StyleId/AutomationId, else by its Text.
+    static Element Find(Page page, string key)
+    {
+        var all = Tree(page).ToList();
+        return all.Select(e => NameScope.GetNameScope(e)?.FindByName(key) as Element).FirstOrDefault(e => e != null)
+            ?? all.FirstOrDefault(e => e.StyleId == key || e.AutomationId == key)
+            ?? all.FirstOrDefault(e => string.Equals((Prop(e.GetType(), "Text")?.GetValue(e) as string)?.Trim(), key, StringComparison.OrdinalIgnoreCase))
+            ?? throw new HostError($"no element \"{key}\" on {page.GetType().Name}");
+    }
+
+    void ShowPage(Page page)
+    {
+        Emit($"PAGE {page.GetType().Name} \"{Line(page.Title)}\"");
+        var context = page.BindingContext;
+        if (context != null)
+        {
+            Emit($"  BindingContext {context.GetType().Name}");
+            var props = context.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance).Where(p => p.GetIndexParameters().Length == 0).ToList();
+            foreach (var p in props.Where(p => !typeof(ICommand).IsAssignableFrom(p.PropertyType)))
+                Emit($"  {p.Name} = {Show(() => p.GetValue(context))}");
+            Emit("  commands: " + string.Join(", ", props.Where(p => typeof(ICommand).IsAssignableFrom(p.PropertyType)).Select(p => p.Name)));
+        }
+        if (dialogs.Count > 0)
+            Emit("  open: " + dialogs.Peek().Text);
+    }
+
+    static string Show(Func<object> get)
+    {
+        try
+        {
+            var value = get();
+            return value switch
+            {
+                null => "null",
+                string s => $"\"{Line(s.Length > 120 ? s[..120] + "..." : s)}\"",
+                IEnumerable e => $"[{e.Cast<object>().Count()} items]",
+                DateTime d => d.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture),
+                IFormattable f => f.ToString(null, CultureInfo.InvariantCulture),
+                _ => Line(value.ToString())
+            };
+        }
+        catch (Exception e)
+        {
+            return $"<{(e.InnerException ?? e).GetType().Name}>";
+        }
+    }
+
+    // ---- acting
+
+    void Do(object context, string path, string arg)
+    {
+        if (Resolve(context, path) is not ICommand command)
+            throw new HostError($"do: {path} is not a command");
+        var type = command.GetType();
+        while (type != null && !type.IsGenericType)
+            type = type.BaseType;
+        var param = arg == null ? null : TryResolve(context, arg, out var value) ? value : Convert(arg, type?.GetGenericArguments()[0] ?? typeof(object));
+        if (!command.CanExecute(param))
+            Emit($"do: {path} cannot execute now");
+        else
+            command.Execute(param);
+    }
+
+    void Set(object context, string path, string text)
+    {
+        var dot = path.LastIndexOf('.');
+        var target = dot < 0 ? context : Resolve(context, path[..dot]);
+        var prop = Prop(target.GetType(), path[(dot + 1)..]) ?? throw new HostError($"set: no property {path}");
+        prop.SetValue(target, Convert(text, prop.PropertyType));
+    }
+
+    void Tap(Page page, string key)
+    {
+        for (var e = Find(page, key); e != null && e != page.Parent; e = e.Parent)
+        {
+            if (e is VisualElement { IsEnabled: false })
+            {
+                Emit($"tap: {key} is disabled");
+                return;
+            }
+            var tap = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
+            switch (e)
+            {
+                case IButtonController button: button.SendClicked(); return;
+                case CheckBox box: box.IsChecked = !box.IsChecked; return;
+                case Microsoft.Maui.Controls.Switch toggle: toggle.IsToggled = !toggle.IsToggled; return;
+                case RadioButton radio: radio.IsChecked = true; return;
+                case View when tap != null:
+                    typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tap, [e, null]);
+                    return;
+            }
+        }
+        Emit($"tap: nothing to tap at {key}");
+    }
+
+    void Touch(Page page, string[] args)
+    {
+        if (Find(page, args[0]) is not IGraphicsView view)
+            throw new HostError($"touch: {args[0]} is not a GraphicsView");
+        PointF[] points = [new(float.Parse(args[2], CultureInfo.InvariantCulture), float.Parse(args[3], CultureInfo.InvariantCulture))];
+        switch (args[1])
+        {
+            case "start": view.StartInteraction(points); break;
+            case "drag": view.DragInteraction(points); break;
+            case "end": view.EndInteraction(points, true); break;
+            default: throw new HostError("touch: start, drag or end");
+        }
+    }
+
+    // ---- dialogs (the platform's alert, action sheet and prompt), answered by `answer`
+
+    internal Task<bool> Alert(Page page, AlertArguments a)
+    {
+        var done = new TaskCompletionSource<bool>();
+        Open("ALERT", $"{Line(a.Title)}: {Line(a.Message)}", [a.Accept, a.Cancel], false, t => done.SetResult(a.Accept != null && Same(t, a.Accept)));
+        return done.Task;
+    }
+
+    internal Task<string> Sheet(Page page, ActionSheetArguments a)
+    {
+        var done = new TaskCompletionSource<string>();
+        Open("SHEET", Line(a.Title), [.. a.Buttons ?? [], a.Destruction, a.Cancel], false, done.SetResult);
+        return done.Task;
+    }
+
+    internal Task<string> Prompt(Page page, PromptArguments a)
+    {
+        var done = new TaskCompletionSource<string>();
+        Open("PROMPT", $"{Line(a.Title)}: {Line(a.Message)}", [a.Accept, a.Cancel], true,
+            t => done.SetResult(Same(t, a.Cancel) ? null : Same(t, a.Accept) ? a.InitialValue : t));
+        return done.Task;
+    }
+
+    void Open(string kind, string text, string[] buttons, bool freeText, Action<string> resolve)
+    {
+        buttons = buttons.Where(b => b != null).ToArray();
+        var dialog = new Dialog($"{kind} {text} [{string.Join(", ", buttons)}]", buttons, freeText, resolve);
+        lock (dialogs)
+            dialogs.Enqueue(dialog);
+        Emit(dialog.Text);
+    }
+
+    void Answer(string text)
+    {
+        if (dialogs.Count == 0)
+            throw new HostError("answer: no dialog is open");
+        var dialog = dialogs.Peek();
+        var button = dialog.Buttons.FirstOrDefault(b => Same(b, text));
+        if (button == null && !dialog.FreeText)
+            throw new HostError($"answer: \"{text}\" is none of [{string.Join(", ", dialog.Buttons)}]");
+        lock (dialogs)
+            dialogs.Dequeue();
+        dialog.Resolve(button ?? text);
+    }
+
+    // ---- helpers
+
+    static bool Same(string a, string b) => string.Equals(a?.Trim(), b?.Trim(), StringComparison.OrdinalIgnoreCase);
+    static string Line(string s) => s?.ReplaceLineEndings(" ");
+
+    static PropertyInfo Prop(Type type, string name) =>
+        type.GetProperties(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(p => p.Name == name && p.GetIndexParameters().Length == 0);
+
+    static object Resolve(object root, string path) =>
+        TryResolve(root, path, out var value) ? value : throw new HostError($"no property path {path}");
+
+    // A property path such as SelectedTemplate.NextCommand or Checklists[0].
+    static bool TryResolve(object value, string path, out object result)
+    {
+        result = null;
+        foreach (var part in path.Split('.'))
+        {
+            var m = Regex.Match(part, @"^(\w*)(?:\[(\d+)\])?$");
+            if (!m.Success || value == null)
+                return false;
+            if (m.Groups[1].Value != "")
+            {
+                var prop = Prop(value.GetType(), m.Groups[1].Value);
+                if (prop == null)
+                    return false;
+                value = prop.GetValue(value);
+            }
+            if (m.Groups[2].Success)
+                value = (value as IEnumerable)?.Cast<object>().ElementAtOrDefault(int.Parse(m.Groups[2].Value));
+        }
+        result = value;
+        return true;
+    }
+
+    static object Convert(string text, Type type)
+    {
+        if (type == typeof(string) || type == typeof(object))
+            return text;
+        if (text == "null")
+            return null;
+        return TypeDescriptor.GetConverter(Nullable.GetUnderlyingType(type) ?? type).ConvertFromInvariantString(text);
+    }
+
+    void Error(Exception e)
+    {
+        e = e is TargetInvocationException { InnerException: not null } t ? t.InnerException : e;
+        if (e is HostError)
+        {
+            Emit(e.Message);
+            return;
+        }
+        Emit($"ERROR {e.GetType().Name}: {Line(e.Message)}");
+        Console.Error.WriteLine(e);
+    }
+
+    void Emit(string line)
+    {
+        lock (lines)
+            lines.Add(line);
+        Output?.Invoke(line);
+        echo?.WriteLine(line);
+        echo?.Flush();
+    }
+
+    // A command that cannot be done as asked: printed as it is.
+    sealed class HostError(string message) : Exception(message);
+
+    // Console output of the app and the package stand-ins (TOAST, PROGRESS ...) becomes output lines.
+    sealed class LineWriter(Action<string> emit) : TextWriter
+    {
+        readonly StringBuilder text = new();
+        public override Encoding Encoding => Encoding.UTF8;
+        public override void Write(char c) => Write(c.ToString());
+
+        public override void Write(string s)
+        {
+            lock (text)
+            {
+                foreach (var c in s ?? "")
+                    if (c == '\n') { emit(text.ToString().TrimEnd('\r')); text.Clear(); }
+                    else text.Append(c);
+            }
+        }
+    }
+}
