@@ -41,4 +41,8 @@ public class GenericResponse
 	public string Message { get; set; } = "";
 
 	public string InternalMessage { get; set; }
+
+	public string Details { get; set; }
+
+	public string Status { get; set; }
 }

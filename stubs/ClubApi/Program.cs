@@ -1,0 +1,2 @@
+// Stand-in for the club's backend: starts the API on http://127.0.0.1:5080 (or --urls).
+ClubApi.ClubApiHost.Build(args).Run();
