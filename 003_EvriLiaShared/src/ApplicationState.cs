@@ -9,4 +9,6 @@ public enum ApplicationState
 	Active = 1,
 	InActive = 2,
 	LeftAppToWebViewSilent = 3,
+	Working = 4,
+	SignOff = 5,
 }

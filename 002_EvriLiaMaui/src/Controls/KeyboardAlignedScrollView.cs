@@ -1,15 +1,19 @@
+#if ANDROID
 using Android.App;
 using Android.Graphics;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
+#endif
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Devices;
 using Microsoft.Maui.Controls;
 using Exception = System.Exception;
 using ScrollView = Microsoft.Maui.Controls.ScrollView;
+#if ANDROID
 using View = Android.Views.View;
 using Rect = Android.Graphics.Rect;
+#endif
 
 namespace EvriLia.Maui.Controls;
 
@@ -19,10 +23,12 @@ namespace EvriLia.Maui.Controls;
 /// </summary>
 public class KeyboardAlignedScrollView : ScrollView
 {
+#if ANDROID
     private Activity mActivity;
     private View mChildOfContent;
     private int usableHeightPrevious;
     private FrameLayout.LayoutParams frameLayoutParams;
+#endif
     public static BindableProperty AlignedScrollViewProperty = BindableProperty.Create(nameof(AlignedScrollView), typeof(bool), typeof(KeyboardAlignedScrollView), default(bool), BindingMode.TwoWay);
 
     /// <summary>
@@ -31,12 +37,14 @@ public class KeyboardAlignedScrollView : ScrollView
     /// </summary>
     public KeyboardAlignedScrollView()
     {
+#if ANDROID
         mActivity = Platform.CurrentActivity;
         var content = (FrameLayout)Platform.CurrentActivity.FindViewById(Android.Resource.Id.Content);
         mChildOfContent = content.GetChildAt(0);
         // Every layout pass of the window content triggers a recheck.
         mChildOfContent.ViewTreeObserver.GlobalLayout += (sender, e) => PossiblyResizeChildOfContent();
         frameLayoutParams = (FrameLayout.LayoutParams)mChildOfContent.LayoutParameters;
+#endif
     }
 
     /// <summary>
@@ -63,6 +71,7 @@ public class KeyboardAlignedScrollView : ScrollView
         }
     }
 
+#if ANDROID
     /// <summary>
     /// usableHeightPrevious starts at 0, so the first layout pass always applies a margin. Later
     /// passes with an unchanged visible height do nothing.
@@ -193,4 +202,5 @@ public class KeyboardAlignedScrollView : ScrollView
             return 0;
         }
     }
+#endif
 }

@@ -38,4 +38,6 @@ public enum TextContentTypeEnum {
     [Description("Password")]
     Password,
 
+    Email = EmailAddress,
+
 }

@@ -45,7 +45,7 @@ namespace EvriLia.Maui.Controls
         /// <summary>
         /// Stores property of CommandParameter to be passed to ICommand method defiend in CommandProperty Property
         /// </summary>
-        public static BindableProperty CommandParameterProperty = BindableProperty.CreateAttached(nameof(CommandParameter), typeof(object), typeof(TmButton));
+        public static BindableProperty CommandParameterProperty = BindableProperty.CreateAttached(nameof(CommandParameter), typeof(object), typeof(TmButton), null);
 
         /// <summary>
         /// Stores property for Title Text to be displayed on Button

@@ -13,12 +13,151 @@ using Microsoft.Maui.Devices;
 using SkiaSharp;
 using SkiaSharp.Views.Maui;
 using SkiaSharp.Views.Maui.Controls;
+using EvriLia.Maui.Resources.Theming;
+using EvriLia.Shared.Resources.Translations;
 
 
 namespace EvriLia.Maui.Controls
 {
     public partial class TmCalendarSheet : ContentView
     {
+        /// <summary>
+        /// Default binding mode is OneWayToSource, so a binding set without an explicit mode pushes the
+        /// control's value to the source rather than the reverse. Each style change runs its own
+        /// changed handler.
+        /// </summary>
+        public static readonly BindableProperty ControlStyleProperty = BindableProperty.Create(nameof(ControlStyle),
+            typeof(Style), typeof(TmCalendarSheet),
+            null, BindingMode.OneWayToSource, null, propertyChanged: ControlStylePropertyChanged);
+
+        /// <summary>
+        /// Registered as an attached property, though it is read through the instance property of the
+        /// same name.
+        /// </summary>
+        public static readonly BindableProperty GridStyleProperty = BindableProperty.CreateAttached(nameof(GridStyle),
+            typeof(Style), typeof(TmCalendarSheet),
+            null, BindingMode.OneWayToSource, null, propertyChanged: GridStylePropertyChanged);
+
+        public static readonly BindableProperty WeekDayLabelStyleProperty = BindableProperty.CreateAttached(nameof(WeekDayLabelStyle),
+            typeof(Style), typeof(TmCalendarSheet),
+            null, BindingMode.OneWayToSource, null, propertyChanged: WeekDayLabelStylePropertyChanged);
+
+        public static readonly BindableProperty DayNrLabelStyleProperty = BindableProperty.CreateAttached(nameof(DayNrLabelStyle),
+            typeof(Style), typeof(TmCalendarSheet),
+            null, BindingMode.OneWayToSource, null, propertyChanged: DayNrLabelStylePropertyChanged);
+
+        public static readonly BindableProperty WeekNrLabelStyleProperty = BindableProperty.CreateAttached(nameof(WeekNrLabelStyle),
+            typeof(Style), typeof(TmCalendarSheet),
+            null, BindingMode.OneWayToSource, null, propertyChanged: WeekNrLabelStylePropertyChanged);
+
+
+        public static readonly BindableProperty MonthLabelStyleProperty = BindableProperty.CreateAttached(nameof(MonthLabelStyle),
+            typeof(Style), typeof(TmCalendarSheet),
+            null, BindingMode.OneWayToSource, null, propertyChanged: MonthLabelStylePropertyChanged);
+
+        public static readonly BindableProperty PreviousMonthLabelStyleProperty = BindableProperty.CreateAttached(nameof(PreviousMonthLabelStyle),
+            typeof(Style), typeof(TmCalendarSheet),
+            null, BindingMode.OneWayToSource, null, propertyChanged: PreviousMonthLabelStylePropertyChanged);
+
+        /// <summary>
+        /// Unlike the other label styles, this one has no changed handler and defaults to OneWay, so
+        /// setting it runs no callback here.
+        /// </summary>
+        public static readonly BindableProperty NextMonthLabelStyleProperty = BindableProperty.CreateAttached(nameof(NextMonthLabelStyle),
+            typeof(Style), typeof(TmCalendarSheet),
+            null, BindingMode.OneWay);
+
+        public static readonly BindableProperty SelectedDateChangedCommandProperty = BindableProperty.Create(nameof(SelectedDateChangedCommand),
+            typeof(ICommand), typeof(TmCalendarSheet), null, BindingMode.OneWay);
+
+        /// <summary>
+        /// The default model instance is created once, when the field initializes, and every sheet that
+        /// never sets Month shares that same object. The field is not readonly, so it can be
+        /// reassigned.
+        /// </summary>
+        public static BindableProperty MonthProperty = BindableProperty.Create(nameof(Month),
+            typeof(TmCalendarSheetMonthModel), typeof(TmCalendarSheet),
+            new TmCalendarSheetMonthModel(), BindingMode.TwoWay);
+
+        /// <summary>
+        /// Nullable, so a null value means no date is selected. TwoWay binding lets a user's pick flow
+        /// back to the page.
+        /// </summary>
+        public static BindableProperty SelectedDateProperty = BindableProperty.CreateAttached(nameof(SelectedDate),
+            typeof(DateTime?), typeof(TmCalendarSheet),
+            null, BindingMode.TwoWay, null, propertyChanged: HandleSelectedDatePropertyChanged);
+
+        /// <summary>
+        /// Starts at zero until a page supplies a width. Each change runs the changed handler.
+        /// </summary>
+        public static readonly BindableProperty DayTemplateWidthProperty = BindableProperty.Create(nameof(DayTemplateWidth),
+            typeof(int), typeof(TmCalendarSheet),
+            0, BindingMode.OneWay, null, propertyChanged: DayTemplateWidthPropertyChanged);
+
+        public static readonly BindableProperty DayTemplateHeightProperty = BindableProperty.Create(nameof(DayTemplateHeight),
+            typeof(int), typeof(TmCalendarSheet),
+            0, BindingMode.OneWay, null, propertyChanged: DayTemplateHeightPropertyChanged);
+
+        private TmCalendarSheet CtlTmCalendarSheet;
+        private Grid DayGridCtl;
+        private Label MonthTitleCtl;
+        private Label YearTitleCtl;
+        private Label WeekDay1;
+        private Label WeekDay2;
+        private Label WeekDay3;
+        private Label WeekDay4;
+        private Label WeekDay5;
+        private Label WeekDay6;
+        private Label WeekDay7;
+        private Label WeekNr1;
+        private Label WeekNr2;
+        private Label WeekNr3;
+        private Label WeekNr4;
+        private Label WeekNr5;
+        private Label WeekNr6;
+        private TmDateDayCell DayNr0;
+        private TmDateDayCell DayNr1;
+        private TmDateDayCell DayNr2;
+        private TmDateDayCell DayNr3;
+        private TmDateDayCell DayNr4;
+        private TmDateDayCell DayNr5;
+        private TmDateDayCell DayNr6;
+        private TmDateDayCell DayNr7;
+        private TmDateDayCell DayNr8;
+        private TmDateDayCell DayNr9;
+        private TmDateDayCell DayNr10;
+        private TmDateDayCell DayNr11;
+        private TmDateDayCell DayNr12;
+        private TmDateDayCell DayNr13;
+        private TmDateDayCell DayNr14;
+        private TmDateDayCell DayNr15;
+        private TmDateDayCell DayNr16;
+        private TmDateDayCell DayNr17;
+        private TmDateDayCell DayNr18;
+        private TmDateDayCell DayNr19;
+        private TmDateDayCell DayNr20;
+        private TmDateDayCell DayNr21;
+        private TmDateDayCell DayNr22;
+        private TmDateDayCell DayNr23;
+        private TmDateDayCell DayNr24;
+        private TmDateDayCell DayNr25;
+        private TmDateDayCell DayNr26;
+        private TmDateDayCell DayNr27;
+        private TmDateDayCell DayNr28;
+        private TmDateDayCell DayNr29;
+        private TmDateDayCell DayNr30;
+        private TmDateDayCell DayNr31;
+        private TmDateDayCell DayNr32;
+        private TmDateDayCell DayNr33;
+        private TmDateDayCell DayNr34;
+        private TmDateDayCell DayNr35;
+        private TmDateDayCell DayNr36;
+        private TmDateDayCell DayNr37;
+        private TmDateDayCell DayNr38;
+        private TmDateDayCell DayNr39;
+        private TmDateDayCell DayNr40;
+        private TmDateDayCell DayNr41;
+
         public TmCalendarSheet()
         {
             // Must run before the grid setup below, because DayGridCtl is created by the XAML load
@@ -58,6 +197,161 @@ namespace EvriLia.Maui.Controls
                 new Microsoft.Maui.Controls.RowDefinition { Height = new GridLength(0, GridUnitType.Star) }
             };
         }
+
+        #region == Layout ==
+        private void InitializeComponent()
+        {
+            CtlTmCalendarSheet = this;
+            BackgroundColor = AppColors.PageBackgroundColor;
+
+            DayGridCtl = new Grid { VerticalOptions = LayoutOptions.Center };
+
+            // Month title, upper left
+            MonthTitleCtl = new Label();
+            Grid.SetColumn(MonthTitleCtl, 0);
+            Grid.SetColumnSpan(MonthTitleCtl, 4);
+            MonthTitleCtl.SetBinding(Label.TextProperty, "MonthTitle");
+            DayGridCtl.Children.Add(MonthTitleCtl);
+
+            // Year title, upper right
+            YearTitleCtl = new Label
+            {
+                HorizontalOptions = LayoutOptions.End,
+                HorizontalTextAlignment = TextAlignment.End
+            };
+            Grid.SetColumn(YearTitleCtl, 4);
+            Grid.SetColumnSpan(YearTitleCtl, 4);
+            YearTitleCtl.SetBinding(Label.TextProperty, "YearTitle");
+            DayGridCtl.Children.Add(YearTitleCtl);
+
+            // Weekday headers
+            WeekDay1 = CreateWeekDayLabel(1, TmResources.Monday_Short);
+            WeekDay2 = CreateWeekDayLabel(2, TmResources.Tuesday_Short);
+            WeekDay3 = CreateWeekDayLabel(3, TmResources.Wednesday_Short);
+            WeekDay4 = CreateWeekDayLabel(4, TmResources.Thursday_Short);
+            WeekDay5 = CreateWeekDayLabel(5, TmResources.Friday_Short);
+            WeekDay6 = CreateWeekDayLabel(6, TmResources.Saturday_Short);
+            WeekDay7 = CreateWeekDayLabel(7, TmResources.Sunday_Short);
+
+            // Six weeks: week number followed by seven day cells
+            var weekNrLabels = new Label[6];
+            var dayCells = new TmDateDayCell[42];
+            for (var week = 0; week < 6; week++)
+            {
+                weekNrLabels[week] = CreateWeekNrLabel(week);
+                for (var day = 0; day < 7; day++)
+                {
+                    dayCells[week * 7 + day] = CreateDayCell(week * 7 + day);
+                }
+            }
+
+            WeekNr1 = weekNrLabels[0];
+            WeekNr2 = weekNrLabels[1];
+            WeekNr3 = weekNrLabels[2];
+            WeekNr4 = weekNrLabels[3];
+            WeekNr5 = weekNrLabels[4];
+            WeekNr6 = weekNrLabels[5];
+
+            WeekNr1.FontAutoScalingEnabled = false;
+            WeekNr5.SetBinding(VisualElement.IsVisibleProperty, "Days[28].IsVisible");
+            WeekNr6.SetBinding(VisualElement.IsVisibleProperty, "Days[35].IsVisible");
+
+            DayNr0 = dayCells[0];
+            DayNr1 = dayCells[1];
+            DayNr2 = dayCells[2];
+            DayNr3 = dayCells[3];
+            DayNr4 = dayCells[4];
+            DayNr5 = dayCells[5];
+            DayNr6 = dayCells[6];
+            DayNr7 = dayCells[7];
+            DayNr8 = dayCells[8];
+            DayNr9 = dayCells[9];
+            DayNr10 = dayCells[10];
+            DayNr11 = dayCells[11];
+            DayNr12 = dayCells[12];
+            DayNr13 = dayCells[13];
+            DayNr14 = dayCells[14];
+            DayNr15 = dayCells[15];
+            DayNr16 = dayCells[16];
+            DayNr17 = dayCells[17];
+            DayNr18 = dayCells[18];
+            DayNr19 = dayCells[19];
+            DayNr20 = dayCells[20];
+            DayNr21 = dayCells[21];
+            DayNr22 = dayCells[22];
+            DayNr23 = dayCells[23];
+            DayNr24 = dayCells[24];
+            DayNr25 = dayCells[25];
+            DayNr26 = dayCells[26];
+            DayNr27 = dayCells[27];
+            DayNr28 = dayCells[28];
+            DayNr29 = dayCells[29];
+            DayNr30 = dayCells[30];
+            DayNr31 = dayCells[31];
+            DayNr32 = dayCells[32];
+            DayNr33 = dayCells[33];
+            DayNr34 = dayCells[34];
+            DayNr35 = dayCells[35];
+            DayNr36 = dayCells[36];
+            DayNr37 = dayCells[37];
+            DayNr38 = dayCells[38];
+            DayNr39 = dayCells[39];
+            DayNr40 = dayCells[40];
+            DayNr41 = dayCells[41];
+
+            Content = DayGridCtl;
+        }
+
+        /// <summary>
+        /// Columns 1 to 7 run Monday to Sunday, and column 0 stays free for the week numbers.
+        /// </summary>
+        private Label CreateWeekDayLabel(int column, string text)
+        {
+            var label = new Label { Text = text };
+            Grid.SetRow(label, 1);
+            Grid.SetColumn(label, column);
+            label.SetBinding(VisualElement.WidthRequestProperty, "ItemWith");
+            DayGridCtl.Children.Add(label);
+            return label;
+        }
+
+        /// <summary>
+        /// Week 0 goes to grid row 2, under the headers.
+        /// </summary>
+        private Label CreateWeekNrLabel(int week)
+        {
+            var label = new Label
+            {
+                Margin = new Thickness(0),
+                LineHeight = 1,
+                VerticalOptions = LayoutOptions.Fill,
+                VerticalTextAlignment = TextAlignment.Center
+            };
+            Grid.SetRow(label, week + 2);
+            Grid.SetColumn(label, 0);
+            // Each row shows the WeekNr of its first day. For example, week 2 reads Days[14].
+            label.SetBinding(Label.TextProperty, $"Days[{week * 7}].WeekNr");
+            DayGridCtl.Children.Add(label);
+            return label;
+        }
+
+        private TmDateDayCell CreateDayCell(int index)
+        {
+            var cell = new TmDateDayCell();
+            // Rows 0 and 1 hold the titles and weekday headers, and column 0 holds the week numbers,
+            // so the days start at row 2 and column 1. For example, index 23 goes to row 5, column 3.
+            Grid.SetRow(cell, index / 7 + 2);
+            Grid.SetColumn(cell, index % 7 + 1);
+            cell.SetBinding(TmDateDayCell.DayItemProperty, $"Days[{index}]");
+
+            var tapGestureRecognizer = new TapGestureRecognizer();
+            tapGestureRecognizer.Tapped += TapGestureRecognizer_OnTapped;
+            cell.GestureRecognizers.Add(tapGestureRecognizer);
+
+            DayGridCtl.Children.Add(cell);
+            return cell;
+        }
+        #endregion
 
         #region Style Properties
         // Default and fallback control style

@@ -6,7 +6,6 @@ using System.Linq.Expressions;
 
 namespace EvriLia.Maui.Controls;
 
-[XamlFilePath("Controls/TmDateDayCell.xaml")]
 public partial class TmDateDayCell : ContentView
 {
     public TmDateDayCell()

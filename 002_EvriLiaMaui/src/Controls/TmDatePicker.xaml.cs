@@ -354,7 +354,7 @@ public partial class TmDatePicker : ContentView
         // Date is written back before the command runs, so a command reading the bound value sees
         // the new date. The Date change handler then sets the picker to the same value, which is
         // equal and raises no further change.
-        Date = DatePicker.Date;
+        Date = DatePicker.Date.Value;
         // The command gets a null parameter and is skipped when unbound or when CanExecute returns
         // false.
         if (DateChangeCommand != null && DateChangeCommand.CanExecute(null))
@@ -566,8 +566,10 @@ public partial class TmDatePicker : ContentView
                 // own click handling to open the picker.
                 if (tmDatePicker.DatePicker.Handler is Microsoft.Maui.Handlers.IDatePickerHandler datePickerHandler)
                 {
+#if ANDROID
                     var nativeView = datePickerHandler.PlatformView as Android.Views.View;
                     nativeView?.PerformClick();
+#endif
                 }
             }
         }

@@ -1,5 +1,7 @@
+#if ANDROID
 using Android.Views;
 using Android.Widget;
+#endif
 using Microsoft.Maui.Layouts;
 using Microsoft.Maui.Platform;
 using Microsoft.Maui.Controls.Shapes;
@@ -610,6 +612,7 @@ public partial class TmEntry : ContentView
             // handler not yet created
             return;
 
+#if ANDROID
         var entry = entryCtl.Handler.PlatformView as EditText;
         if (entry == null)
             return;
@@ -654,6 +657,7 @@ public partial class TmEntry : ContentView
             case TextContentTypeEnum.Password:
                 break;
         }
+#endif
     }
 
     public static BindableProperty EntryErrorTextProperty = BindableProperty.CreateAttached

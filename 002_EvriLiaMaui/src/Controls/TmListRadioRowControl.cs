@@ -286,7 +286,7 @@ namespace EvriLia.Maui.Controls
         /// </summary>
         public static BindableProperty CommandParameterProperty =
             BindableProperty.CreateAttached(nameof(CommandParameter),
-                typeof(object), typeof(TmListRadioRowControl));
+                typeof(object), typeof(TmListRadioRowControl), null);
         #endregion
 
         #region IsSelected

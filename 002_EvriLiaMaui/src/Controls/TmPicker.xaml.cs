@@ -2,7 +2,9 @@ using System;
 using System.Collections;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows.Input;
+#if ANDROID
 using Android.Views;
+#endif
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Handlers;
 using EvriLia.Maui.Resources.Theming;
@@ -55,6 +57,7 @@ namespace EvriLia.Maui.Controls
             nameof(TitleLabelStyle),
             typeof(Style),
             typeof(TmPicker),
+            null,
             BindingMode.OneWay,
             propertyChanged: TitleLabelStylePropertyChanged);
 
@@ -491,7 +494,9 @@ namespace EvriLia.Maui.Controls
                     return;
                 }
 
+#if ANDROID
                 pickerHandler.PlatformView.PerformClick();
+#endif
             }
         }
 

@@ -115,6 +115,7 @@ public partial class TmProfileImageView : ContentView
             "UpdateImageSourceByteArray",
             typeof(byte[]),
             typeof(TmProfileImageView),
+            null,
             propertyChanged: HandleUpdateImageSourceByteArrayPropertyChanged);
 
     public static BindableProperty ImageSourceProperty =

@@ -1,4 +1,6 @@
+#if ANDROID
 using Android.Runtime;
+#endif
 
 namespace EvriLia.Maui.Helpers;
 
@@ -21,11 +23,13 @@ public static class GlobalExceptionHandler
             UnhandledException?.Invoke(sender, args);
         };
 
+#if ANDROID
         // Assigning the handler replaces Java's default handler, so that handler no longer runs.
         Java.Lang.Thread.DefaultUncaughtExceptionHandler = new CustomUncaughtExceptionHandler((e) =>
         {
             UnhandledException?.Invoke(null, new UnhandledExceptionEventArgs(e, true));
         });
+#endif
 
         //Background thread
         TaskScheduler.UnobservedTaskException += (sender, args) =>
@@ -36,6 +40,7 @@ public static class GlobalExceptionHandler
                 UnhandledException?.Invoke(sender, new UnhandledExceptionEventArgs(args.Exception, false));
         };
 
+#if ANDROID
         //UI thread
         AndroidEnvironment.UnhandledExceptionRaiser += (sender, args) =>
         {
@@ -47,9 +52,11 @@ public static class GlobalExceptionHandler
                 UnhandledException?.Invoke(sender, new UnhandledExceptionEventArgs(args.Exception, true));
             }                
         };
+#endif
     }
 }
 
+#if ANDROID
 public class CustomUncaughtExceptionHandler : Java.Lang.Object, Java.Lang.Thread.IUncaughtExceptionHandler
 {
     private readonly Action<Java.Lang.Throwable> _callback;
@@ -63,3 +70,4 @@ public class CustomUncaughtExceptionHandler : Java.Lang.Object, Java.Lang.Thread
         _callback(e);
     }
 }
+#endif

@@ -5,5 +5,7 @@ namespace EvriLia.Maui.Messages;
 /// </summary>
 public enum PushNotificationTyp {
     Active,
-    Inactive
+    Inactive,
+    SystemChange,
+    Message
 }

@@ -2,7 +2,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using System.Text.Json.Serialization;
 using SkiaSharp;
 using Microsoft.Maui.Storage;
-using EvriLia.Shared.Resources.Enums.Cropper;
 
 namespace EvriLia.Maui.Models;
 /// <summary>

@@ -7,5 +7,11 @@ public enum ImageFormatType {
     Landscape = 1,
     Square = 2,
     Portrait = 3,
-    FullScreen = 4
+    FullScreen = 4,
+    Fullscreen = FullScreen,
+    Image = 5,
+    ImageAndTitle = 6,
+    Title = 7,
+    TitleAndText = 8,
+    FromLocalFile = 9
 }

@@ -1,7 +1,6 @@
 using System.Text.Json.Serialization;
 using SkiaSharp;
 using Microsoft.Maui.Storage;
-using EvriLia.Shared.Resources.Enums.Cropper;
 using CommunityToolkit.Mvvm.ComponentModel;
 
 namespace EvriLia.Maui.Models;

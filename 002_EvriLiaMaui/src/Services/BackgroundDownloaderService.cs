@@ -1,19 +1,26 @@
+#if ANDROID
 using Android.App;
 using Android.Content;
 using Android.Database;
 using Android.Net;
 using Android.OS;
+#endif
 using CommunityToolkit.Mvvm.Messaging;
+#if ANDROID
 using Java.IO;
+#endif
 using EvriLia.Maui.Messages;
-using EvriLia.Maui.Services.BackgroundTransfer;
 using EvriLia.Shared.Helpers;
 using EvriLia.Shared.Services.Interfaces;
+#if ANDROID
 using Environment = Android.OS.Environment;
+#endif
 using File = System.IO.File;
 using FileInfo = System.IO.FileInfo;
 using Path = System.IO.Path;
+#if ANDROID
 using Uri = Android.Net.Uri;
+#endif
 
 namespace EvriLia.Maui.Services
 {
@@ -39,6 +46,7 @@ namespace EvriLia.Maui.Services
 
         public void Start(string downloadUrlString)
         {
+#if ANDROID
             var indexName = downloadUrlString.LastIndexOf("/");
             var localFileName = downloadUrlString.Substring(indexName + 1 , downloadUrlString.Length - (indexName + 1));
             var destinationPath = Path.Combine(DocumentPath(), localFileName);
@@ -59,21 +67,29 @@ namespace EvriLia.Maui.Services
             // ACTION_DOWNLOAD_COMPLETE broadcast.
             downloadmanager.Enqueue(request);
             logService.ConsoleWriteLineDebug("Download manager successfully started the download.");
+#endif
         }
 
+#if ANDROID
         private static Uri ToNativeUri(string filePath)
         {
             return Uri.FromFile(new Java.IO.File(filePath));
         }
+#endif
 
         public string DocumentPath()
         {
+#if ANDROID
             var downloadFolder = Environment.DirectoryDownloads;
             var androidDownloadPath = Android.OS.Environment.GetExternalStoragePublicDirectory(downloadFolder).AbsolutePath;
             return androidDownloadPath;
+#else
+            return null;
+#endif
         }
     }
 
+#if ANDROID
     /// <summary>
     /// Receives every download-complete broadcast and checks its action, so it also runs for
     /// downloads this service did not start.
@@ -175,4 +191,5 @@ namespace EvriLia.Maui.Services
             }
         }
     }
+#endif
 }

@@ -109,7 +109,7 @@ public class DialogService : IDialogService
     /// Returned as object so callers do not depend on Acr.UserDialogs; the caller owns the dialog
     /// and must dispose or hide it.
     /// </summary>
-    public object GetProgress(string title)
+    public IDisposable GetProgress(string title = "")
     {
         var config = new ProgressDialogConfig();
         config.SetTitle(title);

@@ -1,4 +1,6 @@
+#if ANDROID
 using Android.Graphics;
+#endif
 using EvriLia.Shared.Services.Interfaces;
 
 namespace EvriLia.Maui.Services;
@@ -11,8 +13,13 @@ public class ImageService : IImageService
     /// </summary>
     public double ImageRatio(string path)
     {
+#if ANDROID
         var options = new BitmapFactory.Options() { InJustDecodeBounds = true };
         BitmapFactory.DecodeFile(path, options);
         return (double)options.OutWidth / options.OutHeight;
+#else
+        using var codec = SkiaSharp.SKCodec.Create(path);
+        return (double)codec.Info.Width / codec.Info.Height;
+#endif
     }
 }

@@ -1,7 +1,11 @@
+#if ANDROID
 using Android.Content;
+#endif
 using EvriLia.Shared.Helpers;
 using EvriLia.Shared.Services.Interfaces;
+#if ANDROID
 using Application = Android.App.Application;
+#endif
 
 namespace EvriLia.Maui.Services;
 
@@ -48,12 +52,14 @@ public class MailClientService : IMailClientService
     {
         try
         {
+#if ANDROID
             // Opens the default mail app's main screen without a draft; NewTask is needed because
             // the application context is not an activity.
             var mailIntent = new Intent(Intent.ActionMain);
             mailIntent.AddCategory(Intent.CategoryAppEmail);
             mailIntent.AddFlags(ActivityFlags.NewTask);
             Application.Context.StartActivity(mailIntent);
+#endif
         }
         catch (Exception ex)
         {

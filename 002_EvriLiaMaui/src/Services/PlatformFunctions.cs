@@ -1,18 +1,20 @@
+#if ANDROID
 using Android.Provider;
+#endif
 using CommunityToolkit.Mvvm.Messaging;
 using EvriLia.Maui.Messages;
 using EvriLia.Shared;
-using EvriLia.Shared.Resources.Enums;
 using EvriLia.Shared.Services.Interfaces;
 using EvriLia.Shared.Resources.Translations;
 using EvriLia.Shared.Helpers;
-using EvriLia.Maui.Services.Interfaces;
 using System;
 using System.Timers;
 using System.Collections.Generic;
 using System.Linq;
 using EvriLia.Shared.Models;
+#if ANDROID
 using Android.Views;
+#endif
 
 namespace EvriLia.Maui.Services;
 
@@ -306,8 +308,12 @@ public class PlatformFunctions : IPlatformFunctions
 
     public string GetDeviceId()
     {
+#if ANDROID
         // Falls back to a fixed literal when Android returns no android_id.
         return Settings.Secure.GetString(global::Android.App.Application.Context.ContentResolver, "android_id") ?? "AndroidDeviceId";
+#else
+        return "AndroidDeviceId";
+#endif
 
     }
 

@@ -1,4 +1,6 @@
+#if ANDROID
 using Android.Content.PM;
+#endif
 
 
 namespace EvriLia.Maui.Services;
@@ -12,26 +14,32 @@ public class SetOrientationService : ISetOrientationService
     /// </summary>
     public void OnlyLandscape()
     {
+#if ANDROID
         var activityService = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
         if (activityService != null)
         {
             activityService.RequestedOrientation = ScreenOrientation.Landscape;
         }
+#endif
 
     }
 
     public void OnlyPortrait()
     {
+#if ANDROID
         var activityService = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
         if (activityService != null)
         {
             activityService.RequestedOrientation = ScreenOrientation.Portrait;
         }
+#endif
     }
 
     private void PortraitAndLandscape()
     {
+#if ANDROID
         _ = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
+#endif
     }
 
     void ISetOrientationService.PortraitAndLandscape()

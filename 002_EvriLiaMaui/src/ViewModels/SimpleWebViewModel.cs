@@ -1,5 +1,4 @@
 using EvriLia.Shared;
-using EvriLia.Shared.Extensions;
 using EvriLia.Shared.Models;
 using EvriLia.Shared.Services.Interfaces;
 using EvriLia.Shared.ViewModels;

@@ -6,6 +6,8 @@ using EvriLia.Maui.Messages;
 using EvriLia.Maui.Resources.Theming;
 using EvriLia.Shared.ViewModels;
 using Page = Microsoft.Maui.Controls.PlatformConfiguration.iOSSpecific.Page;
+using NavigationPage = Microsoft.Maui.Controls.NavigationPage;
+using iOS = Microsoft.Maui.Controls.PlatformConfiguration.iOS;
 
 namespace EvriLia.Maui.Views;
 

@@ -39,7 +39,9 @@ public enum AppType
 	FmColdWeather,
 	FmPetCaregiver,
 	SSISter,
-	SolnoliaClub
+	SolnoliaClub,
+	Brivano,
+	ZetaJuga
 }
 public class ApiSettings
 {

@@ -8,5 +8,8 @@ public enum AnimationAction
     Back,
     Forward,
     FadeIn,
-    Up
+    Up,
+    SlideLeftToRight = Back,
+    SlideRightToLeft = Forward,
+    SlideBottomToUp = Up
 }
