@@ -1,5 +1,4 @@
 using GarriTix.Models.Local;
-using LocalResources = GarriTix.Resources.Localization.Resources;
 
 namespace GarriTix.Controls;
 

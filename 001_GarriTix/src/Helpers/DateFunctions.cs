@@ -1,8 +1,6 @@
-using GarriTix.Extensions;
 using GarriTix.Models.Local;
 using GarriTix.Resources.Translations;
 using GarriTix.Services.ApiService.Models;
-using EvriLia.Maui.Extensions;
 
 namespace GarriTix.Helpers
 {

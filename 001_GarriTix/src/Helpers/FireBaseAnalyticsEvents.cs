@@ -1,5 +1,3 @@
-using GarriTix.Models.Firebase;
-
 namespace GarriTix.Helpers
 {
     /// <summary>

@@ -9,8 +9,6 @@ using GarriTix.Services.ApiService.Models;
 using SkiaSharp;
 using SkiaSharp.HarfBuzz;
 using SkiaSharp.Views.Maui;
-using EvriLia.Maui.Logging.Logging;
-using EvriLia.Maui.Resources.IconPacks;
 using EvriLia.Maui.Resources.Theming;
 
 namespace GarriTix.Helpers
@@ -46,7 +44,7 @@ namespace GarriTix.Helpers
         /// The text is white on the Black theme and black on every other theme. The font size is 24
         /// multiplied by scale.
         /// </summary>
-        public static Tuple<SKFont, SKPaint> FontAndPaintFontBabyLarge(ColorThemeType colorThemeType, double scale = 1.0)
+        public static Tuple<SKFont, SKPaint> FontAndPaintFontBabyLarge(this ColorThemeType colorThemeType, double scale = 1.0)
         {
             SKFont font = BabyPlanetRegular.ToFont((float)(24 * scale));
 
@@ -75,7 +73,7 @@ namespace GarriTix.Helpers
             return new Tuple<SKFont, SKPaint>(font, paint);
         }
 
-        public static Tuple<SKFont, SKPaint> FontAndPaintFontBabyXMedium(ColorThemeType colorThemeType, double scale = 1.0)
+        public static Tuple<SKFont, SKPaint> FontAndPaintFontBabyXMedium(this ColorThemeType colorThemeType, double scale = 1.0)
         {
             SKFont font = BabyPlanetRegular.ToFont((float)(24 * scale));
 
@@ -106,7 +104,7 @@ namespace GarriTix.Helpers
         }
 
 
-        public static Tuple<SKFont, SKPaint> FontAndPaintPreambleStyle(ColorThemeType colorThemeType, double scale = 1.0)
+        public static Tuple<SKFont, SKPaint> FontAndPaintPreambleStyle(this ColorThemeType colorThemeType, double scale = 1.0)
         {
             SKFont font = OutfitRegular.ToFont((float)(14 * scale));
 
@@ -120,7 +118,7 @@ namespace GarriTix.Helpers
             return new Tuple<SKFont, SKPaint>(font, paint);
         }
 
-        public static Tuple<SKFont, SKPaint> FontAndPaintTextStyle(ColorThemeType colorThemeType, double scale = 1.0)
+        public static Tuple<SKFont, SKPaint> FontAndPaintTextStyle(this ColorThemeType colorThemeType, double scale = 1.0)
         {
             SKFont font = OutfitRegular.ToFont((float)(14 * scale));
 
@@ -134,7 +132,7 @@ namespace GarriTix.Helpers
             return new Tuple<SKFont, SKPaint>(font, paint);
         }
 
-        public static Tuple<SKFont, SKPaint> FontAndPaintTextMicroStyle(ColorThemeType colorThemeType, double scale = 1.0)
+        public static Tuple<SKFont, SKPaint> FontAndPaintTextMicroStyle(this ColorThemeType colorThemeType, double scale = 1.0)
         {
             SKFont font = OutfitRegular.ToFont((float)(11 * scale));
 
@@ -149,7 +147,7 @@ namespace GarriTix.Helpers
         }
 
 
-        public static Tuple<SKFont, SKPaint> FontAndPaintTitleStyle(ColorThemeType colorThemeType, double scale = 1.0)
+        public static Tuple<SKFont, SKPaint> FontAndPaintTitleStyle(this ColorThemeType colorThemeType, double scale = 1.0)
         {
             // A horizontal scale of 1 and a skew of 0 keep the glyphs upright and at their normal
             // width.
@@ -169,7 +167,7 @@ namespace GarriTix.Helpers
         /// <summary>
         /// Any theme value not listed here falls back to the beige colour, the same as Bege.
         /// </summary>
-        public static SKColor ColorThemeTypeToSkColor(ColorThemeType colorThemeType)
+        public static SKColor ColorThemeTypeToSkColor(this ColorThemeType colorThemeType)
         {
             switch (colorThemeType)
             {
@@ -287,7 +285,7 @@ namespace GarriTix.Helpers
         /// single spaces. A null or empty text gives an empty list. A single word wider than the
         /// area still ends up on a line of its own.
         /// </summary>
-        public static List<string> GetTextAndEmojiLines(string text, int textAreaW, SKFont font, SKPaint paint, bool useHarfBuzz)
+        public static List<string> GetTextAndEmojiLines(string text, int textAreaW, SKFont font, SKPaint paint, bool useHarfBuzz = true)
         {
             if (string.IsNullOrEmpty(text))
             {
@@ -335,7 +333,7 @@ namespace GarriTix.Helpers
             return reformatList;
         }
 
-        public static float DrawText(SKCanvas canvas, string text, float x, float y, SKFont font, SKPaint paint, SKTextAlign textAlign, bool useHarfBuzz)
+        public static float DrawText(SKCanvas canvas, string text, float x, float y, SKFont font, SKPaint paint, SKTextAlign textAlign, bool useHarfBuzz = true)
         {
             var xPixelsAdvance = 0f;
 

@@ -40,7 +40,7 @@ namespace GarriTix.Services
         /// Returns the pregnancy length used for the user's country.
         /// </summary>
         int PregnancyLenghtForCountry();
-        Task NavigateOnUserStatus(bool fromResume);
+        Task NavigateOnUserStatus(bool fromResume = false);
         UserDetails GetUserDetails();
         void SetUserDetails(UserDetails userDetails);
         bool ShowDemoFeatures();

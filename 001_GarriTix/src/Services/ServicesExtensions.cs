@@ -6,6 +6,7 @@ using Plugin.Maui.Audio;
 using EvriLia.Maui.Services;
 using EvriLia.Maui.Services.FirebaseServices;
 using EvriLia.Maui.Services.LogServices;
+using EvriLia.Shared;
 using EvriLia.Shared.Services;
 using EvriLia.Shared.Services.Interfaces;
 

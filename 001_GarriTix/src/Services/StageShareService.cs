@@ -1,19 +1,25 @@
+#if ANDROID
 using Android.Content;
 using Android.OS;
 using AndroidX.Core.Content;
+#endif
 using GarriTix.Resources.Translations;
 using Microsoft.Maui.ApplicationModel;
+#if ANDROID
 using Java.IO;
 using Android.App;
 using Android.Net;
 using Android.Graphics.Pdf;
 using Android.Provider;
+#endif
 using OperatingSystem = System.OperatingSystem;
 using Path = System.IO.Path;
+#if ANDROID
 using Environment = Android.OS.Environment;
 using Uri = Android.Net.Uri;
 using File = Java.IO.File;
 using Android.Content.PM;
+#endif
 
 namespace GarriTix.Services
 {
@@ -23,16 +29,21 @@ namespace GarriTix.Services
     /// </summary>
     public class StageShareService:IStageShareService
     {
+#if ANDROID
         private readonly Context _context;
+#endif
         public StageShareService()
         {
+#if ANDROID
             // The application context outlives any page, but starting activities from it needs the
             // NewTask flag, which the chooser paths set.
             _context = Android.App.Application.Context;
+#endif
         }
         
         public void ShareVideo(byte[] videobytes)
         {
+#if ANDROID
             // Always the same file name, so a second share overwrites the first file even if the
             // receiving app has not read it yet.
             string fullPath = _context.GetExternalFilesDir(Environment.DirectoryPictures)
@@ -55,6 +66,7 @@ namespace GarriTix.Services
             // No resolve check here, so starting the intent throws if no app handles the story
             // action.
             Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.StartActivityForResult(intent, 0);
+#endif
 
         }
 
@@ -64,6 +76,7 @@ namespace GarriTix.Services
         /// </summary>
         public void SharePolaroid(byte[] imagebytes)
         {
+#if ANDROID
             string fullPath = _context.GetExternalFilesDir(Environment.DirectoryPictures)
                               + Java.IO.File.Separator + "tmpShare.png";
             System.IO.File.WriteAllBytes(fullPath, imagebytes);
@@ -101,6 +114,7 @@ namespace GarriTix.Services
                     activity.StartActivityForResult(intent, 0);
                 }
             }
+#endif
         }
 
         /// <summary>
@@ -109,6 +123,7 @@ namespace GarriTix.Services
         /// </summary>
         public bool InstagramSupport()
         {
+#if ANDROID
             var pm = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.PackageManager; ;
             var packageName = "com.instagram.android";
             try
@@ -127,6 +142,9 @@ namespace GarriTix.Services
             {
                 return false;
             }
+#else
+            return false;
+#endif
         }
         
         /// <summary>
@@ -135,6 +153,7 @@ namespace GarriTix.Services
         /// </summary>
         public Task ShareUrl(string url)
         {
+#if ANDROID
             Intent shareIntent = new Intent(Intent.ActionSend);
             if (shareIntent != null)
             {
@@ -145,6 +164,7 @@ namespace GarriTix.Services
                 chooserIntent.SetFlags(ActivityFlags.NewTask);
                 _context.StartActivity(chooserIntent);
             }
+#endif
                 
             return  Task.FromResult(true);
         }
@@ -155,6 +175,7 @@ namespace GarriTix.Services
         /// </summary>
         public Task Show(string title, string message, string filePath)
         {
+#if ANDROID
 
             // Shares the same path as SharePolaroid, so the two overwrite each other.
             string fullPath = _context.GetExternalFilesDir(Environment.DirectoryPictures)
@@ -180,14 +201,17 @@ namespace GarriTix.Services
             var chooserIntent = Intent.CreateChooser(sendIntent, title);
             chooserIntent.SetFlags(ActivityFlags.NewTask);
             _context.StartActivity(chooserIntent);
+#endif
 
             return Task.FromResult(true);
         }
 
         public void SaveToCameraRoll(string filePath)
         {
+#if ANDROID
             // Inserts into the gallery with a fixed title and no description.
             MediaStore.Images.Media.InsertImage(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.ContentResolver, filePath, "Title", null);
+#endif
         }
     }
 }

@@ -14,7 +14,6 @@ using GarriTix.Views.Settings;
 using GarriTix.Views.Stage;
 using GarriTix.Views.Story;
 using GarriTix.Views.WeightHeight;
-using EvriLia.Maui.Resources.Fonts;
 using EvriLia.Maui.Resources.Theming;
 using GarriTix.Resources.Translations;
 using GarriTix.DiaperGame;

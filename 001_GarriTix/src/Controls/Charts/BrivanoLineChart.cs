@@ -1,5 +1,3 @@
-using GarriTix.Constants;
-using GarriTix.DiaperGame.Helpers;
 using GarriTix.Helpers;
 using GarriTix.Resources.Translations;
 using SkiaSharp;

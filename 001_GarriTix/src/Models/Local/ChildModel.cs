@@ -1,4 +1,3 @@
-using GarriTix.Extensions;
 using GarriTix.Services.ApiService.Models;
 using EvriLia.Maui.Resources.Theming;
 

@@ -1,4 +1,3 @@
-using GarriTix.Behaviours;
 using GarriTix.Resources.Translations;
 using CommunityToolkit.Mvvm.ComponentModel;
 using EvriLia.Maui.Resources.Theming;

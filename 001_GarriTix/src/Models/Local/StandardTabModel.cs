@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.ComponentModel;
-using EvriLia.Maui.Extensions;
 using EvriLia.Maui.Resources.Theming;
 
 namespace GarriTix.Models.Local;

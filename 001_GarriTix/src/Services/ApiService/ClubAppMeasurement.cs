@@ -84,6 +84,6 @@ public class ClubAppMeasurement : IClubAppMeasurement
             return new Result<GenericResponse>(response.GenericResponse, response.WasSuccessful);
 
         // On success the server's GenericResponse body is not passed on; only the success flag is.
-        return new Result<GenericResponse>(response.WasSuccessful);
+        return new Result<GenericResponse>((GenericResponse)null, response.WasSuccessful);
     }
 }

@@ -1,5 +1,4 @@
 using GarriTix.Services.ApiService.Models;
-using GarriTix.Services.LogService;
 using EvriLia.Shared.Helpers;
 using EvriLia.Shared.Services;
 using EvriLia.Shared.Services.Interfaces;
@@ -110,7 +109,7 @@ public class ClubAppPointsShop : IClubAppPointsShop
     {
         var response = await restClient.ExecutePostAsync<TransferPointsResponse>(
             "ClubApp.ful/api/v1/pointshop/TransferPoints",
-            body: request);
+            data: request);
 
         return response.WasSuccessful && response.Model != null
             ? new Result<TransferPointsResponse>(response.Model)
@@ -125,7 +124,7 @@ public class ClubAppPointsShop : IClubAppPointsShop
     {
         var response = await restClient.ExecutePostAsync<ConvertCodesResponse>(
             "ClubApp.ful/api/v1/pointshop/ConvertCodes",
-            body: request);
+            data: request);
 
         return response.WasSuccessful && response.Model != null
             ? new Result<ConvertCodesResponse>(response.Model)

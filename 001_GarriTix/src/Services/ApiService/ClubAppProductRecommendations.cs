@@ -26,7 +26,7 @@ public class ClubAppProductRecommendations : IClubAppProductRecommendations
 
         var result = await restClient.ExecutePostAsync<List<ProductsItem>>(
             "ClubApp.ful/api/v1/products",
-            body: request);
+            data: request);
 
         return result.WasSuccessful && result.Model != null
             ? new Result<List<ProductsItem>>(result.Model)

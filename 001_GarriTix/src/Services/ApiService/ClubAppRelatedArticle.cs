@@ -22,7 +22,7 @@ public class ClubAppRelatedArticle : IClubAppRelatedArticle
 
         var result = await restClient.ExecutePostAsync<List<RelatedArticle>>(
             "ClubApp.ful/api/v1/articles",
-            body: request);
+            data: request);
 
         return result.WasSuccessful && result.Model != null
             ? new Result<List<RelatedArticle>>(result.Model)

@@ -444,7 +444,7 @@ namespace GarriTix.Services.ApiService
             }
 
             // On success no response model is passed on; callers get only the success flag.
-            return new Result<GenericResponse>(true);
+            return new Result<GenericResponse>((GenericResponse)null, true);
         }
 
         /// <summary>
@@ -481,7 +481,7 @@ namespace GarriTix.Services.ApiService
                 return new Result<GenericResponse>(response.GenericResponse, false);
             }
 
-            return new Result<GenericResponse>(true);
+            return new Result<GenericResponse>((GenericResponse)null, true);
         }
 
         public async Task<Result<UserPostResponse>> UserProfile(int userId, DateTime createdFrom, DateTime createdTo, int pageSize)

@@ -9,9 +9,9 @@ namespace GarriTix.Services.ApiService
     public interface IClubAppArticleLibrary
     {
         /// <summary>
-        /// id selects which library's articles are returned.
+        /// scope selects which library's articles are returned.
         /// </summary>
-        Task<Result<Models.LibraryArticles>> LibraryArticles(int id);
+        Task<Result<Models.LibraryArticles>> LibraryArticles(int scope);
         Task<Result<Models.LibraryArticles>> GetStoryFeedArticles();
         Task<Result<Models.SearchArticleResponse>> Search(Models.SearchArticleRequest searchRequest);
     }

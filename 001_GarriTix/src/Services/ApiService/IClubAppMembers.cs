@@ -20,9 +20,9 @@ namespace GarriTix.Services.ApiService
 		/// <summary>
 		/// Two overloads target either a photo book page or a named link.
 		/// </summary>
-		Task<Result<Models.SingleSignOnResponse>> SingleSignOn(string pageName, long photobookId, long photobookPageId);
+		Task<Result<Models.SingleSignOnResponse>> SingleSignOn(string pageName, long photobookId, long photobookPageId = 0);
 
-		Task<Result<Models.SingleSignOnResponse>> SingleSignOn(string pageName, string linkName);
+		Task<Result<Models.SingleSignOnResponse>> SingleSignOn(string pageName, string linkName = "");
 
         Task<Result<Models.UserDetails>> LoginUser(string email, string password);
 

@@ -17,7 +17,7 @@ namespace GarriTix.Services.ApiService
 
         Task<Result<PhotoBookV2>> PhotoBookV2(int photobookId);
 
-        Task<Result<PhotoBookPageV2>> SavePhotoBookPage(PhotoBookPageV2 photoBookPage, string byte64ImageString, string byte64PreviewString);
+        Task<Result<PhotoBookPageV2>> SavePhotoBookPage(PhotoBookPageV2 photoBookPage, string byte64ImageString, string byte64PreviewString = null);
 
         Task<Result<bool>> RemovePhotoBook(PhotoBookV2 book);
 

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.Input;
-using GarriTix.Extensions;
 using GarriTix.Models.Local;
 using GarriTix.Resources.Theming;
 using GarriTix.Services;

@@ -1,5 +1,4 @@
 using CommunityToolkit.Mvvm.Messaging;
-using GarriTix.Extensions;
 using GarriTix.Messages;
 using GarriTix.Resources.Translations;
 using GarriTix.Services.ApiService;

@@ -29,12 +29,10 @@ using EvriLia.Maui.Helpers;
 using EvriLia.Maui.Messages;
 using EvriLia.Maui.Models;
 using EvriLia.Maui.Resources.Theming;
-using EvriLia.Maui.Resources.Translations;
 using EvriLia.Shared;
 using EvriLia.Shared.Helpers;
 using EvriLia.Shared.Services.Interfaces;
 using EvriLia.Shared.ViewModels;
-using Fonts = EvriLia.Shared.Resources.Theming.Fonts;
 using SKRect = SkiaSharp.SKRect;
 using TmTranslations = EvriLia.Shared.Resources.Translations.TmResources;
 

@@ -5,8 +5,6 @@ using GarriTix.Services;
 using GarriTix.Services.ApiService;
 using GarriTix.Services.ApiService.Models;
 using GarriTix.Views.PointShop;
-using GarriTix.Views.Profile;
-using GarriTix.Views.Scanner;
 using Microsoft.Maui.Graphics;
 using Microsoft.Maui.Controls;
 using EvriLia.Maui.Resources.Theming;

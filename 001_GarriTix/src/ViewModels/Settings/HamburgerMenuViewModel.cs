@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.Messaging;
 using GarriTix.DiaperGame;
 using GarriTix.Helpers;
 using GarriTix.Messages;
-using GarriTix.Models.Api;
 using GarriTix.Models.Local;
 using GarriTix.Resources.Translations;
 using GarriTix.Services;

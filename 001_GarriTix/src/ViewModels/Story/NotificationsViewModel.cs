@@ -7,7 +7,6 @@ using GarriTix.Resources.Translations;
 using GarriTix.Services;
 using GarriTix.Services.ApiService;
 using GarriTix.Services.ApiService.Models;
-using EvriLia.Shared.Extensions;
 using EvriLia.Shared.Helpers;
 using EvriLia.Shared.Services.Interfaces;
 using EvriLia.Shared.ViewModels;

@@ -12,7 +12,6 @@ using System.Linq;
 using System.Net.NetworkInformation;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using EvriLia.Shared.Extensions;
 using EvriLia.Shared.Helpers;
 using EvriLia.Shared.Services.Interfaces;
 using EvriLia.Shared.ViewModels;

@@ -17,7 +17,7 @@ using EvriLia.Shared.Services.Interfaces;
 using EvriLia.Shared.Validations;
 using EvriLia.Shared.ViewModels;
 using ServiceHelper = EvriLia.Shared.Helpers.ServiceHelper;
-using UserDetails = GarriTix.Services.UserDetails;
+using UserDetails = GarriTix.Services.ApiService.Models.UserDetails;
 using GarriTix.Resources.Translations;
 
 namespace GarriTix.ViewModels.Story;

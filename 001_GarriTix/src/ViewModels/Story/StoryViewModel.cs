@@ -25,6 +25,7 @@ using EvriLia.Shared.Helpers;
 
 namespace GarriTix.ViewModels.Story
 {
+    using Article = GarriTix.Services.ApiService.Models.Article;
     public class StoryViewModel : BaseViewModel
     {
         private readonly ISettingsService _settingsService;

@@ -9,10 +9,7 @@ using Microsoft.Maui.Graphics;
 using EvriLia.Maui.Controls;
 
 using EvriLia.Maui.Views;
-using EvriLia.Shared.TempShared;
 using GarriTix.Controls;
-
-using EvriLia.Shared.TempShared.ViewModels;
 
 using CommunityToolkit.Maui.Behaviors;
 
@@ -22,6 +19,18 @@ public partial class MyFriendsProfileView : BaseContentPage
 {
     private MyFriendsProfileView MyFriendsProfileViewPage;
     private ListView ListViewCtl;
+
+    public MyFriendsProfileView(MyFriendsProfileViewModel viewModel)
+    {
+        InitializeComponent();
+
+        Setup(viewModel);
+    }
+
+    private void Setup(MyFriendsProfileViewModel viewModel)
+    {
+        BindingContext = viewModel;
+    }
 
     /// <summary>
     /// Resources must be filled before any lookup, because the list's template selector is fetched
@@ -138,6 +147,18 @@ public partial class MyFriendsProfileView : BaseContentPage
         pageGrid.Children.Add(listView);
 
         Content = pageGrid;
+    }
+
+    private object LoadUserPostTemplate()
+    {
+        var image = new Image { Aspect = Aspect.AspectFill, HeightRequest = 300 };
+        image.SetBinding(Image.SourceProperty, new Binding("ImageUrl"));
+        return new ViewCell { View = new VerticalStackLayout { Children = { new UserPostHeaderView(), new UserPostTextView(), image, new UserPostLikeView() } } };
+    }
+
+    private object LoadUserPostNoImageTemplate()
+    {
+        return new ViewCell { View = new VerticalStackLayout { Children = { new UserPostHeaderView(), new UserPostTextView(), new UserPostLikeView() } } };
     }
 
     /// <summary>

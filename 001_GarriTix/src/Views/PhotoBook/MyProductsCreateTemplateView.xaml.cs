@@ -10,10 +10,11 @@ namespace GarriTix.Views.PhotoBook;
 /// </summary>
 public partial class MyProductsCreateTemplateView
 {
-    public MyProductsCreateTemplateView()
+    public MyProductsCreateTemplateView(MyProductsCreateTemplateViewModel vm)
     {
         // Builds the XAML tree, so named elements stay null until this call.
         InitializeComponent();
+        BindingContext = vm;
     }
 
     /// <summary>

@@ -2,7 +2,6 @@ using GarriTix.Resources.Translations;
 using GarriTix.Services.ApiService.Models;
 using Microsoft.Maui.Layouts;
 using EvriLia.Maui.Controls;
-using EvriLia.Maui.Resources.Animations;
 using EvriLia.Maui.Resources.Theming;
 using EvriLia.Maui.Views;
 

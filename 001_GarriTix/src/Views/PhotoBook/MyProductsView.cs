@@ -8,7 +8,6 @@ using Microsoft.Maui.Graphics;
 
 namespace GarriTix.Views.PhotoBook
 {
-    [XamlFilePath("Views/PhotoBook/MyProductsView.xaml")]
 	public partial class MyProductsView : BaseContentPage
 	{
 		/// <summary>

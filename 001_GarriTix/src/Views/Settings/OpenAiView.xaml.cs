@@ -1,7 +1,6 @@
 using GarriTix.ViewModels.Settings;
 using Microsoft.Maui.Controls.Shapes;
 using EvriLia.Maui.Resources.Theming;
-using EvriLia.Maui.ViewModels.Settings;
 using EvriLia.Maui.Views;
 
 namespace GarriTix.Views.Settings;

@@ -1,13 +1,25 @@
 using CommunityToolkit.Maui.Core.Platform;
+using GarriTix.Resources.Translations;
+using GarriTix.Services.ApiService.Models;
 using GarriTix.ViewModels.Story;
 using Microsoft.Maui.Controls;
+using Microsoft.Maui.Controls.Shapes;
+using Microsoft.Maui.Graphics;
+using EvriLia.Maui.Controls;
+using EvriLia.Maui.Resources.Theming;
 using EvriLia.Maui.Views;
-
 
 namespace GarriTix.Views.Story;
 
 public partial class StoryFeedCommentView : BaseContentPage
 {
+    /// <summary>
+    /// Created in InitializeComponent, not XAML.
+    /// </summary>
+    private CarouselView TheCarouselView;
+    private Microsoft.Maui.Controls.IndicatorView IndicatorView;
+    private TmEntry CommentInputEntry;
+
     public StoryFeedCommentView(StoryFeedCommentViewModel vm)
     {
         InitializeComponent();
@@ -29,5 +41,511 @@ public partial class StoryFeedCommentView : BaseContentPage
         {
             await CommentInputEntry.EntryControl.ShowKeyboardAsync();
         }
+    }
+
+    private object FindResource(string key)
+    {
+        // Page resources take precedence over application resources; a missing key yields null.
+        if (Resources.TryGetValue(key, out var value))
+            return value;
+        if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
+            return value;
+        return null;
+    }
+
+    private void InitializeComponent()
+    {
+        var pageGrid = new Grid
+        {
+            RowDefinitions = new RowDefinitionCollection(
+                new RowDefinition(GridLength.Auto),
+                new RowDefinition(GridLength.Star),
+                new RowDefinition(GridLength.Auto)),
+            Style = (Style)FindResource("PageGrid160Style")
+        };
+
+        // Title
+        var titleView = new TmTitleView();
+        titleView.SetValue(TmTitleView.ControlStyleProperty, FindResource("TitleViewLightStyle"));
+        Grid.SetRow(titleView, 0);
+        titleView.SetValue(TmTitleView.InsideTitleViewProperty, false);
+        titleView.SetBinding(TmTitleView.NavigateBackIsVisibleProperty, new Binding("ShowNavbarBackButton"));
+        titleView.SetBinding(TmTitleView.TitleTextProperty, new Binding("PageTitle"));
+        pageGrid.Children.Add(titleView);
+
+        var scrollView = new ScrollView
+        {
+            Style = (Style)FindResource("ScrollViewBaseStyle")
+        };
+        Grid.SetRow(scrollView, 1);
+
+        var contentStack = new VerticalStackLayout();
+
+        // Author
+        var authorGrid = new Grid
+        {
+            Margin = new Thickness(0, 8, 0, 8),
+            ColumnDefinitions = new ColumnDefinitionCollection(
+                new ColumnDefinition(GridLength.Auto),
+                new ColumnDefinition(GridLength.Star)),
+            ColumnSpacing = 8
+        };
+
+        var profileImage = new TmProfileImageView();
+        profileImage.SetValue(TmProfileImageView.ImageSizeProperty, 50);
+        profileImage.SetBinding(TmProfileImageView.ImageSourceProperty, new Binding("Post.AuthorImageUrl"));
+        profileImage.SetBinding(VisualElement.IsVisibleProperty, new Binding("ShowControls"));
+        profileImage.SetValue(TmProfileImageView.ControlStyleProperty, FindResource("ProfileImageDefaultStyle"));
+        authorGrid.Children.Add(profileImage);
+
+        var authorStack = new VerticalStackLayout
+        {
+            Spacing = 3
+        };
+        Grid.SetColumn(authorStack, 1);
+        authorStack.SetBinding(VisualElement.IsVisibleProperty, new Binding("ShowControls"));
+
+        var authorNameSpan = new Span
+        {
+            Style = (Style)FindResource("SpanStyleBoldMedium")
+        };
+        authorNameSpan.SetBinding(Span.TextProperty, new Binding("Post.AuthorName"));
+        var authorNameText = new FormattedString();
+        authorNameText.Spans.Add(authorNameSpan);
+        var authorNameLabel = new Label
+        {
+            Margin = new Thickness(0, 0, 0, 0),
+            FormattedText = authorNameText
+        };
+        authorStack.Children.Add(authorNameLabel);
+
+        var postDateLabel = new Label
+        {
+            Margin = new Thickness(0, 0, 0, 0),
+            TextColor = AppColors.Gray700Color,
+            Style = (Style)FindResource("LabelStyleNormalSmall")
+        };
+        postDateLabel.SetBinding(Label.TextProperty, new Binding("Post.CreatePostDate"));
+        authorStack.Children.Add(postDateLabel);
+
+        authorGrid.Children.Add(authorStack);
+        contentStack.Children.Add(authorGrid);
+
+        // Images
+        TheCarouselView = new CarouselView
+        {
+            StyleId = "TheCarouselView",
+            Margin = new Thickness(0, 0),
+            Loop = false,
+            PeekAreaInsets = new Thickness(0)
+        };
+        TheCarouselView.SetBinding(VisualElement.IsVisibleProperty, new Binding("ShowImages"));
+        TheCarouselView.SetBinding(VisualElement.HeightRequestProperty, new Binding("ImageHeightRequest"));
+        TheCarouselView.SetBinding(VisualElement.WidthRequestProperty, new Binding("ImageWidthRequest"));
+        TheCarouselView.SetBinding(ItemsView.ItemsSourceProperty, new Binding("PostMediaList"));
+
+        IndicatorView = new Microsoft.Maui.Controls.IndicatorView
+        {
+            StyleId = "IndicatorView",
+            Margin = new Thickness(5),
+            HorizontalOptions = LayoutOptions.Center,
+            IndicatorColor = AppColors.Primary200Color,
+            SelectedIndicatorColor = AppColors.Primary500Color,
+            VerticalOptions = LayoutOptions.Start
+        };
+        IndicatorView.SetBinding(VisualElement.IsVisibleProperty, new Binding("ShowImages"));
+
+        TheCarouselView.IndicatorView = IndicatorView;
+        TheCarouselView.ItemTemplate = CreateMediaImageTemplate();
+        contentStack.Children.Add(TheCarouselView);
+        contentStack.Children.Add(IndicatorView);
+
+        // Actions
+        var actionsGrid = new Grid
+        {
+            ColumnDefinitions = new ColumnDefinitionCollection(
+                new ColumnDefinition(GridLength.Auto),
+                new ColumnDefinition(GridLength.Star),
+                new ColumnDefinition(GridLength.Auto)),
+            ColumnSpacing = 8
+        };
+
+        var likeGrid = new Grid
+        {
+            ColumnDefinitions = new ColumnDefinitionCollection(
+                new ColumnDefinition(GridLength.Auto),
+                new ColumnDefinition(GridLength.Auto)),
+            ColumnSpacing = 3
+        };
+        Grid.SetColumn(likeGrid, 0);
+        likeGrid.SetBinding(VisualElement.IsVisibleProperty, new Binding("AllowedToCommentLike"));
+        var likeTap = new TapGestureRecognizer();
+        likeTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("LikesCommand"));
+        likeGrid.GestureRecognizers.Add(likeTap);
+
+        var likeIconLabel = new Label
+        {
+            InputTransparent = true,
+            Style = (Style)FindResource("LabelStyleIconFontMedium"),
+            Text = "\uEA29"
+        };
+        likeIconLabel.SetBinding(Label.TextColorProperty, new Binding("LikesImageColor"));
+        likeGrid.Children.Add(likeIconLabel);
+
+        var likeTextLabel = new Label
+        {
+            InputTransparent = true,
+            Style = (Style)FindResource("LabelStyleBoldSmall"),
+            Text = AppResources.Like,
+            VerticalOptions = LayoutOptions.Center
+        };
+        Grid.SetColumn(likeTextLabel, 1);
+        likeGrid.Children.Add(likeTextLabel);
+        actionsGrid.Children.Add(likeGrid);
+
+        var commentGrid = new Grid
+        {
+            ColumnDefinitions = new ColumnDefinitionCollection(
+                new ColumnDefinition(GridLength.Auto),
+                new ColumnDefinition(GridLength.Auto)),
+            ColumnSpacing = 3
+        };
+        Grid.SetColumn(commentGrid, 1);
+        commentGrid.SetBinding(VisualElement.IsVisibleProperty, new Binding("AllowedToCommentLike"));
+        var commentTap = new TapGestureRecognizer();
+        commentTap.Tapped += CommentTap_Tapped;
+        commentGrid.GestureRecognizers.Add(commentTap);
+
+        var commentIconLabel = new Label
+        {
+            InputTransparent = true,
+            Style = (Style)FindResource("LabelStyleIconFontMedium"),
+            Text = "\uEA14"
+        };
+        commentIconLabel.SetBinding(Label.TextColorProperty, new Binding("CommentsImageColor"));
+        commentGrid.Children.Add(commentIconLabel);
+
+        var commentTextLabel = new Label
+        {
+            Style = (Style)FindResource("LabelStyleBoldSmall"),
+            Text = AppResources.Comment,
+            VerticalOptions = LayoutOptions.Center
+        };
+        Grid.SetColumn(commentTextLabel, 1);
+        commentGrid.Children.Add(commentTextLabel);
+        actionsGrid.Children.Add(commentGrid);
+
+        var moreLabel = new Label
+        {
+            HorizontalOptions = LayoutOptions.EndAndExpand,
+            TextColor = AppColors.Gray900Color,
+            Style = (Style)FindResource("LabelStyleIconFontMedium"),
+            Text = "\uEA4F",
+            VerticalOptions = LayoutOptions.Start
+        };
+        Grid.SetColumn(moreLabel, 2);
+        moreLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("AllowedToCommentLike"));
+        var moreTap = new TapGestureRecognizer();
+        moreTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("MoreCommand"));
+        moreLabel.GestureRecognizers.Add(moreTap);
+        actionsGrid.Children.Add(moreLabel);
+        contentStack.Children.Add(actionsGrid);
+
+        // Post text
+        var postTextLabel = new Label
+        {
+            Margin = new Thickness(0, 8),
+            Style = (Style)FindResource("LabelStyleNormalMedium")
+        };
+        postTextLabel.SetBinding(VisualElement.IsVisibleProperty, new Binding("TextAvailable"));
+        postTextLabel.SetBinding(Label.TextProperty, new Binding("Post.Text"));
+        contentStack.Children.Add(postTextLabel);
+
+        // Tags
+        var tagsStack = new HorizontalStackLayout
+        {
+            Margin = new Thickness(0, 0, 0, 0)
+        };
+        tagsStack.SetBinding(VisualElement.IsVisibleProperty, new Binding("HasTags"));
+
+        var tagsIconLabel = new Label
+        {
+            Style = (Style)FindResource("LabelStyleIconFontSmall"),
+            TextColor = AppColors.Primary500Color,
+            Text = "\uEA4C"
+        };
+        tagsStack.Children.Add(tagsIconLabel);
+
+        var withSpan = new Span
+        {
+            Style = (Style)FindResource("SpanStyleNormalSmall")
+        };
+        withSpan.SetBinding(Span.TextProperty, new Binding("Post.With"));
+        var tagsSpan = new Span
+        {
+            Style = (Style)FindResource("SpanStyleNormalSmall")
+        };
+        tagsSpan.SetBinding(Span.TextProperty, new Binding("Post.TagsText"));
+        var tagsText = new FormattedString();
+        tagsText.Spans.Add(withSpan);
+        tagsText.Spans.Add(tagsSpan);
+        var tagsLabel = new Label
+        {
+            VerticalOptions = LayoutOptions.Center,
+            FormattedText = tagsText
+        };
+        tagsStack.Children.Add(tagsLabel);
+        contentStack.Children.Add(tagsStack);
+
+        // Counters
+        var countersStack = new HorizontalStackLayout
+        {
+            Margin = new Thickness(0, 8, 0, 16)
+        };
+        countersStack.SetBinding(VisualElement.IsVisibleProperty, new Binding("AllowedToCommentLike"));
+
+        var likesCountStack = new HorizontalStackLayout
+        {
+            VerticalOptions = LayoutOptions.CenterAndExpand
+        };
+        var likesCountLabel = new Label
+        {
+            Style = (Style)FindResource("LabelStyleNormalSmall")
+        };
+        likesCountLabel.SetBinding(Label.TextProperty, new Binding("LikesCount"));
+        var showLikesTap = new TapGestureRecognizer();
+        showLikesTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding("ShowLikesCommand"));
+        likesCountLabel.GestureRecognizers.Add(showLikesTap);
+        likesCountStack.Children.Add(likesCountLabel);
+        likesCountStack.Children.Add(new BoxView
+        {
+            BackgroundColor = AppColors.Beige400Color,
+            HeightRequest = 1
+        });
+        countersStack.Children.Add(likesCountStack);
+
+        var commentsCountStack = new HorizontalStackLayout
+        {
+            Margin = new Thickness(8, 0, 0, 0),
+            VerticalOptions = LayoutOptions.CenterAndExpand
+        };
+        var commentsCountLabel = new Label
+        {
+            Style = (Style)FindResource("LabelStyleNormalSmall")
+        };
+        commentsCountLabel.SetBinding(Label.TextProperty, new Binding("CommentsCount"));
+        commentsCountStack.Children.Add(commentsCountLabel);
+        commentsCountStack.Children.Add(new BoxView
+        {
+            BackgroundColor = AppColors.Beige400Color,
+            HeightRequest = 1
+        });
+        countersStack.Children.Add(commentsCountStack);
+        contentStack.Children.Add(countersStack);
+
+        // Comments
+        var commentsStack = new VerticalStackLayout();
+        commentsStack.SetBinding(VisualElement.IsVisibleProperty, new Binding("AllowedToCommentLike"));
+        commentsStack.SetBinding(BindableLayout.ItemsSourceProperty, new Binding("CommentsList"));
+        BindableLayout.SetItemTemplate(commentsStack, CreateCommentItemTemplate());
+        contentStack.Children.Add(commentsStack);
+
+        // New comment
+        var inputGrid = new Grid
+        {
+            ColumnDefinitions = new ColumnDefinitionCollection(
+                new ColumnDefinition(GridLength.Star),
+                new ColumnDefinition(GridLength.Auto)),
+            ColumnSpacing = 4
+        };
+        inputGrid.SetBinding(VisualElement.IsVisibleProperty, new Binding("AllowedToCommentLike"));
+
+        CommentInputEntry = new TmEntry
+        {
+            StyleId = "CommentInputEntry",
+            Margin = new Thickness(0, 16, 0, 16),
+            VerticalOptions = LayoutOptions.Center
+        };
+        CommentInputEntry.SetBinding(TmEntry.EntryPlaceholderProperty, new Binding("PlaceholderText"));
+        CommentInputEntry.SetValue(TmEntry.ControlStyleProperty, FindResource("EntryDefaultStyle"));
+        CommentInputEntry.SetBinding(TmEntry.TextProperty, new Binding("Comment.Value", BindingMode.TwoWay));
+        CommentInputEntry.SetBinding(TmEntry.TextChangeCommandProperty, new Binding("ValidateInputCommand"));
+        inputGrid.Children.Add(CommentInputEntry);
+
+        var saveCommentIcon = new TmFontIcon
+        {
+            Margin = new Thickness(0, 14, 16, 0),
+            VerticalOptions = LayoutOptions.Center,
+            HorizontalOptions = LayoutOptions.Center
+        };
+        Grid.SetColumn(saveCommentIcon, 1);
+        saveCommentIcon.SetValue(TmFontIcon.BackgroundFontImageProperty, "\uEA20");
+        saveCommentIcon.SetBinding(TmFontIcon.BackgroundFontImageColorProperty, new Binding("SaveCommentBkgColor"));
+        saveCommentIcon.SetBinding(TmFontIcon.CommandProperty, new Binding("AddCommentCommand"));
+        saveCommentIcon.SetValue(TmFontIcon.ControlStyleProperty, FindResource("FontIconStyleLargePrimary"));
+        saveCommentIcon.SetValue(TmFontIcon.ForegroundFontImageProperty, "\uEA49");
+        saveCommentIcon.SetBinding(VisualElement.IsEnabledProperty, new Binding("SaveCommentEnable"));
+        inputGrid.Children.Add(saveCommentIcon);
+        contentStack.Children.Add(inputGrid);
+
+        scrollView.Content = contentStack;
+        pageGrid.Children.Add(scrollView);
+
+        var activityIndicator = new ActivityIndicator();
+        Grid.SetRow(activityIndicator, 1);
+        pageGrid.Children.Add(activityIndicator);
+
+        Content = pageGrid;
+    }
+
+    private static DataTemplate CreateMediaImageTemplate()
+    {
+        return new DataTemplate(() =>
+        {
+            // AspectFill crops the image to fill the requested size without distortion.
+            var image = new Image
+            {
+                Aspect = Aspect.AspectFill
+            };
+
+            image.SetBinding(Image.SourceProperty, new Binding(nameof(MediaList.ImageUrl)));
+            // Size comes from the page's StoryFeedCommentViewModel found up the tree, not from the
+            // media item, so every image shares one width and height and a change to those
+            // properties resizes them all.
+            image.SetBinding(VisualElement.HeightRequestProperty, new Binding(
+                nameof(StoryFeedCommentViewModel.ImageHeightRequest),
+                source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(StoryFeedCommentViewModel))));
+            image.SetBinding(VisualElement.WidthRequestProperty, new Binding(
+                nameof(StoryFeedCommentViewModel.ImageWidthRequest),
+                source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(StoryFeedCommentViewModel))));
+
+            return new ContentView
+            {
+                Content = image
+            };
+        });
+    }
+
+    /// <summary>
+    /// Each call to LoadCommentItem builds a new control tree, so every item gets its own controls
+    /// and bindings.
+    /// </summary>
+    private DataTemplate CreateCommentItemTemplate() => new DataTemplate(LoadCommentItem);
+
+    private object LoadCommentItem()
+    {
+        var item = new Grid
+        {
+            StyleId = "Item",
+            Margin = new Thickness(0, 4),
+            ColumnDefinitions =
+            {
+                new ColumnDefinition(GridLength.Auto),
+                new ColumnDefinition(GridLength.Star),
+                new ColumnDefinition(GridLength.Auto)
+            },
+            ColumnSpacing = 8,
+            RowDefinitions =
+            {
+                new RowDefinition(GridLength.Auto),
+                new RowDefinition(GridLength.Auto)
+            }
+        };
+
+        var authorImage = new Image
+        {
+            HeightRequest = 42,
+            WidthRequest = 42,
+            VerticalOptions = LayoutOptions.Center,
+            Clip = new EllipseGeometry { Center = new Point(20, 21), RadiusX = 20, RadiusY = 20 }
+        };
+        // The photo spans both rows so it sits centred beside the name line and the text together.
+        Grid.SetRowSpan(authorImage, 2);
+        authorImage.SetBinding(Image.SourceProperty, "Author.ImageUrl");
+        item.Children.Add(authorImage);
+
+        var header = new HorizontalStackLayout
+        {
+            Spacing = 8,
+            VerticalOptions = LayoutOptions.Center
+        };
+        Grid.SetColumn(header, 1);
+
+        var authorLabel = new Label
+        {
+            Style = FindStyle("LabelStyleBoldSmall"),
+            LineHeight = 1
+        };
+        authorLabel.SetBinding(Label.TextProperty, "AuthorName");
+        header.Children.Add(authorLabel);
+
+        var timeLabel = new Label
+        {
+            Style = FindStyle("LabelStyleNormalSmall"),
+            TextColor = AppColors.Gray400Color,
+            LineHeight = 1
+        };
+        timeLabel.SetBinding(Label.TextProperty, "Time");
+        header.Children.Add(timeLabel);
+        item.Children.Add(header);
+
+        var textLabel = new Label
+        {
+            LineHeight = 1,
+            Margin = new Thickness(0, 4, 0, 0),
+            Style = FindStyle("LabelStyleNormalSmall")
+        };
+        Grid.SetRow(textLabel, 1);
+        Grid.SetColumn(textLabel, 1);
+        textLabel.SetBinding(Label.TextProperty, "Text");
+        item.Children.Add(textLabel);
+
+        var moreLabel = new Label
+        {
+            HorizontalOptions = LayoutOptions.EndAndExpand,
+            VerticalOptions = LayoutOptions.Fill,
+            TextColor = AppColors.Gray900Color,
+            Style = FindStyle("LabelStyleIconFontMedium"),
+            Text = "\uEA4F",
+            Margin = new Thickness(0),
+            VerticalTextAlignment = TextAlignment.Center,
+            LineHeight = 1
+        };
+        // The Auto third column sizes to the icon. Spanning both rows centres it vertically across
+        // the whole item.
+        Grid.SetColumn(moreLabel, 2);
+        Grid.SetRowSpan(moreLabel, 2);
+
+        var moreTap = new TapGestureRecognizer();
+        // The item's BindingContext is the comment, so the command is looked up on the nearest
+        // ancestor whose BindingContext is a StoryFeedCommentViewModel.
+        moreTap.SetBinding(TapGestureRecognizer.CommandProperty,
+            new Binding("CommentMoreCommand",
+                source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(StoryFeedCommentViewModel))));
+        // "." passes the comment object itself, so the command knows which comment the actions are
+        // for.
+        moreTap.SetBinding(TapGestureRecognizer.CommandParameterProperty, ".");
+        moreLabel.GestureRecognizers.Add(moreTap);
+        item.Children.Add(moreLabel);
+
+        // The wrapper carries the selected-item style, which the bare Grid does not have.
+        return new ContentView
+        {
+            Style = FindStyle("ContentViewSelectedItemBeige200"),
+            Content = item
+        };
+    }
+
+    /// <summary>
+    /// Page resources are searched before application resources. This returns null when the key is
+    /// missing or the value is not a Style, and the control then keeps its default look.
+    /// </summary>
+    private Style FindStyle(string key)
+    {
+        if (Resources.TryGetValue(key, out var value))
+            return value as Style;
+        if (Application.Current != null && Application.Current.Resources.TryGetValue(key, out value))
+            return value as Style;
+        return null;
     }
 }

@@ -1,6 +1,4 @@
-using BindingContextChangedEventArgs = Microsoft.Maui.Controls.BindingContextChangedEventArgs;
 using GarriTix.ViewModels.Story;
-using static EvriLia.Shared.Static.ThemeValues;
 using EvriLia.Shared.Helpers;
 using EvriLia.Shared.Services.Interfaces;
 using EvriLia.Maui.Views;

@@ -1,5 +1,4 @@
 using GarriTix.Controls.Charts;
-using GarriTix.ViewModels.Products;
 using GarriTix.ViewModels.WeightHeight;
 using Microsoft.Maui.Controls.Shapes;
 using Microsoft.Maui.Devices;

@@ -1,4 +1,6 @@
+#if ANDROID
 using AndroidX.Core.App;
+#endif
 using Microsoft.Maui.ApplicationModel;
 using Microsoft.Maui.Devices;
 using Plugin.Firebase.CloudMessaging;
@@ -52,7 +54,11 @@ namespace EvriLia.Maui.Services.FirebaseServices
         /// Check if the app is allowed to show notifications on the device
         /// </summary>
         /// <returns>True if allowed, false if not</returns>
+#if ANDROID
         public bool IsRegisteredForNotifications() => NotificationManagerCompat.From(Android.App.Application.Context).AreNotificationsEnabled();
+#else
+        public bool IsRegisteredForNotifications() => true;
+#endif
 
         /// <summary>
         /// Copies the current OS setting into the stored choice. Does nothing while the stored
@@ -139,10 +145,12 @@ namespace EvriLia.Maui.Services.FirebaseServices
 
             try
             {
+#if ANDROID
                 // Android 13 and later require a runtime permission for notifications. The result
                 // is not checked, and the token is fetched either way.
                 if (DeviceInfo.Platform == DevicePlatform.Android)
                     await Permissions.RequestAsync<Permissions.PostNotifications>();
+#endif
 
 
                 await CrossFirebaseCloudMessaging.Current.CheckIfValidAsync();

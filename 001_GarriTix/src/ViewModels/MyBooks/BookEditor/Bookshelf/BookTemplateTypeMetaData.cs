@@ -4,7 +4,7 @@ using GarriTix.Services.ApiService.Models;
 using EvriLia.Shared.Helpers;
 using EvriLia.Shared;
 
-namespace GarriTix.ViewModels.MyBooks.BookEditor.Bookshelf;
+namespace GarriTix.Services;
 
 /// <summary>
 /// Print geometry for a product in layout units. Photobook sizes depend on the Billes flag and
@@ -23,7 +23,7 @@ public class BookTemplateTypeMetaData
     public BookTemplateTypeMetaData(
       ProductType productType,
       PrintSize printSize,
-      bool showCutMargin)
+      bool showCutMargin = false)
     {
         // The showCutMargin argument is ignored, and cut margins always start hidden.
         ShowCutMargin = false;
