@@ -200,7 +200,7 @@ namespace GarriTix
 
             try
             {
-                if (fromResume && memberService.GetUserDetails().BdpUserStatus == BdpMemberStatus.Inactive)
+                if (fromResume && memberService.GetUserDetails().IsAccountInactivated)
                 {
                     return true;
                 }
@@ -209,7 +209,7 @@ namespace GarriTix
                 // if a country is already chosen, otherwise the country selection page.
                 if (string.IsNullOrEmpty(settingsService.AuthAccessToken) || settingsService.CurrentGbwUserId == 0)
                 {
-                    if (settingsService.UserCountry != CountryEnum.NotSet)
+                    if (settingsService.UserCountry != CountryEnum.Undefined)
                     {
                         await platformFunctions.ReplaceRootViewAsync(new ShellContent { Content = new WelcomeView(ServiceHelper.GetService<WelcomeViewModel>()) });
                     }
@@ -625,7 +625,7 @@ namespace GarriTix
             // The backend always receives a concrete market: an unset country or EnglishGlobal is
             // sent as Sweden.
             var requestHeaders = new Dictionary<string, string> {
-            { "country", (settingsService.UserCountry == CountryEnum.NotSet || settingsService.UserCountry == CountryEnum.EnglishGlobal) ? CountryEnum.Sweden.ToString() : settingsService.UserCountry.ToString() },
+            { "country", (settingsService.UserCountry == CountryEnum.Undefined || settingsService.UserCountry == CountryEnum.EnglishGlobal) ? CountryEnum.Sweden.ToString() : settingsService.UserCountry.ToString() },
             { "appversion", AppInfo.VersionString },
             { "ostype", DeviceInfo.Platform == DevicePlatform.iOS ? "ios" : "droid" }};
 

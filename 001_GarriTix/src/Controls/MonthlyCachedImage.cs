@@ -31,7 +31,7 @@ namespace GarriTix.Controls
             {
                 var imageUrl = newValue as string is string newImageUrl && !string.IsNullOrEmpty(newImageUrl) ? newValue.ToString() : "No URL";
 
-                ServiceHelper.GetService<ILogService>().ReportError(ex, new()
+                ServiceHelper.GetService<ILogService>().ReportError(ex, new Dictionary<string, object>()
                 {
                     { "Info", $"Error in CachedSourcePropertyChanged in CachedImage" },
                     { "ImageUrl", imageUrl ?? string.Empty },

@@ -40,4 +40,10 @@ public enum TextContentTypeEnum {
 
     Email = EmailAddress,
 
+    Telephone = Phone,
+
+    TelephoneNumber = Phone,
+
+    StreetAddress = AddressStreet,
+
 }

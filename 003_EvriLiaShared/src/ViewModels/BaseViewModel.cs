@@ -129,11 +129,7 @@ public partial class BaseViewModel : ObservableObject, IBaseViewModel, IQueryAtt
 
 	public virtual Task Loaded() => Task.CompletedTask;
 
-	public virtual Task RefreshAsync(TsViewState layoutState, bool showProgress = true)
-	{
-		Refresh(layoutState, showProgress);
-		return Task.CompletedTask;
-	}
+	public virtual Task RefreshAsync(TsViewState layoutState, bool showProgress = true) => Task.CompletedTask;
 
 	public virtual void Refresh(TsViewState layoutState, bool showProgress = true)
 	{
@@ -143,6 +139,14 @@ public partial class BaseViewModel : ObservableObject, IBaseViewModel, IQueryAtt
 		IsSuccess = layoutState == TsViewState.Success;
 		IsError = layoutState == TsViewState.Error;
 		IsSaving = layoutState == TsViewState.Saving;
+	}
+
+	public void SetCurrentState(TsViewState layoutState) => Refresh(layoutState);
+
+	protected void ObservableCollectionCallback(System.Collections.IEnumerable collection, object context, Action accessMethod, bool writeAccess)
+	{
+		lock (collection)
+			accessMethod();
 	}
 
 	public virtual bool NavBackIsAllowed() => true;

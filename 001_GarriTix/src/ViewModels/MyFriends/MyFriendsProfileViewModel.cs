@@ -291,7 +291,7 @@ public class MyFriendsProfileViewModel :
         // Only these two story types open the comment view; other post types ignore the tap.
         if (selectPost.StoryType == "userpost" || selectPost.StoryType == "user_post_no_image")
         {
-            await GoToAsync(nameof(Views._3_MyStory.StoryFeedCommentView), new Dictionary<string, object>
+            await GoToAsync(nameof(Views.Story.StoryFeedCommentView), new Dictionary<string, object>
             {
                 {Constants.StoryId, selectPost.PostId },
             });
@@ -381,7 +381,7 @@ public class MyFriendsProfileViewModel :
 
     private async Task GoToReportView(StoryItem selectModel)
     {
-        await GoToAsync($"{nameof(Views._3_MyStory.ReportView)}", new Dictionary<string, object>
+        await GoToAsync($"{nameof(Views.Story.ReportView)}", new Dictionary<string, object>
         {
             {  Constants.StoryItem, selectModel }
         }); ;

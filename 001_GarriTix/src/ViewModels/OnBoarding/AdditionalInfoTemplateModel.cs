@@ -25,7 +25,7 @@ public class AdditionalInfoTemplateModel : ObservableObject, ITemplateBaseTempla
 
     public AdditionalInfoTemplateModel()
     {
-        TemplateType = (int)TemplateTypeEnum.AdditionalInfo;
+        TemplateType = (int)OnboardingTemplateTypeEnum.AdditionalInfo;
         TemplateName = GetType().Name;
         brivanoUser = new AdditionalInfoRequest();
         _address = new ValidatableObject<string>();

@@ -36,7 +36,7 @@ public class ChildrenTemplateModel : ObservableObject, ITemplateBaseTemplateMode
     /// </summary>
     public ChildrenTemplateModel(ref CompleteRegisterRequest completeRegisterRequest)
     {
-        TemplateType = (int)TemplateTypeEnum.Child;
+        TemplateType = (int)OnboardingTemplateTypeEnum.Children;
         TemplateName = GetType().Name;
         CompleteRegisterRequest = completeRegisterRequest;
         AddChildRequest childrenModel = new AddChildRequest();

@@ -28,7 +28,7 @@ namespace GarriTix.ViewModels.OnBoarding
             settingsService.UserCountry = country;
             analyticsService.SetUserProperty("SelectedMarket", country.ToString());
             analyticsService.LogEvent("SelectedMarket", "Market", country.ToString());
-            if (await App.CheckBackendStatus())
+            if (await App.CheckBackendStatus(false))
             {
                 await GoToAsync($"WelcomeView", new Dictionary<string, object> { { "ShowBackButton", true } });
             }

@@ -27,7 +27,7 @@ public class CreateAccountTemplateModel : ObservableObject, ITemplateBaseTemplat
     /// </summary>
     public CreateAccountTemplateModel(ref RegisterRequest brivanoUser)
     {
-        TemplateType = (int)TemplateTypeEnum.CreateAccount;
+        TemplateType = (int)OnboardingTemplateTypeEnum.CreateAccount;
         TemplateName = GetType().Name;
         this.brivanoUser = brivanoUser;
 

@@ -32,7 +32,7 @@ public class CreatedJoinFamilyTemplateModel : ObservableObject, ITemplateBaseTem
 
     public CreatedJoinFamilyTemplateModel()
     {
-        TemplateType = (int)TemplateTypeEnum.CreatedJoinFamily;
+        TemplateType = (int)OnboardingTemplateTypeEnum.CreatedJoinFamily;
         TemplateName = GetType().Name;
     }
 

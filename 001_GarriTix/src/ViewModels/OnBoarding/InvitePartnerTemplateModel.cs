@@ -24,7 +24,7 @@ public class InvitePartnerTemplateModel : ObservableObject, ITemplateBaseTemplat
 
     public InvitePartnerTemplateModel()
     {
-        TemplateType = (int)TemplateTypeEnum.InvitePartner;
+        TemplateType = (int)OnboardingTemplateTypeEnum.InvitePartner;
         TemplateName = GetType().Name;
         _email = new ValidatableObject<string>();
         _cellPhone = new ValidatableObject<string>();

@@ -4,6 +4,7 @@ using GarriTix.Services;
 using GarriTix.Services.ApiService;
 using GarriTix.Services.ApiService.Models;
 using GarriTix.Views;
+using GarriTix.Views.OnBoarding;
 using EvriLia.Maui.Services.FirebaseServices;
 using EvriLia.Shared;
 using EvriLia.Shared.Services.Interfaces;

@@ -16,7 +16,7 @@ public class NotificationsTemplateModel : ObservableObject, ITemplateBaseTemplat
         
     public NotificationsTemplateModel()
     {
-        TemplateType = (int)TemplateModelType.TnbNotificationsTemplateModel;
+        TemplateType = (int)OnboardingTemplateTypeEnum.Notification;
         TemplateName = GetType().Name;
     }
 }

@@ -26,14 +26,14 @@ public class OnboardingTemplateSelector : DataTemplateSelector
         if (item == null) return new DataTemplate();
         return (item as ITemplateBaseTemplateModel)?.TemplateType switch
         {
-            (int)TemplateTypeEnum.CreateAccount => CreateAccountTemplate,
-            (int)TemplateTypeEnum.VerifyAccount => VerifyAccountTemplate,
-            (int)TemplateTypeEnum.CreatedJoinFamily => CreatedJoinFamilyTemplate,
-            (int)TemplateTypeEnum.Pregnancy => PregnancyTemplate,
-            (int)TemplateTypeEnum.Child => ChildrenTemplate,
-            (int)TemplateTypeEnum.InvitePartner => InvitePartnerTemplate,
-            (int)TemplateTypeEnum.AdditionalInfo => AdditionalInfoTemplate,
-            (int)TemplateTypeEnum.Notification => NotificationTemplate,
+            (int)OnboardingTemplateTypeEnum.CreateAccount => CreateAccountTemplate,
+            (int)OnboardingTemplateTypeEnum.VerifyAccount => VerifyAccountTemplate,
+            (int)OnboardingTemplateTypeEnum.CreatedJoinFamily => CreatedJoinFamilyTemplate,
+            (int)OnboardingTemplateTypeEnum.Pregnancy => PregnancyTemplate,
+            (int)OnboardingTemplateTypeEnum.Children => ChildrenTemplate,
+            (int)OnboardingTemplateTypeEnum.InvitePartner => InvitePartnerTemplate,
+            (int)OnboardingTemplateTypeEnum.AdditionalInfo => AdditionalInfoTemplate,
+            (int)OnboardingTemplateTypeEnum.Notification => NotificationTemplate,
             _ => new DataTemplate(),
         };
     }

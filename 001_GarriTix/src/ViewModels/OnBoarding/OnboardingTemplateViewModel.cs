@@ -163,7 +163,7 @@ public partial class OnboardingTemplateViewModel : TemplateBaseViewModel
                     case OnboardingTemplateTypeEnum.Children:
                     case OnboardingTemplateTypeEnum.InvitePartner:
                     case OnboardingTemplateTypeEnum.AdditionalInfo:
-                    case OnboardingTemplateTypeEnum.Notifications:
+                    case OnboardingTemplateTypeEnum.Notification:
                         return true;
                 }
             }
@@ -204,7 +204,7 @@ public partial class OnboardingTemplateViewModel : TemplateBaseViewModel
                     case OnboardingTemplateTypeEnum.VerifyAccount:
                     case OnboardingTemplateTypeEnum.Pregnancy:
                     case OnboardingTemplateTypeEnum.AdditionalInfo:
-                    case OnboardingTemplateTypeEnum.Notifications:
+                    case OnboardingTemplateTypeEnum.Notification:
                         return false;
                     default:
                         return true;
@@ -287,7 +287,7 @@ public partial class OnboardingTemplateViewModel : TemplateBaseViewModel
                         if(model is { ShowJoinFamily: true })
                             return AppResources.Join_The_Family;
                         return AppResources.Continue;
-                    case OnboardingTemplateTypeEnum.Notifications:
+                    case OnboardingTemplateTypeEnum.Notification:
                         return AppResources.Turn_On_Notifications;
                 }
             }
@@ -433,7 +433,7 @@ public partial class OnboardingTemplateViewModel : TemplateBaseViewModel
                     if (await CreateAdditionalInfo())
                         await FakeNavigationForward();
                     break;
-                case OnboardingTemplateTypeEnum.Notifications:
+                case OnboardingTemplateTypeEnum.Notification:
                 {
                     try
                     {
@@ -503,7 +503,7 @@ public partial class OnboardingTemplateViewModel : TemplateBaseViewModel
                         await FakeNavigationForward();
                     break;
                 // Declining notifications is stored as NotAllowed before leaving onboarding.
-                case OnboardingTemplateTypeEnum.Notifications:
+                case OnboardingTemplateTypeEnum.Notification:
                     notificationService.SetOptOutForNotifications(NotificationServiceBase.OptOutForNotificationsEnum.NotAllowed);
                     if (Application.Current is not null)
                         Application.Current.Windows[0].Page = new AppShell();
@@ -733,7 +733,7 @@ public partial class OnboardingTemplateViewModel : TemplateBaseViewModel
                     checkIfEmailValidated.Enabled = false;
 
                     memberService.SetUserDetails(result.Model);
-                    platformFunctions.SetPreferences("local_user_status", (int)MemberStatusEnum.ConfirmedMail);
+                    platformFunctions.SetPreferences("local_user_status", (int)BdpLocalUserStatus.ConfirmedMail);
 
                     AnalyticsService.LogEvent("RegisterAndLogin",
                         "ActionName",
@@ -828,7 +828,7 @@ public partial class OnboardingTemplateViewModel : TemplateBaseViewModel
                     // Joining an existing family marks the member HasFamily and removes the
                     // pregnancy, children and invite-partner steps, so the flow goes straight to
                     // additional info.
-                    platformFunctions.SetPreferences("local_user_status", (int)MemberStatusEnum.HasFamily);
+                    platformFunctions.SetPreferences("local_user_status", (int)BdpLocalUserStatus.CreatJoinedFamilyDone);
 
                     await inAppNotificationService.UpdateNotifications();
 
@@ -855,7 +855,7 @@ public partial class OnboardingTemplateViewModel : TemplateBaseViewModel
         using (var dlg = (ProgressDialog)DialogService.GetProgress(""))
         {
             await SkipFamilyInvite();
-            platformFunctions.SetPreferences("local_user_status", (int)MemberStatusEnum.HasFamily);
+            platformFunctions.SetPreferences("local_user_status", (int)BdpLocalUserStatus.CreatJoinedFamilyDone);
             IsLoading = false;
             return true;
         }
@@ -882,7 +882,7 @@ public partial class OnboardingTemplateViewModel : TemplateBaseViewModel
             await inAppNotificationService.UpdateNotifications();
         }
 
-        platformFunctions.SetPreferences("local_user_status", (int)MemberStatusEnum.HasFamily);
+        platformFunctions.SetPreferences("local_user_status", (int)BdpLocalUserStatus.CreatJoinedFamilyDone);
         return true;
     }
 

@@ -24,7 +24,7 @@ public class PregnancyTemplateModel : ObservableObject, ITemplateBaseTemplateMod
 
     public PregnancyTemplateModel(ref CompleteRegisterRequest completeRegisterRequest)
     {
-        TemplateType = (int)TemplateTypeEnum.Pregnancy;
+        TemplateType = (int)OnboardingTemplateTypeEnum.Pregnancy;
         TemplateName = GetType().Name;
         CompleteRegisterRequest = completeRegisterRequest;
         // Defaults to tomorrow with Unspecified kind so the picker shows a local calendar date

@@ -28,7 +28,7 @@ public class VerifyAccountTemplateModel : ObservableObject, ITemplateBaseTemplat
 
     public VerifyAccountTemplateModel()
     {
-        TemplateType = (int)TemplateTypeEnum.VerifyAccount;
+        TemplateType = (int)OnboardingTemplateTypeEnum.VerifyAccount;
         TemplateName = GetType().Name;
     }
 

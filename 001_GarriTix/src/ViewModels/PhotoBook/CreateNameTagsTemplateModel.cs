@@ -26,7 +26,7 @@ namespace GarriTix.ViewModels.PhotoBook
         {
             // TemplateType is what PrintProductTemplateSelector switches on, so it must stay
             // CreateNameTags or this model renders with an empty template.
-            TemplateType = (int)MyProductTemplateType.CreateNameTags;
+            TemplateType = (int)PrintProductTemplateTypeEnum.CreateNameTags;
             // TemplateName is the runtime class name, so renaming the class changes this value.
             TemplateName = GetType().Name;
             PhotoBook = photoBook;

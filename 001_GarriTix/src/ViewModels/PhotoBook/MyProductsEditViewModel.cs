@@ -11,6 +11,7 @@ using GarriTix.Services;
 using GarriTix.Services.ApiService;
 using GarriTix.Services.ApiService.Models;
 using GarriTix.Views;
+using GarriTix.Views.PhotoBook;
 using Microsoft.Maui.Controls;
 using Microsoft.Maui.Devices;
 using EvriLia.Maui.Models;
@@ -311,8 +312,8 @@ namespace GarriTix.ViewModels.PhotoBook
             else if (CurrentPhotoBook.Pages.Count < 24)
                 buttons.Add(duplicatePhotobook);
 
-            // Preview is the default target; shareCovers and sharePages map to CoversOnly and
-            // PagesOnly.
+            // Preview is the default target; shareCovers and sharePages map to Covers and
+            // Pages.
             var target = ExportPdfTarget.CoversAndPagesNoValidation;
             // The export-only choices appear only for members who see demo features.
             if (memberService.ShowDemoFeatures())
@@ -326,7 +327,7 @@ namespace GarriTix.ViewModels.PhotoBook
             // first branch that matches.
             if (result.Equals(preview) || result.Equals(shareCovers) || result.Equals(sharePages))
             {
-                target = result.Equals(preview) ? ExportPdfTarget.CoversAndPagesNoValidation : (result.Equals(shareCovers) ? ExportPdfTarget.CoversOnly : ExportPdfTarget.PagesOnly);
+                target = result.Equals(preview) ? ExportPdfTarget.CoversAndPagesNoValidation : (result.Equals(shareCovers) ? ExportPdfTarget.Covers : ExportPdfTarget.Pages);
                 await GoToAsync(nameof(MyProductsProgressView), new Dictionary<string, object>
                 {
                     {

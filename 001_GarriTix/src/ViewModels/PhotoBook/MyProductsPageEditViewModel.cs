@@ -1099,7 +1099,7 @@ namespace GarriTix.ViewModels.PhotoBook
         private async Task PickOrShootPhoto()
         {
             await pdfGeneratorService.PickOrShootPhoto(PhotoBookPage, FileResult, 
-                                                        isVertical: false,
+                                                        returnBytesCroppedArea: false,
                                                         productType: PhotoBook.ProductType);
         }
 

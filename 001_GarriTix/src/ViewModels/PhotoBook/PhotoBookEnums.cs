@@ -52,4 +52,20 @@ namespace GarriTix.ViewModels.PhotoBook
         CoverUploaded = 4,
         PagesUploadedAllDone = 5,
     }
+
+    public enum ShowPhotobookDetailsType
+    {
+        AddPhotobook = 1,
+        NotOrdered = 2,
+        Ordered = 3,
+    }
+
+    public static class TemplateTypes
+    {
+        public const int PhotobookType = (int)PrintProductTemplateTypeEnum.PhotobookType;
+        public const int SelectImages = (int)PrintProductTemplateTypeEnum.SelectImages;
+        public const int GiftPhotoText = (int)PrintProductTemplateTypeEnum.ProductName;
+        public const int CreatePhotobook = (int)PrintProductTemplateTypeEnum.CreatePhotobook;
+        public const int NameTags = (int)PrintProductTemplateTypeEnum.CreateNameTags;
+    }
 }

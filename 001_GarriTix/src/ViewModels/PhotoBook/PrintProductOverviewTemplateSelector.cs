@@ -31,8 +31,8 @@ namespace GarriTix.ViewModels.PhotoBook
 
             return photoBookV2.BookTemplateType switch
             {
-                BookTemplateType.Photobook => PhotobookTemplate,
-                BookTemplateType.Photobook13x13 => PhotobookTemplate,
+                BookTemplateType.PhotobookStandard => PhotobookTemplate,
+                BookTemplateType.PhotobookGeneric => PhotobookTemplate,
                 BookTemplateType.NameTagStandard => NameTagTemplate,
                 _ => new DataTemplate(),
             };

@@ -3,6 +3,7 @@
 using GarriTix.Services.ApiService.Models;
 using Microsoft.Maui.Controls;
 using EvriLia.Shared.ViewModels;
+using MyProductTemplateType = GarriTix.ViewModels.PhotoBook.PrintProductTemplateTypeEnum;
 
 #endregion
 
@@ -50,13 +51,13 @@ namespace GarriTix.ViewModels.PhotoBook
             {
                 case (int)MyProductTemplateType.ProductType:
                     return ProductTypeTemplate;
-                case (int)MyProductTemplateType.PhotoBookType:
+                case (int)MyProductTemplateType.PhotobookType:
                     return PhotobookTypeTemplate;
                 case (int)MyProductTemplateType.SelectImages:
                     return SelectImagesTemplate;
                 case (int)MyProductTemplateType.ProductName:
                     return ProductNameTemplate;
-                case (int)MyProductTemplateType.CreatePhotoBook:
+                case (int)MyProductTemplateType.CreatePhotobook:
                     return CreatePhotobookTemplate;
                 case (int)MyProductTemplateType.CreateNameTags:
                     return CreateNameTagsTemplate;

@@ -196,7 +196,7 @@ public class ChildProfileEventViewModel : BaseViewModel
                     await memberService.LogoutCurrentUser();
                 }
                 else
-                    await DialogService.ShowAlertAsync(result.ErrorMessage, ok: ok);
+                    await DialogService.ShowAlertAsync(result.ErrorMessage, null, ok);
             }
         }
     }

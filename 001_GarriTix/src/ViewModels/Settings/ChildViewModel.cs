@@ -278,7 +278,7 @@ public class ChildViewModel : BaseViewModel
                 var verify = await clubAppMembers.VerifyChildren(childList);
                 if (!verify.WasSuccessful)
                 {
-                    await DialogService.ShowAlertAsync(verify.ErrorMessage, ok: AppResources.Ok);
+                    await DialogService.ShowAlertAsync(verify.ErrorMessage, null, AppResources.Ok);
                     return;
                 }
                     
@@ -336,8 +336,8 @@ public class ChildViewModel : BaseViewModel
                             Name,
                             DateTime.SpecifyKind(_childDate, DateTimeKind.Utc),
                             media,
-                            hidden: false,
-                            isRemoveImage: isRemoveImage);
+                            isPregnancy: false,
+                            removeProfileImage: isRemoveImage);
 
             if (result.WasSuccessful)
             {
@@ -401,7 +401,7 @@ public class ChildViewModel : BaseViewModel
                 CompletionMessageToken = ImageCropMessageType.ChildPictureMessage.ToString(),
                 FilterQuality = SkiaSharp.SKSamplingOptions.Default,
                 MaxHeightOrWith = mediaHelperService.MaxImageWidthOrHeight(
-                    ImageToScaleType.ChildProfileImage)
+                    ImageToScaleType.Avatar)
             };
 
             // The crop page is resolved and configured directly, then pushed as a modal. PickPhoto
@@ -445,7 +445,7 @@ public class ChildViewModel : BaseViewModel
                 Compression = 80,
                 CompletionMessageToken = ImageCropMessageType.ChildPictureMessage.ToString(),
                 FilterQuality = SkiaSharp.SKSamplingOptions.Default,
-                MaxHeightOrWith = mediaHelperService.MaxImageWidthOrHeight(ImageToScaleType.ChildProfileImage)
+                MaxHeightOrWith = mediaHelperService.MaxImageWidthOrHeight(ImageToScaleType.Avatar)
             };
 
             var param = new Dictionary<string, object> { { "PhotoCropModel", photoCropModel } };

@@ -532,7 +532,7 @@ public class HamburgerMenuViewModel : BaseViewModel
             Media = _mediaFile,
             Compression = 80,
             FilterQuality = SKSamplingOptions.Default,
-            MaxHeightOrWith = mediaHelperService.MaxImageWidthOrHeight(ImageToScaleType.ProfileImage),
+            MaxHeightOrWith = mediaHelperService.MaxImageWidthOrHeight(ImageToScaleType.Avatar),
             CompletionMessageToken = ImageCropMessageType.ProfileImageMessage.ToString()
         };
 
@@ -564,7 +564,7 @@ public class HamburgerMenuViewModel : BaseViewModel
             Media = _mediaFile,
             Compression = 80,
             FilterQuality = SKSamplingOptions.Default,
-            MaxHeightOrWith = mediaHelperService.MaxImageWidthOrHeight(ImageToScaleType.ProfileImage),
+            MaxHeightOrWith = mediaHelperService.MaxImageWidthOrHeight(ImageToScaleType.Avatar),
             CompletionMessageToken = ImageCropMessageType.ProfileImageMessage.ToString()
         };
 

@@ -37,7 +37,7 @@ namespace GarriTix.ViewModels.Settings
         {
             if (string.IsNullOrWhiteSpace(Question))
                 return;
-            var log = new ChatLog { Message = Question.Trim(), TextColor = AppColors.TextDefaultColor, MarginTyp = new Thickness(40, 4, 0, 4) };
+            var log = new ChatLog { Message = Question.Trim(), TextColor = AppColors.DefaultTextColor, MarginTyp = new Thickness(40, 4, 0, 4) };
             MessagesLog.Add(log);
             Question = "";
             if (ScrollView != null)

@@ -425,12 +425,12 @@ public class PregnancyViewModel : EvriLia.Shared.ViewModels.BaseViewModel
         {
             Media = this.mediaFile,
             Compression = 80,
-            MaxHeightOrWith = mediaHelperService.MaxImageWidthOrHeight(ImageToScaleType.WIDTH),
+            MaxHeightOrWith = mediaHelperService.MaxImageWidthOrHeight(ImageToScaleType.Avatar),
             CompletionMessageToken = ImageCropMessageType.ChildPictureMessage.ToString(),
             FilterQuality = SKSamplingOptions.Default
         };
 
-        await this.GoToAsync(nameof(Views.Photo.PhotoCroppingView),
+        await this.GoToAsync(nameof(EvriLia.Maui.Views.PhotoCroppingView),
            new Dictionary<string, object> {
                 { nameof(PhotoCropModel), photoCropModel }
             });
@@ -485,12 +485,12 @@ public class PregnancyViewModel : EvriLia.Shared.ViewModels.BaseViewModel
         {
             Media = this.mediaFile,
             Compression = 80,
-            MaxHeightOrWith = mediaHelperService.MaxImageWidthOrHeight(ImageToScaleType.WIDTH),
+            MaxHeightOrWith = mediaHelperService.MaxImageWidthOrHeight(ImageToScaleType.Avatar),
             FilterQuality = SKSamplingOptions.Default,
             CompletionMessageToken = ImageCropMessageType.ChildPictureMessage.ToString()
         };
 
-        await this.GoToAsync(nameof(Views.Photo.PhotoCroppingView),
+        await this.GoToAsync(nameof(EvriLia.Maui.Views.PhotoCroppingView),
            new Dictionary<string, object> {
                 { nameof(PhotoCropModel), photoCropModel }
             });

@@ -264,7 +264,7 @@ IPlatformFunctions platformFunctions)
             Media = _mediaFile,
             Compression = 80,
             FilterQuality = SkiaSharp.SKSamplingOptions.Default,
-            MaxHeightOrWith = _mediaHelperService.MaxImageWidthOrHeight(ImageToScaleType.Person),
+            MaxHeightOrWith = _mediaHelperService.MaxImageWidthOrHeight(ImageToScaleType.Avatar),
             CompletionMessageToken = ImageCropMessageType.ProfileImageMessage.ToString()
         };
 
@@ -302,7 +302,7 @@ IPlatformFunctions platformFunctions)
             Media = _mediaFile,
             Compression = 80,
             FilterQuality = SkiaSharp.SKSamplingOptions.Default,
-            MaxHeightOrWith = _mediaHelperService.MaxImageWidthOrHeight(ImageToScaleType.Person),
+            MaxHeightOrWith = _mediaHelperService.MaxImageWidthOrHeight(ImageToScaleType.Avatar),
             CompletionMessageToken = ImageCropMessageType.ProfileImageMessage.ToString()
         };
 

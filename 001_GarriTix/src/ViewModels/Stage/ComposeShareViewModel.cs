@@ -374,7 +374,7 @@ namespace GarriTix.ViewModels.Stage
             {
                 StageShareTypeHolder.ShareType = result == MediaAction.TakePhoto
                     ? StageShareType.Photo
-                    : StageShareType.PhotoFromFile;
+                    : StageShareType.Library;
                 if (StageShareTypeHolder.ShareType == StageShareType.Photo)
                     await TakePhoto();
                 else

@@ -441,7 +441,7 @@ public class StagesViewModel : BaseViewModel
     }
     private async Task ShowArticleViewAsync(object e)
     {
-        if (e is not Article article)
+        if (e is not GarriTix.Services.ApiService.Models.Article article)
             return;
 
         AnalyticsService.LogEvent("StageArticleRead", "ArticleName", article.ArticleTitle);

@@ -387,7 +387,7 @@ public class StagesViewModelV2 : BaseViewModel
 
     private async Task ShowArticleViewAsync(object e)
     {
-        if (e is not Article article)
+        if (e is not GarriTix.Services.ApiService.Models.Article article)
         {
             return;
         }

@@ -113,7 +113,7 @@ public partial class StoryPostViewModel : BaseViewModel
         this.mediaHelperService = mediaHelperService;
         // The maximum resize dimension is read once, and every picked image is scaled to it.
         maxRes = this.mediaHelperService.MaxImageWidthOrHeight(
-            ImageToScaleType.StoryPostCameraRollImage
+            ImageToScaleType.StoryPost
         );
 
         Thumb1 = new Thumbnail

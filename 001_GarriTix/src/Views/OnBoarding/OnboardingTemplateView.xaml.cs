@@ -986,7 +986,7 @@ namespace GarriTix.Views.OnBoarding
             emailEntry.SetValue(TmEntry.ReturnTypeProperty, ReturnType.Done);
             // Errors show while the user types. Together with ValidationOnTextChange, each edit
             // re-validates the step.
-            emailEntry.SetValue(TmEntry.ShowValidationMessagesModeProperty, ShowValidationMessagesModeEnum.Always);
+            emailEntry.SetValue(TmEntry.ShowValidationMessagesModeProperty, 1);
             // TwoWay writes the typed text back to Email.Value, so the value is current when
             // TemplateValidateStepCommand runs.
             emailEntry.SetBinding(TmEntry.TextProperty, new Binding("Email.Value", BindingMode.TwoWay));
@@ -1009,7 +1009,7 @@ namespace GarriTix.Views.OnBoarding
             cellPhoneEntry.SetBinding(VisualElement.IsVisibleProperty, "InviteSms");
             cellPhoneEntry.SetValue(TmEntry.KeyboardProperty, Keyboard.Telephone);
             cellPhoneEntry.SetValue(TmEntry.ReturnTypeProperty, ReturnType.Done);
-            cellPhoneEntry.SetValue(TmEntry.ShowValidationMessagesModeProperty, ShowValidationMessagesModeEnum.Always);
+            cellPhoneEntry.SetValue(TmEntry.ShowValidationMessagesModeProperty, 1);
             cellPhoneEntry.SetBinding(TmEntry.TextProperty, new Binding("CellPhone.Value", BindingMode.TwoWay));
             cellPhoneEntry.SetBinding(TmEntry.TextChangeCommandProperty, new Binding("TemplateValidateStepCommand", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(OnboardingTemplateViewModel))));
             cellPhoneEntry.SetValue(TmEntry.TextContentTypeProperty, TextContentTypeEnum.Telephone);
@@ -1050,7 +1050,7 @@ namespace GarriTix.Views.OnBoarding
             // A fresh name scope on the grid lets each entry be registered by name without clashing
             // with names in the page's XAML scope; every RegisterName below must use a name unique
             // within this grid.
-            var nameScope = new NameScope();
+            INameScope nameScope = new NameScope();
             NameScope.SetNameScope(grid, nameScope);
 
             var mainTitleLabel = new Label

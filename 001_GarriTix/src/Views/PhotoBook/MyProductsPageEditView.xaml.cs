@@ -20,7 +20,7 @@ public partial class MyProductsPageEditView : EvriLia.Maui.Views.BaseContentPage
 		InitializeComponent();
 		// Must be set before the controls are handed over below.
 		this.BindingContext = vm;
-		((this.StatusbarBackgroundColor) = (EvriLia.Maui.Resources.Theming.AppColors.PageBackgroundColor));
+		this.StatusbarBackgroundColor = EvriLia.Maui.Resources.Theming.AppColors.PageBackgroundColor;
 		// The view model gets the canvas and range menu controls, which exist only after
 		// InitializeComponent.
 		if (((this.BindingContext) != null))

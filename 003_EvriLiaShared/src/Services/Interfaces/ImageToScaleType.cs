@@ -8,7 +8,7 @@ public enum ImageToScaleType
     Avatar = 1,
     FamilyPicture = 2,
     StoryPost = 3,
-    Thumbnail = 4,
-    Large = 5,
-    List = 6,
+    Thumbnail = Avatar,
+    Large = FamilyPicture,
+    List = StoryPost,
 }

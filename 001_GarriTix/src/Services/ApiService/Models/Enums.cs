@@ -64,6 +64,8 @@ namespace GarriTix.Services.ApiService.Models
         /// </summary>
         CoversAndPagesNoValidation = 3,
         CoversAndPagesPrintValidation = 4,
+        Share = 5,
+        File = 6,
     }
 
     public enum MediaType

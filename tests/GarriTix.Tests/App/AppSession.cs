@@ -1,0 +1,60 @@
+using AndroidHost;
+using ClubApi;
+using EvriLia.Shared;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace GarriTix.Tests.App;
+
+[CollectionDefinition("App", DisableParallelization = true)]
+public class AppCollection
+{
+}
+
+/// <summary>
+/// The app started as the host starts it, against the backend stand-in on a free loopback port.
+/// </summary>
+public sealed class AppSession : IDisposable
+{
+    private readonly string dataDir = Directory.CreateTempSubdirectory("garritix-test").FullName;
+
+    public WebApplication Backend { get; private set; }
+    public Store Store => Backend.Services.GetRequiredService<Store>();
+    public HostRuntime Host { get; } = new HostRuntime();
+
+    public static AppSession Start(bool backendRunning = true)
+    {
+        var session = new AppSession();
+        var url = "http://127.0.0.1:9/";
+        if (backendRunning)
+        {
+            session.Backend = ClubApiHost.StartAsync("http://127.0.0.1:0").GetAwaiter().GetResult();
+            url = session.Backend.Urls.First().TrimEnd('/') + "/";
+        }
+        session.Host.Start(() =>
+        {
+            var app = MauiProgram.CreateMauiApp();
+            BramezoGlobals.AppSettings.BackendStatus.BaseUrl = url;
+            return app;
+        }, session.dataDir);
+        session.Host.WaitIdle();
+        return session;
+    }
+
+    public string Page => Host.CurrentPage?.GetType().Name;
+
+    public string Do(string command)
+    {
+        var output = Host.Execute(command);
+        Host.WaitIdle();
+        return output + string.Join("\n", Host.Lines.TakeLast(5));
+    }
+
+    public void Dispose()
+    {
+        Host.Dispose();
+        Backend?.StopAsync().GetAwaiter().GetResult();
+        try { Directory.Delete(dataDir, true); } catch (IOException) { }
+    }
+}
