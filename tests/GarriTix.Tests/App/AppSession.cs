@@ -42,6 +42,30 @@ public sealed class AppSession : IDisposable
         return session;
     }
 
+    public Member Member { get; private set; }
+
+    /// <summary>
+    /// An onboarded member (with a pregnancy when asked) that the backend holds, logged in through
+    /// the welcome and login pages; ends on the app's first tab.
+    /// </summary>
+    public static AppSession StartLoggedIn(bool pregnant = true)
+    {
+        var session = Start();
+        var store = session.Store;
+        var member = new Member { Id = store.NewId(), ProfileId = store.NewId(), Email = "anna.svensson@example.se", Password = "Secret123", First = "Anna", Last = "Svensson", Status = 2 };
+        store.Members[member.Id] = member;
+        var family = store.NewFamily(member);
+        if (pregnant)
+            family.Kids.Add(new Kid { ChildId = 1000, ProfileId = store.NewId(), BirthDate = DateTime.Today.AddDays(100) });
+        session.Member = member;
+        session.Do("do SwedenCommand");
+        session.Do("do LoginCommand");
+        session.Do("set Email.Value " + member.Email);
+        session.Do("set Password.Value " + member.Password);
+        session.Do("do SignInCommand");
+        return session;
+    }
+
     public string Page => Host.CurrentPage?.GetType().Name;
 
     public string Do(string command)

@@ -15,6 +15,13 @@ public class StartTests
     }
 
     [Fact]
+    public void MemberLogsInToTheStoryTab()
+    {
+        using var app = AppSession.StartLoggedIn();
+        Assert.Equal("StoryView", app.Page);
+    }
+
+    [Fact]
     public void BackendDownShowsTheServerErrorPage()
     {
         using var app = AppSession.Start(backendRunning: false);
