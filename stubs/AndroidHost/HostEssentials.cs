@@ -170,7 +170,10 @@ static class HostEssentials
         public Task<List<FileResult>> PickVideosAsync(MediaPickerOptions options = null) => Task.FromResult(All());
         public Task<FileResult> CaptureVideoAsync(MediaPickerOptions options = null) => Task.FromResult(Next());
 
-        public Task<IEnumerable<Locale>> GetLocalesAsync() => Task.FromResult(Enumerable.Empty<Locale>());
+        // The voices a phone has: the Nordic languages the app reads aloud in, and English.
+        public Task<IEnumerable<Locale>> GetLocalesAsync() => Task.FromResult(new[] { "sv-SE", "nb-NO", "da-DK", "fi-FI", "en-US" }
+            .Select(l => (Locale)typeof(Locale).GetConstructors(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .First(c => c.GetParameters().Length == 4).Invoke(new object[] { l, l[3..], l, l })));
         public Task SpeakAsync(string text, SpeechOptions options = null, CancellationToken cancelToken = default) => Task.CompletedTask;
     }
 }

@@ -23,6 +23,15 @@ sealed class HostPageHandler(IDispatcher ui) : ViewHandler<IView, object>(new Pr
     protected override object CreatePlatformView() => new();
 }
 
+// A scroll view: a scroll request is done at once (nothing native to move).
+sealed class HostScrollHandler() : ViewHandler<IView, object>(new PropertyMapper<IView, IViewHandler>(), new CommandMapper<IView, IViewHandler>
+{
+    [nameof(IScrollView.RequestScrollTo)] = (h, view, arg) => ((IScrollView)view).ScrollFinished()
+})
+{
+    protected override object CreatePlatformView() => new();
+}
+
 // The app's services as the platform's MauiContext sees them, plus the alert, action sheet and prompt dialogs.
 sealed class HostServices(IServiceProvider inner, HostRuntime host) : IServiceProvider, IKeyedServiceProvider
 {

@@ -146,7 +146,8 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
             case "scan":
                 var camera = Tree(page).OfType<CameraView>().FirstOrDefault() ?? throw new HostError("scan: no camera on this page");
                 var format = args.Length > 1 ? Enum.Parse<BarcodeFormats>(args[1], true)
-                    : args[0].All(char.IsDigit) ? args[0].Length switch { 13 => BarcodeFormats.Ean13, 8 => BarcodeFormats.Ean8, 12 => BarcodeFormats.Upca, _ => BarcodeFormats.Code128 } : BarcodeFormats.QRCode;
+                    : args[0].All(char.IsDigit) ? args[0].Length switch { 13 => BarcodeFormats.Ean13, 8 => BarcodeFormats.Ean8, 12 => BarcodeFormats.Upca, _ => BarcodeFormats.Code128 }
+                    : camera.BarcodeSymbologies.HasFlag(BarcodeFormats.QRCode) ? BarcodeFormats.QRCode : BarcodeFormats.DataMatrix; // text: the 2D code the camera looks for
                 camera.Detect(args[0], format); // hook: stubs/BarcodeScanning.Native.Maui
                 break;
             default: Emit($"unknown command: {cmd}"); break;
@@ -171,6 +172,8 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
             last = page;
             if (page.Handler == null)
                 Attach(page, new HostPageHandler(ui), windowContext);
+            foreach (var scroll in Tree(page).OfType<ScrollView>().Where(s => s.Handler == null))
+                Attach(scroll, new HostScrollHandler(), windowContext);
             if (page is Shell shell && shell.CurrentItem?.CurrentItem?.CurrentItem is IShellContentController content && content.Page == null)
                 content.GetOrCreateContent();
             page = page switch
@@ -283,6 +286,8 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
                 Emit($"tap: {key} is disabled");
                 return;
             }
+            if (e is VisualElement { InputTransparent: true })
+                continue; // the touch passes through to the parent
             var tap = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
             switch (e)
             {
@@ -303,6 +308,8 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
         if (Find(page, args[0]) is not IGraphicsView view)
             throw new HostError($"touch: {args[0]} is not a GraphicsView");
         PointF[] points = [new(float.Parse(args[2], CultureInfo.InvariantCulture), float.Parse(args[3], CultureInfo.InvariantCulture))];
+        if (((IView)view).Frame.Width <= 0)
+            Layout(page, new Rect(0, 0, 412, 915)); // a touched view is on screen: the page gets a phone's size (dp)
         switch (args[1])
         {
             case "start": view.StartInteraction(points); break;
@@ -310,6 +317,23 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
             case "end": view.EndInteraction(points, true); break;
             default: throw new HostError("touch: start, drag or end");
         }
+    }
+
+    // What the platform's layout pass does: each view gets its frame, each layout arranges its children.
+    static void Layout(IView view, Rect frame)
+    {
+        if (view is Page)
+        {
+            view.Measure(frame.Width, frame.Height);
+            view.Arrange(frame);
+        }
+        if (view is ICrossPlatformLayout layout)
+        {
+            layout.CrossPlatformMeasure(frame.Width, frame.Height);
+            layout.CrossPlatformArrange(new Rect(Point.Zero, frame.Size));
+        }
+        foreach (var child in ((IVisualTreeElement)view).GetVisualChildren().OfType<IView>())
+            Layout(child, child.Frame);
     }
 
     // ---- dialogs (the platform's alert, action sheet and prompt), answered by `answer`

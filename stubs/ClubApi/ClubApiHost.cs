@@ -37,7 +37,8 @@ public static partial class ClubApiHost
 
     public static WebApplication Build(string[] args)
     {
-        var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
+        // No watching of settings files: every test starts a stand-in, and file watchers are limited per user.
+        var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = [.. args, "--hostBuilder:reloadConfigOnChange=false"], ContentRootPath = AppContext.BaseDirectory });
         if (string.IsNullOrEmpty(builder.Configuration["urls"])) builder.WebHost.UseUrls(DefaultUrl);
         builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
         using var seed = new StreamReader(typeof(ClubApiHost).Assembly.GetManifestResourceStream("seed.json")!);
@@ -54,9 +55,9 @@ public static partial class ClubApiHost
 
         app.MapGet("/api/backendstatus", (HttpContext c) => J(new
         {
-            seviceModeOn = false, seviceModeType = 0, modulesAndFunctions = 127, photobookPrice = 2000, headerTitle = "", seviceMessage = "", backendVersion = 2,
-            apiUrl = new Req(c, null, st).B, siteUrl = new Req(c, null, st).B + "site", apim = "stand-in", marketKey = c.Request.Query["country"].ToString(),
-            minAppVersion = "1.0.0", latestAppVersion = "4.1.0"
+            seviceModeOn = st.ServiceModeType > 0, seviceModeType = st.ServiceModeType, modulesAndFunctions = 127, photobookPrice = 2000, headerTitle = st.ServiceModeType > 0 ? "Service" : "", seviceMessage = st.ServiceMessage, backendVersion = 2,
+            apiUrl = new Req(c, null, st).B, siteUrl = new Req(c, null, st).B + "site/", apim = "stand-in", marketKey = c.Request.Query["country"].ToString(),
+            minAppVersion = st.MinAppVersion, latestAppVersion = "4.1.0"
         }));
 
         var api = app.MapGroup("/ClubApp.ful/api").AddEndpointFilter(async (ctx, next) =>

@@ -56,7 +56,7 @@ public static partial class ClubApiHost
         }));
         post("v1/articles", x => J(Articles(x).Where(a => (x.R?["RelatedArticleIds"] as JsonArray)?.Any(i => (int)i! == I(a, "id")) == true).Select(a => new
         {
-            id = I(a, "id"), title = S(a, "title"), preamble = S(a, "preamble"), image = S(a, "thumbnail"), content = S(a, "content"), body = S(a, "content"),
+            id = I(a, "id"), title = S(a, "title"), titleCaps = S(a, "title")!.ToUpperInvariant(), preamble = S(a, "preamble"), image = S(a, "thumbnail"), content = S(a, "content"), body = S(a, "content"),
             external_Url = S(a, "url"), related_Articles_Ids = a["related"]
         })));
         get("v1/GetArticlePromo", x => J(x.Seed["promo"]!));
@@ -238,7 +238,7 @@ public static partial class ClubApiHost
     static JsonArray Articles(Req x) => x.Seed["articles"]!.AsArray();
     static object ArticleView(JsonNode a) => new
     {
-        id = I(a, "id"), articleTitle = S(a, "title"), categoryTitle = S(a.Root["categories"], I(a, "category").ToString()), thumbnail = S(a, "thumbnail"), preamble = S(a, "preamble"), content = S(a, "content"), externalUrl = S(a, "url"), relatedArticleIds = a["related"]
+        id = I(a, "id"), articleTitle = S(a, "title"), categoryTitle = S(a.Root["categories"], I(a, "category").ToString()), thumbnail = S(a, "thumbnail"), preamble = S(a, "preamble"), content = S(a, "content"), detailInformation = S(a, "content"), externalUrl = S(a, "url"), relatedArticleIds = a["related"]
     };
     static List<Checklist> Lists(Store st, Req x) => x.Fam.Checklists ??= x.Seed["checklists"]!.AsArray().Select(t => FromTemplate(st, t)).ToList();
     static Checklist FromTemplate(Store st, JsonNode t) => new()

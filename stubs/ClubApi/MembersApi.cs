@@ -41,7 +41,8 @@ public static partial class ClubApiHost
             return Done("We have sent you an e-mail.");
         });
         get("v1/members/getmemberdetails", x => J(st.Details(x.Me)));
-        get("v1/members/isreconsentrequired", x => J(new { isReconsentRequired = false, message = "", reconsentUrl = "" }));
+        get("v1/members/isreconsentrequired", x => J(x.Me.Reconsent ? new { isReconsentRequired = true, message = "Our membership terms have changed. Please read and accept them.", reconsentUrl = $"{x.B}site/reconsent" }
+            : new { isReconsentRequired = false, message = "", reconsentUrl = "" }));
         get("v1/getuseractivity", x => { x.Me.LastActivity = DateTime.Now; return Bool(); });
         get("v1/members/singlesignon", x => string.IsNullOrEmpty(x.Q("pageName")) ? Err(400, "pageName is missing.") : J(new
         {
@@ -138,7 +139,7 @@ public static partial class ClubApiHost
             return Done();
         });
         get("v1/settings/getnotificationsettings", x => J(x.Me.NotificationSettings ?? new JsonObject(x.Seed["notificationTypes"]!.AsObject()
-            .Select(kv => KeyValuePair.Create(kv.Key, (JsonNode)new JsonObject { ["enabled"] = true, ["title"] = kv.Value!.GetValue<string>() })))));
+            .Select(kv => KeyValuePair.Create(kv.Key, (JsonNode)new JsonObject { ["enabled"] = true, ["title"] = kv.Value!.GetValue<string>() }))) { ["gbwUserId"] = x.Me.Id }));
         post("v1/settings/setnotificationsettings", x => x.R is JsonObject r ? J(x.Me.NotificationSettings = r) : Err(400, "The settings are missing."));
         get("v2/settings/getprivacysettings", x => J(Privacy(x.Fam, x.Seed)));
         get("v1/settings/getallowcommentsandlikes", x => MyFam(x) is { } f ? J(Privacy(f, x.Seed)) : NotYours);
@@ -169,7 +170,7 @@ public static partial class ClubApiHost
         post("v1/settings/setfamilybackground", x =>
         {
             if (string.IsNullOrEmpty(x.S("Image"))) return Err(400, "The image is missing.");
-            x.Fam.Image = st.SaveImage(x.S("Image"), x.B);
+            x.Fam.Image = st.SaveImage(x.S("Image"), x.B) + "?404=default"; // the app offers removal only for an address with a fallback
             return J(Store.FamilyView(x.Fam));
         });
         del("v1/settings/deletefamilybackground", x => { x.Fam.Image = ""; return Done(); });

@@ -6,8 +6,8 @@ namespace ClubApi;
 public class Member
 {
     public int Id, ProfileId, FamilyId, Status, Points, Codes, Stamps;
-    public string Email, Password, First, Last, Phone = "", Image = "", Street = "", CoAddress = "", PostalCode = "", City = "", Country = "SE";
-    public bool Inactive, GotGamePoints;
+    public string Email, Password, First, Last, Phone = "", Image = "", Street = "", CoAddress = "", PostalCode = "", City = "", Country = "se";
+    public bool Inactive, GotGamePoints, Reconsent;
     public DateTime LastActivity;
     public JsonObject NotificationSettings;
     public HashSet<int> Friends = new(), Hidden = new();
@@ -45,6 +45,9 @@ public class Store(string seedText)
     public readonly Dictionary<string, (int User, string Token)> Devices = new();
     public readonly HashSet<string> UsedCodes = new();
     public readonly DateTime Started = Now();
+    // What the backend status answers: maintenance (1 blocks, 2 tells once) and the lowest app version allowed.
+    public int ServiceModeType;
+    public string ServiceMessage = "", MinAppVersion = "1.0.0";
     readonly Dictionary<string, JsonNode> seeds = new();
     int next = 100;
 
@@ -84,7 +87,8 @@ public class Store(string seedText)
 
     public object LoginResponse(Member m)
     {
-        var (token, exp) = (Guid.NewGuid().ToString("N"), DateTime.Now.AddDays(7));
+        // Short-lived, as the app expects: it renews a login that ends within 20 hours, and only that loads the member on a cold start.
+        var (token, exp) = (Guid.NewGuid().ToString("N"), DateTime.Now.AddHours(12));
         Tokens[token] = (m.Id, exp);
         m.LastActivity = DateTime.Now;
         return new { userDetails = Details(m), authentication = new { logintoken = token, logintokenExpiration = exp.ToString("yyyy-MM-ddTHH:mm:ss") } };

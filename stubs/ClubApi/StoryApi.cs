@@ -155,7 +155,7 @@ public static partial class ClubApiHost
         };
     }
 
-    // A seed item as the app gets it; once answered, with the vote statistics.
+    // A seed item as the app gets it; once answered, with the vote statistics (yourAnswer is the option's place in the list, shares are fractions).
     static JsonObject SeedView(Store st, Member me, JsonNode s)
     {
         var (o, id) = (s.DeepClone().AsObject(), I(s, "storyId"));
@@ -166,10 +166,10 @@ public static partial class ClubApiHost
         o["answered"] = true;
         o["statistics"] = new JsonObject
         {
-            ["yourAnswer"] = mine, ["yourAnswerText"] = S(s["options"]!.AsArray().First(x => I(x, "id") == mine), "text"), ["answerText"] = S(s, "answerText") ?? "",
+            ["yourAnswer"] = s["options"]!.AsArray().ToList().FindIndex(x => I(x, "id") == mine), ["yourAnswerText"] = S(s["options"]!.AsArray().First(x => I(x, "id") == mine), "text"), ["answerText"] = S(s, "answerText") ?? "",
             ["options"] = new JsonArray(s["options"]!.AsArray().Select(x => (JsonNode)new JsonObject
             {
-                ["id"] = I(x, "id"), ["text"] = S(x, "text"), ["isAnswered"] = true, ["isYourAnswer"] = I(x, "id") == mine, ["vote_percentage"] = 100 * votes.Count(v => v == I(x, "id")) / votes.Count
+                ["id"] = I(x, "id"), ["text"] = S(x, "text"), ["isAnswered"] = true, ["isYourAnswer"] = I(x, "id") == mine, ["vote_percentage"] = (double)votes.Count(v => v == I(x, "id")) / votes.Count
             }).ToArray())
         };
         return o;

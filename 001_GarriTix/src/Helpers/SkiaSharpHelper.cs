@@ -16,27 +16,30 @@ namespace GarriTix.Helpers
     public static class SkiaSharpHelper
     {
 
+        // The font files are not in the repository: a missing embedded font falls back to the system's default typeface.
+        private static SKTypeface EmbeddedTypeface(string name) => typeof(SkiaSharpHelper).GetTypeInfo().Assembly.GetManifestResourceStream(name) is { } stream ? SKTypeface.FromStream(stream) : SKTypeface.Default;
+
         [AllowNull, MaybeNull]
         private static SKTypeface _outfitRegular;
         /// <summary>
         /// Each typeface is read from the embedded font resource on first access. It is then cached
         /// in the static field and shared by every font built from it.
         /// </summary>
-        public static SKTypeface OutfitRegular => _outfitRegular ??= SKTypeface.FromStream(typeof(SkiaSharpHelper).GetTypeInfo().Assembly.GetManifestResourceStream("GarriTix.Resources.Fonts.outfitregular.ttf"));
+        public static SKTypeface OutfitRegular => _outfitRegular ??= EmbeddedTypeface("GarriTix.Resources.Fonts.outfitregular.ttf");
 
 
         [AllowNull, MaybeNull]
         private static SKTypeface _outfitSemiBold;
-        public static SKTypeface OutfitSemiBold => _outfitSemiBold ??= SKTypeface.FromStream(typeof(SkiaSharpHelper).GetTypeInfo().Assembly.GetManifestResourceStream("GarriTix.Resources.Fonts.outfitsemibold.ttf"));
+        public static SKTypeface OutfitSemiBold => _outfitSemiBold ??= EmbeddedTypeface("GarriTix.Resources.Fonts.outfitsemibold.ttf");
 
 
         [AllowNull, MaybeNull]
         private static SKTypeface _babyPlanetRegular;
-        public static SKTypeface BabyPlanetRegular => _babyPlanetRegular ??= SKTypeface.FromStream(typeof(SkiaSharpHelper).GetTypeInfo().Assembly.GetManifestResourceStream("GarriTix.Resources.Fonts.babyplanetregular.otf"));
+        public static SKTypeface BabyPlanetRegular => _babyPlanetRegular ??= EmbeddedTypeface("GarriTix.Resources.Fonts.babyplanetregular.otf");
 
         [AllowNull, MaybeNull]
         private static SKTypeface _brandFontSwash;
-        private static SKTypeface BrandFontSwash => _brandFontSwash ??= SKTypeface.FromStream(typeof(SkiaSharpHelper).GetTypeInfo().Assembly.GetManifestResourceStream("GarriTix.Resources.Fonts.liberodisplayboldswashcaps.ttf"));
+        private static SKTypeface BrandFontSwash => _brandFontSwash ??= EmbeddedTypeface("GarriTix.Resources.Fonts.liberodisplayboldswashcaps.ttf");
 
 
 

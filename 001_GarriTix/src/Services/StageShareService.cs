@@ -5,6 +5,7 @@ using AndroidX.Core.Content;
 #endif
 using GarriTix.Resources.Translations;
 using Microsoft.Maui.ApplicationModel;
+using Microsoft.Maui.ApplicationModel.DataTransfer;
 #if ANDROID
 using Java.IO;
 using Android.App;
@@ -164,6 +165,8 @@ namespace GarriTix.Services
                 chooserIntent.SetFlags(ActivityFlags.NewTask);
                 _context.StartActivity(chooserIntent);
             }
+#else
+            return Share.Default.RequestAsync(new ShareTextRequest(url, AppResources.Share));
 #endif
                 
             return  Task.FromResult(true);
@@ -211,6 +214,8 @@ namespace GarriTix.Services
 #if ANDROID
             // Inserts into the gallery with a fixed title and no description.
             MediaStore.Images.Media.InsertImage(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.ContentResolver, filePath, "Title", null);
+#else
+            Console.WriteLine($"SAVE {filePath}"); // no gallery here: the host prints it
 #endif
         }
     }

@@ -159,5 +159,6 @@ public partial class AppShell : BaseShell
         // PdfView. The route key is still the short class name "PdfView".
         Routing.RegisterRoute(nameof(EvriLia.Maui.Views.PdfView), typeof(EvriLia.Maui.Views.PdfView));
         Routing.RegisterRoute(nameof(PhotoCroppingView), typeof(PhotoCroppingView));
+        Routing.RegisterRoute(nameof(EvriLia.Maui.Views.SimpleWebView), typeof(EvriLia.Maui.Views.SimpleWebView));
     }
 }

@@ -53,8 +53,8 @@ public class TemplateBaseContentPage : BaseContentPage, ITemplateBaseContentPage
             if (BindingContext is ITemplateBaseViewModel templateVm && templateVm.CurrentIndex > 0)
             {
                 templateVm.TemplateSwipeBackCommand.Execute(false);
-                // Returning false leaves the system back behaviour to the platform as well.
-                return false;
+                // Handled here, so the platform does not go back a second time.
+                return true;
             }
         }
 
@@ -63,7 +63,7 @@ public class TemplateBaseContentPage : BaseContentPage, ITemplateBaseContentPage
             (BindingContext as BaseViewModel)?.GoBack();
         }
 
-        return false;
+        return BindingContext != null;
     }
 
     public void SwipeGestureRecognizer_Swiped(object sender, SwipedEventArgs e)

@@ -30,6 +30,9 @@ public class Result<T>
 		GenericResponse = genericResponse;
 		ErrorMessage = genericResponse?.Message ?? "";
 		WasSuccessful = wasSuccessful;
+		// Result<GenericResponse>(model, true) binds here, not to (T model): keep the model.
+		if (wasSuccessful && genericResponse is T model)
+			Model = model;
 	}
 }
 

@@ -106,7 +106,6 @@ public partial class BaseViewModel : ObservableObject, IBaseViewModel, IQueryAtt
 	{
 		if (FirstTimeAppearing)
 		{
-			FirstTimeAppearing = false;
 			await OnInitializedAsync();
 		}
 		else if (ReloadNeededOnAppearing)
@@ -117,6 +116,7 @@ public partial class BaseViewModel : ObservableObject, IBaseViewModel, IQueryAtt
 
 	public virtual void OnAppearing()
 	{
+		FirstTimeAppearing = false; // after the page's sync hook, which view models read it in
 	}
 
 	public virtual void OnDisappearing()

@@ -78,7 +78,9 @@ public sealed class AppSession : IDisposable
     public void Dispose()
     {
         Host.Dispose();
+        CommunityToolkit.Mvvm.Messaging.WeakReferenceMessenger.Default.Reset();
         Backend?.StopAsync().GetAwaiter().GetResult();
+        (Backend as IAsyncDisposable)?.DisposeAsync().AsTask().GetAwaiter().GetResult();
         try { Directory.Delete(dataDir, true); } catch (IOException) { }
     }
 }

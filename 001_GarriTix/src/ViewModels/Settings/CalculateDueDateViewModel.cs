@@ -304,10 +304,10 @@ namespace GarriTix.ViewModels.Settings
         {
             if (!ResultDate.HasValue)
                 return;
-            // The receiver of CalculatedDateMessage must be registered before this screen
-            // navigates back, or the date is lost.
-            WeakReferenceMessenger.Default.Send(new CalculatedDateMessage(ResultDate.Value));
+            // Sent after going back: Shell gives the previous page its query again on the way back,
+            // which would overwrite a date received before.
             await GoBack();
+            WeakReferenceMessenger.Default.Send(new CalculatedDateMessage(ResultDate.Value));
 
         }
     }

@@ -357,6 +357,8 @@ namespace GarriTix.ViewModels.Settings
                             await DialogService.ShowAlertAsync(updateContactDetailsResult.ErrorMessage, string.Empty, Resources.Translations.AppResources.Ok);
                             return;
                         }
+                        if (!string.Equals(Email.Value, memberService.GetUserDetails().Email, StringComparison.OrdinalIgnoreCase))
+                            await UpdateEmailValue();
                         // Uppdatera kontaktuppgifter i minnet
                         await memberService.ReloadMemberDetails(true);
                         await GoBack();

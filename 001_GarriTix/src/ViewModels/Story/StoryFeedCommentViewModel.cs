@@ -1046,9 +1046,9 @@ public class StoryFeedCommentViewModel : BaseViewModel
             try
             {
                 var storyId = -1;
-                // A StoryItem comes from the feed; a bare StoryId comes from a notification and
-                // marks this screen as opened from notifications, which turns off the feed sync
-                // messages.
+                // A StoryItem or a StoryId with FromStory comes from the feed; a bare StoryId comes
+                // from a notification and marks this screen as opened from notifications, which
+                // turns off the feed sync messages.
                 if (query.Any(x => x.Key == "StoryItem"))
                 {
                     storyId = ((StoryItem)query["StoryItem"]).StoryId;
@@ -1056,7 +1056,7 @@ public class StoryFeedCommentViewModel : BaseViewModel
                 else if (query.Any(x => x.Key == "StoryId"))
                 {
                     storyId = (int)query["StoryId"];
-                    _fromNotifications = true;
+                    _fromNotifications = !query.ContainsKey("FromStory");
                 }
                 
                 // A missing key leaves storyId at -1, so the current Post is set up without a

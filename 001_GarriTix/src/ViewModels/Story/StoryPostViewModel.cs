@@ -522,7 +522,7 @@ public partial class StoryPostViewModel : BaseViewModel
             {
                 Result<GenericResponse> result = await clubAppStory.AddPost(
                     PostMessage, taggedMembers,
-                    DateTime.Now,
+                    DateTime.Today,
                     media,
                     0,
                     0,
@@ -569,7 +569,7 @@ public partial class StoryPostViewModel : BaseViewModel
                     storyItem.StoryId.ToString(),
                     PostMessage,
                     taggedMembers,
-                    DateTime.Now,
+                    DateTime.Today,
                     media,
                     0,
                     "",

@@ -1,0 +1,83 @@
+// The club's content: the article library, reading an article, offers and benefits (jobs J21, J22, J33).
+using GarriTix.Tests.App;
+using GarriTix.ViewModels.Article;
+using GarriTix.ViewModels.OffersBenefits;
+using Xunit;
+
+namespace GarriTix.Tests.Jobs;
+
+[Collection("App")]
+public class ArticleTests
+{
+    static AppSession More()
+    {
+        var app = People.Start();
+        app.Host.Run(() => Shell.Current.GoToAsync("//HamburgerMenu"));
+        app.Host.WaitIdle();
+        return app;
+    }
+
+    // What the article page's web view does when its page loads, then when the user taps a link.
+    static void Tap(AppSession app, params string[] urls)
+    {
+        var vm = People.Vm<ArticleViewModel>(app);
+        foreach (var url in new[] { "about:blank" }.Concat(urls))
+            app.Host.Run(() => vm.NavigatingCommand.Execute(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, url)));
+        app.Host.WaitIdle();
+    }
+
+    [Fact]
+    public void J21_BrowseTheLibraryAndOpenASearchHit()
+    {
+        using var app = More();
+        app.Do("do ArticleLibraryTapCommand");
+        var vm = People.Vm<ArticleLibraryViewModel>(app);
+        Assert.Equal("Pregnant", vm.SelectedTab.Name);
+        Assert.Equal(["Eating well when pregnant", "Packing the hospital bag"], vm.ArticlesList.Single().ArticleItems.Select(a => a.ArticleTitle));
+        app.Do("do SelectedTabCommand ArticleTabMenuItems[2]");
+        Assert.Equal("Potty training", vm.ArticlesList.Single().ArticleItems.Single().ArticleTitle);
+
+        app.Do("set SearchQuery bag");
+        app.Do("do SearchCommand");
+        Assert.Equal((false, "Packing the hospital bag"), (vm.IsBrowserMode, vm.ArticleHitList.Single().Title));
+        app.Do("do ShowArticleCommand ArticleHitList[0]");
+        Assert.Equal(("ArticleView", "Packing the hospital bag"), (app.Page, People.Vm<ArticleViewModel>(app).PageTitle));
+    }
+
+    [Fact]
+    public void J22_ReadAnArticleFromTheFeedAndFollowItsLinks()
+    {
+        using var app = People.Start();
+        app.Do($"do ListItemSelectCommand StoryItemsList[{People.Index(app, i => i.StoryType == "articlepost")}]");
+        var html = People.Vm<ArticleViewModel>(app).LocalSource.Html;
+        Assert.Contains("<p>Eat varied food. Avoid raw fish.</p>", html);
+        Assert.Contains("Join the diaper club", html);
+        Assert.Contains("<a href=\"relatedarticle:-2\"", html);
+        Assert.Contains("<h2>PACKING THE HOSPITAL BAG</h2>", html);
+
+        app.Do("do ShowShareCommand");
+        People.Saw(app, $"SHARE Share: {app.Backend.Urls.First()}/site/a/1");
+
+        Tap(app, "https://example.org/more", "tcm:12-999", "relatedarticle:-2");
+        People.Saw(app, "OPEN https://example.org/more");
+        People.Saw(app, "OPEN " + app.Backend.Urls.First() + "/site/component/999");
+        Assert.Equal(("ArticleView", "Packing the hospital bag"), (app.Page, People.Vm<ArticleViewModel>(app).PageTitle));
+        Tap(app, "tcm:12-3");
+        Assert.Equal("Sleep in the first months", People.Vm<ArticleViewModel>(app).PageTitle);
+    }
+
+    [Fact]
+    public void J33_BrowseOffersAndGoToAnOffer()
+    {
+        using var app = More();
+        app.Do("do OffersBenefitsTapCommand");
+        Assert.Equal(["20% off diapers", "Free baby book"], People.Vm<OffersAndBenefitsViewModel>(app).Offers.Select(o => o.Heading));
+        app.Do("do ReadMoreCommand Offers[0]");
+        var vm = People.Vm<OffersAndBenefitsDetailsViewModel>(app);
+        Assert.Equal(("OffersAndBenefitsDetailsView", "Go to the offer", true, true), (app.Page, vm.OfferDetails.OffersButtonText, vm.ShowFaq, vm.ShowBullets));
+        app.Do("do ShowMoreLessCommand OfferDetails.OfferFaqs[0]");
+        Assert.True(vm.OfferDetails.OfferFaqs[0].ShowAnswer);
+        app.Do("do ReadMoreCommand");
+        People.Saw(app, $"OPEN {app.Backend.Urls.First()}/sso/offer?t=");
+    }
+}

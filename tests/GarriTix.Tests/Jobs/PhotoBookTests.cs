@@ -1,0 +1,279 @@
+// Jobs J40-J47, J66, J68: photo books (browse, create, edit, preview, order, cart, delete), the local PDF and the web viewers.
+using System.Text.Json.Nodes;
+using EvriLia.Maui.Models;
+using GarriTix.Tests.App;
+using GarriTix.ViewModels.PhotoBook;
+using GarriTix.ViewModels.Story;
+using GarriTix.Services.ApiService.Models;
+using SkiaSharp;
+using Xunit;
+
+namespace GarriTix.Tests.Jobs;
+
+[Collection("App")]
+public class PhotoBookTests
+{
+    // The member on the photo book tab (the first visit's intro closed), with the given books in the backend.
+    static AppSession OnPhotoBookTab(params Action<AppSession>[] books)
+    {
+        var app = AppSession.StartLoggedIn();
+        foreach (var book in books)
+            book(app);
+        app.Host.Run(() => { _ = Shell.Current.GoToAsync("//PhotoBook"); });
+        app.Host.WaitIdle();
+        app.Do("do CloseIntroCommand");
+        return app;
+    }
+
+    // A book as the app stores it: front cover, photo pages in the given format, back cover; a finished book has a photo on every
+    // page, also in the phone's cache (made on this phone: the app downloads images over https only, the stand-in is http).
+    static Action<AppSession> Book(string title, bool finished = false, bool ordered = false, ImageFormatType format = ImageFormatType.Square) => app =>
+    {
+        var (st, id) = (app.Store, app.Store.NewId());
+        var pages = new JsonArray();
+        for (var n = 1; n <= 22; n++)
+        {
+            var type = n == 1 ? PageTemplateType.CoverFront : n == 22 ? PageTemplateType.CoverBack : PageTemplateType.StandardPhoto;
+            var page = new JsonObject
+            {
+                ["PhotoBookPageId"] = st.NewId(), ["PhotobookRefId"] = id, ["PageNumber"] = n, ["PageTemplateType"] = (int)type, ["Title"] = n == 1 ? title : "",
+                ["ImageFormatType"] = (int)(type == PageTemplateType.StandardPhoto ? format : ImageFormatType.ImageAndTitle), ["ColorThemeType"] = (int)ColorThemeType.White
+            };
+            if (finished)
+                foreach (var key in new[] { "Image", "PageThumbnail" })
+                {
+                    var name = $"b{id}p{n}{key}.jpg";
+                    st.Media[name] = Jpeg(1800, 1800);
+                    File.WriteAllBytes(Path.Combine(EvriLia.Shared.BramezoGlobals.PrivMediaFolder(), name), st.Media[name]);
+                    (page[key], page[key + "CacheName"]) = (app.Backend.Urls.First() + "/media/" + name, name);
+                }
+            pages.Add(page);
+        }
+        if (!st.Books.TryGetValue(app.Member.Id, out var list))
+            st.Books[app.Member.Id] = list = new();
+        list.Add(new JsonObject { ["PhotoBookId"] = id, ["BookTemplateType"] = (int)BookTemplateType.PhotobookGeneric, ["HasPlacedOrder"] = ordered, ["LastModifiedDate"] = DateTime.Now, ["Pages"] = pages });
+    };
+
+    // A demo tester (the app offers name tags to these members only).
+    static void Demo(AppSession app) => app.Host.Run(() => ((GarriTix.Services.IMemberService)app.Host.Services.GetService(typeof(GarriTix.Services.IMemberService))).GetUserDetails().Email = app.Member.Email = "demo.tester01@mail.example");
+
+    static byte[] Jpeg(int width, int height)
+    {
+        using var bitmap = new SKBitmap(width, height);
+        bitmap.Erase(SKColors.CornflowerBlue);
+        return bitmap.Encode(SKEncodedImageFormat.Jpeg, 80).ToArray();
+    }
+
+    static string Picture(string name, byte[] data)
+    {
+        var path = Path.Combine(Directory.CreateTempSubdirectory("garritix-pick").FullName, name);
+        File.WriteAllBytes(path, data);
+        return path;
+    }
+
+    static JsonObject StoredBook(AppSession app) => app.Store.Books[app.Member.Id].Single();
+    static JsonObject StoredPage(AppSession app, int number) => (JsonObject)StoredBook(app)["Pages"]!.AsArray().Single(p => (int)p!["PageNumber"]! == number);
+    static T Vm<T>(AppSession app) => app.Host.Run(() => (T)app.Host.CurrentPage.BindingContext);
+
+    // Photo book wizard: book type, cover title, photos from the gallery.
+    static void CreateBook(AppSession app, string title, params string[] pictures)
+    {
+        app.Do("do AddPhotoBookCommand PhotoBooks[0]");
+        app.Do("do TemplateNextCommand");
+        app.Do("set SelectedTemplateType.Item.PhotoBookPageCover.Title " + title);
+        app.Do("do TemplateValidateStepCommand");
+        app.Do("do TemplateNextCommand");
+        app.Do("pick " + string.Join(" ", pictures));
+        app.Do("do PickImagesCommand SelectedTemplateType.Item");
+        app.Do("do TemplateNextCommand");
+    }
+
+    [Fact]
+    public void J40_TabsSplitTheMembersBooksIntoOngoingAndOrdered()
+    {
+        using var app = OnPhotoBookTab(Book("Our summer"), Book("First year", ordered: true));
+        Assert.Equal("MyProductsView", app.Page);
+        var vm = Vm<MyProductsViewModel>(app);
+        Assert.Equal(["Our summer"], vm.PhotoBooks.Select(b => b.Title));
+
+        app.Do("do SelectedTabCommand ProductTabMenuItems[2]");
+        Assert.Equal(["First year"], vm.PhotoBooks.Select(b => b.Title));
+    }
+
+    [Fact]
+    public void J41_CreatingABookUploadsThePickedPhotosToItsPages()
+    {
+        using var app = OnPhotoBookTab();
+        CreateBook(app, "Our first year", Picture("a.jpg", Jpeg(2000, 2000)), Picture("b.jpg", Jpeg(2400, 1600)));
+
+        Assert.Equal("MyProductsEditView", app.Page);
+        Assert.Equal("Our first year", (string)StoredPage(app, 1)["Title"]);
+        Assert.StartsWith("http", (string)StoredPage(app, 2)["Image"]);
+        Assert.StartsWith("http", (string)StoredPage(app, 3)["Image"]);
+        Assert.Equal("", (string)StoredPage(app, 4)["Image"]);
+    }
+
+    [Fact]
+    public void J41_APictureThatIsNoImageIsReportedWithItsPage()
+    {
+        using var app = OnPhotoBookTab();
+        CreateBook(app, "Our first year", Picture("a.jpg", Jpeg(2000, 2000)), Picture("notes.jpg", "not a picture"u8.ToArray()));
+
+        Assert.Contains("ALERT GarriTix: Page 3:One Or Several Of The Images Are Not Supported", app.Host.OpenDialog);
+        app.Do("answer Ok");
+        Assert.Equal("MyProductsEditView", app.Page);
+        Assert.Equal("", (string)StoredPage(app, 3)["Image"]);
+    }
+
+    [Fact]
+    public void J41_NameTagsOpenInTheTagEditorAndKeepTheName()
+    {
+        using var app = OnPhotoBookTab(Demo);
+        app.Do("do AddPhotoBookCommand PhotoBooks[1]");
+        app.Do("do TemplateNextCommand");
+        Assert.Equal("MyProductsPageEditView", app.Page);
+
+        app.Do("set PhotoBookPage.Title Alva");
+        app.Do("do SaveCommand");
+
+        Assert.Equal((int)BookTemplateType.NameTagStandard, (int)StoredBook(app)["BookTemplateType"]);
+        Assert.Equal("Alva", (string)StoredPage(app, 1)["Title"]);
+    }
+
+    [Fact]
+    public void J42_DraggingAPageOntoAnotherMovesItThere()
+    {
+        using var app = OnPhotoBookTab(Book("Our summer"));
+        app.Do("do ShowPhotoBookCommand PhotoBooks[0]");
+        Assert.Equal("MyProductsEditView", app.Page);
+        var moved = (int)StoredPage(app, 3)["PhotoBookPageId"];
+
+        app.Do("do ItemDragged PagesObservable[3]");
+        app.Do("do ItemDropped PagesObservable[6]");
+
+        Assert.Equal(moved, (int)StoredPage(app, 6)["PhotoBookPageId"]);
+        Assert.Equal(6, Vm<MyProductsEditViewModel>(app).PagesObservable.Single(p => p.PhotoBookPageId == moved).PageNumber);
+    }
+
+    [Fact]
+    public void J42_TheCoversCannotBeMoved()
+    {
+        using var app = OnPhotoBookTab(Book("Our summer"));
+        app.Do("do ShowPhotoBookCommand PhotoBooks[0]");
+
+        app.Do("do ItemDragged PagesObservable[0]");
+
+        Assert.Equal("ALERT GarriTix: You Cant Change To This Position [Ok]", app.Host.OpenDialog);
+    }
+
+    [Fact]
+    public void J42_DuplicatingABookCopiesItsPages()
+    {
+        using var app = OnPhotoBookTab(Book("Our summer"));
+        app.Do("do ShowPhotoBookCommand PhotoBooks[0]");
+        app.Do("do ExportPhotoBookCommand");
+        app.Do("answer Duplicate Photobook");
+
+        var books = app.Store.Books[app.Member.Id];
+        Assert.Equal(2, books.Count);
+        Assert.Equal(22, books[1]["Pages"]!.AsArray().Count);
+    }
+
+    [Fact]
+    public void J43_EditingAPageSavesItsTitleAndFormat()
+    {
+        using var app = OnPhotoBookTab(Book("Our summer", format: ImageFormatType.Landscape));
+        app.Do("do ShowPhotoBookCommand PhotoBooks[0]");
+        app.Do("do ListItemSelectCommand PagesObservable[4]");
+        Assert.Equal("MyProductsPageEditView", app.Page);
+
+        app.Do("set PhotoBookPage.Title At the beach");
+        app.Host.Run(() => Vm<MyProductsPageEditViewModel>(app).ImageFormatCommand.Execute(ImageFormatType.Square));
+        app.Do("do SaveCommand");
+
+        Assert.Equal("At the beach", (string)StoredPage(app, 4)["Title"]);
+        Assert.Equal((int)ImageFormatType.Square, (int)StoredPage(app, 4)["ImageFormatType"]);
+    }
+
+    [Fact]
+    public void J44_J66_PreviewRendersTheBookAsAPdfAndOpensIt()
+    {
+        using var app = OnPhotoBookTab(Book("Our summer"));
+        app.Do("do PhotoBookMenuCommand PhotoBooks[0]");
+        app.Do("answer Preview");
+        app.Host.WaitIdle(60000);
+
+        var open = app.Host.Lines.Single(l => l.StartsWith("OPEN "));
+        Assert.EndsWith("Preview.pdf", open);
+        using var pdf = PdfSharp.Pdf.IO.PdfReader.Open(open.Split(' ').Last(), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import);
+        Assert.Equal(22, pdf.PageCount);
+    }
+
+    [Fact]
+    public void J45_OrderingAFinishedBookOpensTheShopsCheckout()
+    {
+        using var app = OnPhotoBookTab(Book("Our summer", finished: true));
+        app.Do("do PhotoBookMenuCommand PhotoBooks[0]");
+        app.Do("answer Order Photo Book");
+        app.Host.WaitIdle(30000);
+        Assert.Equal("MyProductsOrderView", app.Page);
+
+        app.Do("do GoToCheckoutCommand");
+
+        var book = (int)StoredBook(app)["PhotoBookId"];
+        Assert.Contains(app.Host.Lines, l => l.StartsWith("OPEN ") && l.Contains("/sso/photobook") && l.Contains($"link=photobook {book}&"));
+    }
+
+    [Fact]
+    public void J45_ABookAlreadyInTheCartCannotBeOrderedAgain()
+    {
+        using var app = OnPhotoBookTab(Book("Our summer", finished: true), a => a.Member.Cart.Add((int)StoredBook(a)["PhotoBookId"]));
+        app.Do("do PhotoBookMenuCommand PhotoBooks[0]");
+        app.Do("answer Order Photo Book");
+
+        Assert.Equal("ALERT GarriTix: This Product Is Already In The Shopping Cart You Cannot Add It Again [Ok]", app.Host.OpenDialog);
+    }
+
+    [Fact]
+    public void J46_TheCartShowsTheSignedInCartAndGoesOnToCheckout()
+    {
+        using var app = OnPhotoBookTab(Book("Our summer", finished: true));
+        app.Do("do PhotoBookMenuCommand PhotoBooks[0]");
+        app.Do("answer Order Photo Book");
+        app.Host.WaitIdle(30000);
+
+        app.Do("do ShowCartCommand");
+        Assert.Equal("MyProductsCartView", app.Page);
+        Assert.Contains("/sso/cart", app.Host.Run(() => ((UrlWebViewSource)Vm<MyProductsCartViewModel>(app).WebView.Source).Url));
+
+        app.Do("do GoToCheckoutCommand");
+        Assert.Equal("MyProductsCheckoutView", app.Page);
+        Assert.Contains("/sso/photobook", app.Host.Run(() => ((UrlWebViewSource)Vm<MyProductsCheckoutViewModel>(app).WebView.Source).Url));
+    }
+
+    [Fact]
+    public void J47_DeletingABookRemovesItFromTheBackend()
+    {
+        using var app = OnPhotoBookTab(Book("Our summer"));
+        app.Do("do PhotoBookMenuCommand PhotoBooks[0]");
+        app.Do("answer Delete Photo Book");
+        Assert.Equal("PhotoBookRemoveView", app.Page);
+
+        app.Do("do DeleteCommand");
+
+        Assert.Empty(app.Store.Books[app.Member.Id]);
+        Assert.Equal("MyProductsView", app.Page);
+        Assert.Contains(app.Host.Lines, l => l.StartsWith("TOAST The photo book Our summer has now been removed"));
+    }
+
+    [Fact]
+    public void J68_AVideoCampaignInTheStoryOpensInTheWebView()
+    {
+        using var app = AppSession.StartLoggedIn();
+        app.Host.Run(() => Vm<StoryViewModel>(app).PlayCommand.Execute(new StoryItem { StoryType = "video_campaign", VideoUrl = "https://video.example/campaign" }));
+        app.Host.WaitIdle();
+
+        Assert.Equal("SimpleWebView", app.Page);
+        Assert.Equal("https://video.example/campaign", Vm<EvriLia.Maui.ViewModels.SimpleWebViewModel>(app).Source);
+    }
+}

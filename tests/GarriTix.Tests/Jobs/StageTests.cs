@@ -1,0 +1,79 @@
+using GarriTix.Tests.App;
+using GarriTix.ViewModels.Settings;
+using GarriTix.ViewModels.Stage;
+using Xunit;
+
+namespace GarriTix.Tests.Jobs;
+
+[Collection("App")]
+public class StageTests
+{
+    // Anna is due in 100 days: day 180 of 280, week 25.
+    [Fact]
+    public void J11_StagesTabShowsTheCurrentWeekAndAnyWeekTapped()
+    {
+        using var app = AppSession.StartLoggedIn();
+        app.Tab("Stages");
+        var vm = app.Vm<StagesViewModel>();
+        var header = vm.StagePage.StageHeader;
+        Assert.Equal(("Week 25", "(25+5)", "100 Days Left", 64f), (header.StageNumberText, header.WeekDayText, header.PregnancyDaysLeftText, vm.CurrentStagePercent));
+        Assert.True(vm.AllowStageShare);
+
+        app.Ui(() => vm.RangeMenu.SelectedItem = vm.StagesRange.StageRanges.First(r => r.StageNumber == 10));
+        Assert.Equal("Week 10", vm.StagePage.Section_Info[0].SectionTitle);
+        Assert.False(vm.AllowStageShare);
+        app.Do("do ShareArticleCommand");
+        Assert.Contains(app.Host.Lines, l => l.StartsWith("SHARE Share: ") && l.EndsWith("/site/stages/1/10"));
+    }
+
+    [Fact]
+    public void J12_SharingTheWeekComposesItsPolaroid()
+    {
+        using var app = AppSession.StartLoggedIn();
+        app.Tab("Stages");
+        app.Do("do ShareStageCommand");
+        Assert.Equal("ComposeShareView", app.Page);
+        var holder = app.Vm<ComposeShareViewModel>().StageShareTypeHolder;
+        Assert.Equal(("(25+5)", "Week 25", 100, 64), (holder.WeekDayText, holder.WeeksPastText, holder.DaysRemaining, holder.PercentHasPassed));
+        Assert.EndsWith("/media/polaroid-bw.png", holder.PolaroidUrlBlackAndWhite);
+    }
+
+    [Fact]
+    public void J13_ContractionTimerListsEachContractionWithItsInterval()
+    {
+        using var app = AppSession.StartLoggedIn();
+        app.Tab("HamburgerMenu");
+        app.Do("do ContractionTimerTapCommand");
+        app.Do("do TimerCommand");
+        app.Do("wait 1600");
+        app.Do("do TimerCommand");
+        app.Do("do TimerCommand");
+        app.Do("do TimerCommand");
+        var items = app.Vm<ContractionTimerViewModel>().ContractionItems;
+        Assert.Equal(2, items.Count);
+        Assert.Equal(("0s", "-"), (items[0].Interval, items[1].Interval));
+        Assert.Matches("^[1-9]s$", items[1].Duration); // as the last tick left it
+
+        app.Do("do DeleteCommand ContractionItems[1]");
+        app.Do("answer Remove");
+        Assert.Equal("-", Assert.Single(items).Interval);
+    }
+
+    [Fact]
+    public void J14_CalculatedDueDateGoesBackToThePregnancy()
+    {
+        using var app = AppSession.StartLoggedIn();
+        app.Tab("HamburgerMenu");
+        app.Do("do MyFamilyViewTapCommand");
+        app.Do("do EditPregnancyCommand");
+        app.Do("do HelpCalculateDueDateCommand");
+        var vm = app.Vm<CalculateDueDateViewModel>();
+        app.Ui(() => vm.SelectedCalculationMethod = vm.CalculationMethods[1]); // conception date
+        app.Do($"set CalculateDate {DateTime.Today.AddDays(-30):yyyy-MM-dd}");
+        Assert.Equal(DateTime.Today.AddDays(235), vm.ResultDate); // 279 - 14 - 30 (Sweden)
+
+        app.Do("do UpdateDateCommand");
+        Assert.Equal("PregnancyView", app.Page);
+        Assert.Equal(DateTime.Today.AddDays(235), app.Vm<PregnancyViewModel>().ChildDate);
+    }
+}
