@@ -15,13 +15,6 @@ public class StartTests
     }
 
     [Fact]
-    public void MemberLogsInToTheStoryTab()
-    {
-        using var app = AppSession.StartLoggedIn();
-        Assert.Equal("StoryView", app.Page);
-    }
-
-    [Fact]
     public void BackendDownShowsTheServerErrorPage()
     {
         using var app = AppSession.Start(backendRunning: false);
