@@ -3,6 +3,7 @@ using ClubApi;
 using EvriLia.Shared;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
+using Microsoft.Maui.Controls;
 using Xunit;
 
 namespace GarriTix.Tests.App;
@@ -67,6 +68,21 @@ public sealed class AppSession : IDisposable
     }
 
     public string Page => Host.CurrentPage?.GetType().Name;
+
+    public T Vm<T>() => (T)Host.CurrentPage.BindingContext;
+
+    // A tab opened as a tap on it would.
+    public void Tab(string route)
+    {
+        Host.Run(() => { _ = Shell.Current.GoToAsync("//" + route); });
+        Host.WaitIdle();
+    }
+
+    public void Ui(Action work)
+    {
+        Host.Run(work);
+        Host.WaitIdle();
+    }
 
     public string Do(string command)
     {

@@ -12,15 +12,14 @@ public class ArticleTests
     static AppSession More()
     {
         var app = People.Start();
-        app.Host.Run(() => Shell.Current.GoToAsync("//HamburgerMenu"));
-        app.Host.WaitIdle();
+        app.Tab("HamburgerMenu");
         return app;
     }
 
     // What the article page's web view does when its page loads, then when the user taps a link.
     static void Tap(AppSession app, params string[] urls)
     {
-        var vm = People.Vm<ArticleViewModel>(app);
+        var vm = app.Vm<ArticleViewModel>();
         foreach (var url in new[] { "about:blank" }.Concat(urls))
             app.Host.Run(() => vm.NavigatingCommand.Execute(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, url)));
         app.Host.WaitIdle();
@@ -31,7 +30,7 @@ public class ArticleTests
     {
         using var app = More();
         app.Do("do ArticleLibraryTapCommand");
-        var vm = People.Vm<ArticleLibraryViewModel>(app);
+        var vm = app.Vm<ArticleLibraryViewModel>();
         Assert.Equal("Pregnant", vm.SelectedTab.Name);
         Assert.Equal(["Eating well when pregnant", "Packing the hospital bag"], vm.ArticlesList.Single().ArticleItems.Select(a => a.ArticleTitle));
         app.Do("do SelectedTabCommand ArticleTabMenuItems[2]");
@@ -41,7 +40,7 @@ public class ArticleTests
         app.Do("do SearchCommand");
         Assert.Equal((false, "Packing the hospital bag"), (vm.IsBrowserMode, vm.ArticleHitList.Single().Title));
         app.Do("do ShowArticleCommand ArticleHitList[0]");
-        Assert.Equal(("ArticleView", "Packing the hospital bag"), (app.Page, People.Vm<ArticleViewModel>(app).PageTitle));
+        Assert.Equal(("ArticleView", "Packing the hospital bag"), (app.Page, app.Vm<ArticleViewModel>().PageTitle));
     }
 
     [Fact]
@@ -49,7 +48,7 @@ public class ArticleTests
     {
         using var app = People.Start();
         app.Do($"do ListItemSelectCommand StoryItemsList[{People.Index(app, i => i.StoryType == "articlepost")}]");
-        var html = People.Vm<ArticleViewModel>(app).LocalSource.Html;
+        var html = app.Vm<ArticleViewModel>().LocalSource.Html;
         Assert.Contains("<p>Eat varied food. Avoid raw fish.</p>", html);
         Assert.Contains("Join the diaper club", html);
         Assert.Contains("<a href=\"relatedarticle:-2\"", html);
@@ -61,9 +60,9 @@ public class ArticleTests
         Tap(app, "https://example.org/more", "tcm:12-999", "relatedarticle:-2");
         People.Saw(app, "OPEN https://example.org/more");
         People.Saw(app, "OPEN " + app.Backend.Urls.First() + "/site/component/999");
-        Assert.Equal(("ArticleView", "Packing the hospital bag"), (app.Page, People.Vm<ArticleViewModel>(app).PageTitle));
+        Assert.Equal(("ArticleView", "Packing the hospital bag"), (app.Page, app.Vm<ArticleViewModel>().PageTitle));
         Tap(app, "tcm:12-3");
-        Assert.Equal("Sleep in the first months", People.Vm<ArticleViewModel>(app).PageTitle);
+        Assert.Equal("Sleep in the first months", app.Vm<ArticleViewModel>().PageTitle);
     }
 
     [Fact]
@@ -71,9 +70,9 @@ public class ArticleTests
     {
         using var app = More();
         app.Do("do OffersBenefitsTapCommand");
-        Assert.Equal(["20% off diapers", "Free baby book"], People.Vm<OffersAndBenefitsViewModel>(app).Offers.Select(o => o.Heading));
+        Assert.Equal(["20% off diapers", "Free baby book"], app.Vm<OffersAndBenefitsViewModel>().Offers.Select(o => o.Heading));
         app.Do("do ReadMoreCommand Offers[0]");
-        var vm = People.Vm<OffersAndBenefitsDetailsViewModel>(app);
+        var vm = app.Vm<OffersAndBenefitsDetailsViewModel>();
         Assert.Equal(("OffersAndBenefitsDetailsView", "Go to the offer", true, true), (app.Page, vm.OfferDetails.OffersButtonText, vm.ShowFaq, vm.ShowBullets));
         app.Do("do ShowMoreLessCommand OfferDetails.OfferFaqs[0]");
         Assert.True(vm.OfferDetails.OfferFaqs[0].ShowAnswer);

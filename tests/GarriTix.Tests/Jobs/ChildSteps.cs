@@ -1,4 +1,4 @@
-// Steps the stage, checklist and growth tests share: a tab opened as a tap on it would, the page's view model, a born child.
+// A step the stage, checklist and growth tests share: a born child.
 using ClubApi;
 using EvriLia.Shared.Helpers;
 using GarriTix.Services;
@@ -9,20 +9,6 @@ namespace GarriTix.Tests.Jobs;
 
 public static class ChildSteps
 {
-    public static void Tab(this AppSession app, string route)
-    {
-        app.Host.Run(() => { _ = Shell.Current.GoToAsync("//" + route); });
-        app.Host.WaitIdle();
-    }
-
-    public static T Vm<T>(this AppSession app) => (T)app.Host.CurrentPage.BindingContext;
-
-    public static void Ui(this AppSession app, Action work)
-    {
-        app.Host.Run(work);
-        app.Host.WaitIdle();
-    }
-
     // A child born months ago with (months after birth, kg, cm) measurements, in the backend and in the app's member details.
     public static Kid AddChild(this AppSession app, string name, int months, params (int Months, double Kg, double Cm)[] measures)
     {

@@ -22,8 +22,7 @@ public class FamilyTests
 
     static void Tab(AppSession app, string route)
     {
-        app.Host.Run(() => Shell.Current.GoToAsync("//" + route));
-        app.Host.WaitIdle();
+        app.Tab(route);
     }
 
     static List<Kid> Kids(AppSession app) => app.Store.Fam(Anna(app)).Kids;
@@ -38,7 +37,7 @@ public class FamilyTests
         app.Do("back");
         Tab(app, "HamburgerMenu");
         app.Do("do MyFamilyViewTapCommand");
-        var vm = Vm<MyFamilyViewModel>(app);
+        var vm = app.Vm<MyFamilyViewModel>();
         Assert.Equal(("The Svensson family", true, false, true), (vm.FamilyName, vm.PregnancyExist, vm.ChildrenExist, vm.HasInvite));
         Assert.Equal("Carl Ek invites you to The Ek family.", vm.PartnerLine2);
         app.Do("do AcceptInviteCommand");
@@ -70,7 +69,7 @@ public class FamilyTests
         app.Do("answer Ok");
         app.Do("set ChildDate 2024-03-01");
         app.Do("do AddChildCommand");
-        Assert.Equal(("MyFamilyView", "Olle"), (app.Page, Vm<MyFamilyViewModel>(app).Children.Single().ChildName));
+        Assert.Equal(("MyFamilyView", "Olle"), (app.Page, app.Vm<MyFamilyViewModel>().Children.Single().ChildName));
 
         app.Do("do EditChildCommand Children[0]");
         app.Do("set Name Olof");
@@ -82,7 +81,7 @@ public class FamilyTests
         app.Do("set AgreementChecked true");
         app.Do("do SendRequestCommand");
         app.Do("answer Ok");
-        Assert.Equal(("MyFamilyView", false), (app.Page, Vm<MyFamilyViewModel>(app).ChildrenExist));
+        Assert.Equal(("MyFamilyView", false), (app.Page, app.Vm<MyFamilyViewModel>().ChildrenExist));
         Assert.Single(Kids(app));
     }
 
@@ -94,7 +93,7 @@ public class FamilyTests
         app.Do("do EditPregnancyCommand");
         app.Do("set ChildDate " + DateTime.Today.AddYears(1).ToString("yyyy-MM-dd"));
         app.Do("do AddPregnancyCommand");
-        Assert.Equal(("PregnancyView", "The Date Must Be Between One Month Earlier And Ten Months From The Date Of Today"), (app.Page, Vm<PregnancyViewModel>(app).FirstError));
+        Assert.Equal(("PregnancyView", "The Date Must Be Between One Month Earlier And Ten Months From The Date Of Today"), (app.Page, app.Vm<PregnancyViewModel>().FirstError));
         var due = DateTime.Today.AddDays(150);
         app.Do("set ChildDate " + due.ToString("yyyy-MM-dd"));
         app.Do("do AddPregnancyCommand");
@@ -107,12 +106,12 @@ public class FamilyTests
         using var app = MoreTab((st, anna) => st.Fam(anna).Kids[0].BirthDate = DateTime.Today.AddDays(20));
         app.Do("do MyFamilyViewTapCommand");
         app.Do("do EditPregnancyCommand");
-        Assert.True(Vm<PregnancyViewModel>(app).ShowConvertPregnancy);
+        Assert.True(app.Vm<PregnancyViewModel>().ShowConvertPregnancy);
         app.Do("do MyChildIsBornCommand");
         app.Do("set Name Lisa");
         app.Do("set ChildDate " + DateTime.Today.AddDays(-1).ToString("yyyy-MM-dd"));
         app.Do("do AddChildCommand");
-        var vm = Vm<MyFamilyViewModel>(app);
+        var vm = app.Vm<MyFamilyViewModel>();
         Assert.Equal(("Lisa", false), (vm.Children.Single().ChildName, vm.PregnancyExist));
         Assert.NotEqual(1000, Kids(app).Single().ChildId);
     }
@@ -127,13 +126,13 @@ public class FamilyTests
         app.Do("set AgreementChecked true");
         app.Do("do SendRequestCommand");
         app.Do("answer Ok");
-        Assert.Equal(("MyFamilyView", false), (app.Page, Vm<MyFamilyViewModel>(app).PregnancyExist));
+        Assert.Equal(("MyFamilyView", false), (app.Page, app.Vm<MyFamilyViewModel>().PregnancyExist));
         Assert.Empty(Kids(app));
 
         app.Do("do AddPregnancyCommand");
         app.Do("set ChildDate " + DateTime.Today.AddDays(200).ToString("yyyy-MM-dd"));
         app.Do("do AddPregnancyCommand");
-        Assert.True(Vm<MyFamilyViewModel>(app).PregnancyExist);
+        Assert.True(app.Vm<MyFamilyViewModel>().PregnancyExist);
         Assert.Equal(1000, Kids(app).Single().ChildId);
     }
 
@@ -146,7 +145,7 @@ public class FamilyTests
         app.Do("do SelectSkinToneCommand");
         app.Do("do SelectSkinToneCommand Options[2]");
         app.Do("do UpdatePregnancyCommand");
-        var vm = Vm<PregnancyViewModel>(app);
+        var vm = app.Vm<PregnancyViewModel>();
         Assert.Equal((SkinTone.Dark, "Dark Skin Tone"), (vm.SelectedSkinTone, vm.SelectSkinToneTitle));
     }
 
@@ -163,13 +162,13 @@ public class FamilyTests
 
         app.Do("set Email.Value bert@example.se");
         app.Do("do InvitePartnerCommand");
-        Assert.Equal(("Partner Request Sent", "bert@example.se"), (Vm<MyFamilyViewModel>(app).PartnerLine1, Vm<MyFamilyViewModel>(app).PartnerLine2));
+        Assert.Equal(("Partner Request Sent", "bert@example.se"), (app.Vm<MyFamilyViewModel>().PartnerLine1, app.Vm<MyFamilyViewModel>().PartnerLine2));
         var link = app.Store.Mails.Single(m => m.StartsWith("MAIL to bert@example.se")).Split(' ').Last();
         Assert.Contains("Anna Svensson invites you to The Svensson family", await new HttpClient().GetStringAsync(link));
 
         app.Do("do PartnerMenuCommand");
         app.Do("answer Remove Invite");
-        Assert.True(Vm<MyFamilyViewModel>(app).AddPartnerDetailsAvailable);
+        Assert.True(app.Vm<MyFamilyViewModel>().AddPartnerDetailsAvailable);
         app.Do("do InvitePartnerCommand");
         app.Do("set InviteMail false");
         app.Do("set InviteSMS true");
@@ -184,12 +183,12 @@ public class FamilyTests
         Member bert = null;
         using var app = MoreTab((st, anna) => bert = Other(st, "Bert", anna.FamilyId));
         app.Do("do MyFamilyViewTapCommand");
-        Assert.Equal("Bert", Vm<MyFamilyViewModel>(app).PartnerLine1);
+        Assert.Equal("Bert", app.Vm<MyFamilyViewModel>().PartnerLine1);
         app.Do("do PartnerMenuCommand");
         app.Do("answer Separate Accounts");
         app.Do("set AgrementChecked true");
         app.Do("do SendRequestCommand");
-        Assert.Equal(("MyFamilyView", true), (app.Page, Vm<MyFamilyViewModel>(app).AddPartnerDetailsAvailable));
+        Assert.Equal(("MyFamilyView", true), (app.Page, app.Vm<MyFamilyViewModel>().AddPartnerDetailsAvailable));
         Assert.NotEqual(bert.FamilyId, Anna(app).FamilyId);
         Assert.Equal(bert.Id, app.Store.Families[bert.FamilyId].OwnerId);
     }

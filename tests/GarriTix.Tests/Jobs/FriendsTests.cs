@@ -13,13 +13,12 @@ public class FriendsTests
     {
         var app = People.Start();
         arrange?.Invoke(app);
-        app.Host.Run(() => Shell.Current.GoToAsync("//HamburgerMenu"));
-        app.Host.WaitIdle();
+        app.Tab("HamburgerMenu");
         app.Do("do FriendFollowersTapCommand");
         return app;
     }
 
-    static MyFriendsViewModel List(AppSession app) => People.Vm<MyFriendsViewModel>(app);
+    static MyFriendsViewModel List(AppSession app) => app.Vm<MyFriendsViewModel>();
 
     [Fact]
     public async Task J30_FindAMemberSendARequestAndAcceptOne()
@@ -54,7 +53,7 @@ public class FriendsTests
         ClubApi.Post post = null;
         using var app = Friends(a => { bo = People.Add(a, "Bo", friend: true); post = People.Post(a, bo, "Bo's first post"); });
         app.Do("do ListItemSelectCommand Friends[0]");
-        var profile = People.Vm<MyFriendsProfileViewModel>(app);
+        var profile = app.Vm<MyFriendsProfileViewModel>();
         Assert.Equal(("MyFriendsProfileView", "Bo's first post"), (app.Page, profile.PostItemsList.Single().Text));
 
         app.Do("do LikesCommand PostItemsList[0]");
@@ -77,7 +76,7 @@ public class FriendsTests
         app.Do("do ShowInviteFriend");
         app.Do("set Email.Value anna.friend@");
         app.Do("do InviteFriendCommand");
-        Assert.Equal(("InviteFriendView", "Please Enter A Valid Email"), (app.Page, People.Vm<InviteFriendViewModel>(app).Email.Errors.Single()));
+        Assert.Equal(("InviteFriendView", "Please Enter A Valid Email"), (app.Page, app.Vm<InviteFriendViewModel>().Email.Errors.Single()));
         Assert.Empty(app.Store.Mails);
 
         app.Do("set Email.Value anna.friend@example.se");

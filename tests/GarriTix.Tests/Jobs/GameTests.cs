@@ -12,8 +12,7 @@ public class GameTests
     static AppSession OnGamePage()
     {
         var app = AppSession.StartLoggedIn();
-        app.Host.Run(() => Shell.Current.GoToAsync("//HamburgerMenu"));
-        app.Host.WaitIdle();
+        app.Tab("HamburgerMenu");
         app.Do("do GameCommand");
         return app;
     }

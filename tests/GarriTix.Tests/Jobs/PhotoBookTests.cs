@@ -19,8 +19,7 @@ public class PhotoBookTests
         var app = AppSession.StartLoggedIn();
         foreach (var book in books)
             book(app);
-        app.Host.Run(() => { _ = Shell.Current.GoToAsync("//PhotoBook"); });
-        app.Host.WaitIdle();
+        app.Tab("PhotoBook");
         app.Do("do CloseIntroCommand");
         return app;
     }
@@ -73,7 +72,6 @@ public class PhotoBookTests
 
     static JsonObject StoredBook(AppSession app) => app.Store.Books[app.Member.Id].Single();
     static JsonObject StoredPage(AppSession app, int number) => (JsonObject)StoredBook(app)["Pages"]!.AsArray().Single(p => (int)p!["PageNumber"]! == number);
-    static T Vm<T>(AppSession app) => app.Host.Run(() => (T)app.Host.CurrentPage.BindingContext);
 
     // Photo book wizard: book type, cover title, photos from the gallery.
     static void CreateBook(AppSession app, string title, params string[] pictures)
@@ -93,7 +91,7 @@ public class PhotoBookTests
     {
         using var app = OnPhotoBookTab(Book("Our summer"), Book("First year", ordered: true));
         Assert.Equal("MyProductsView", app.Page);
-        var vm = Vm<MyProductsViewModel>(app);
+        var vm = app.Vm<MyProductsViewModel>();
         Assert.Equal(["Our summer"], vm.PhotoBooks.Select(b => b.Title));
 
         app.Do("do SelectedTabCommand ProductTabMenuItems[2]");
@@ -152,7 +150,7 @@ public class PhotoBookTests
         app.Do("do ItemDropped PagesObservable[6]");
 
         Assert.Equal(moved, (int)StoredPage(app, 6)["PhotoBookPageId"]);
-        Assert.Equal(6, Vm<MyProductsEditViewModel>(app).PagesObservable.Single(p => p.PhotoBookPageId == moved).PageNumber);
+        Assert.Equal(6, app.Vm<MyProductsEditViewModel>().PagesObservable.Single(p => p.PhotoBookPageId == moved).PageNumber);
     }
 
     [Fact]
@@ -188,7 +186,7 @@ public class PhotoBookTests
         Assert.Equal("MyProductsPageEditView", app.Page);
 
         app.Do("set PhotoBookPage.Title At the beach");
-        app.Host.Run(() => Vm<MyProductsPageEditViewModel>(app).ImageFormatCommand.Execute(ImageFormatType.Square));
+        app.Host.Run(() => app.Vm<MyProductsPageEditViewModel>().ImageFormatCommand.Execute(ImageFormatType.Square));
         app.Do("do SaveCommand");
 
         Assert.Equal("At the beach", (string)StoredPage(app, 4)["Title"]);
@@ -244,11 +242,11 @@ public class PhotoBookTests
 
         app.Do("do ShowCartCommand");
         Assert.Equal("MyProductsCartView", app.Page);
-        Assert.Contains("/sso/cart", app.Host.Run(() => ((UrlWebViewSource)Vm<MyProductsCartViewModel>(app).WebView.Source).Url));
+        Assert.Contains("/sso/cart", app.Host.Run(() => ((UrlWebViewSource)app.Vm<MyProductsCartViewModel>().WebView.Source).Url));
 
         app.Do("do GoToCheckoutCommand");
         Assert.Equal("MyProductsCheckoutView", app.Page);
-        Assert.Contains("/sso/photobook", app.Host.Run(() => ((UrlWebViewSource)Vm<MyProductsCheckoutViewModel>(app).WebView.Source).Url));
+        Assert.Contains("/sso/photobook", app.Host.Run(() => ((UrlWebViewSource)app.Vm<MyProductsCheckoutViewModel>().WebView.Source).Url));
     }
 
     [Fact]
@@ -270,10 +268,10 @@ public class PhotoBookTests
     public void J68_AVideoCampaignInTheStoryOpensInTheWebView()
     {
         using var app = AppSession.StartLoggedIn();
-        app.Host.Run(() => Vm<StoryViewModel>(app).PlayCommand.Execute(new StoryItem { StoryType = "video_campaign", VideoUrl = "https://video.example/campaign" }));
+        app.Host.Run(() => app.Vm<StoryViewModel>().PlayCommand.Execute(new StoryItem { StoryType = "video_campaign", VideoUrl = "https://video.example/campaign" }));
         app.Host.WaitIdle();
 
         Assert.Equal("SimpleWebView", app.Page);
-        Assert.Equal("https://video.example/campaign", Vm<EvriLia.Maui.ViewModels.SimpleWebViewModel>(app).Source);
+        Assert.Equal("https://video.example/campaign", app.Vm<EvriLia.Maui.ViewModels.SimpleWebViewModel>().Source);
     }
 }

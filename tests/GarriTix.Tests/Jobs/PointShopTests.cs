@@ -21,8 +21,7 @@ public class PointShopTests
         app ??= AppSession.StartLoggedIn();
         var me = app.Store.Members.Values.First(m => m.Email == "anna.svensson@example.se");
         (me.Points, me.Codes, me.Stamps) = (points, codes, stamps);
-        app.Host.Run(() => Shell.Current.GoToAsync("//Scanner"));
-        app.Host.WaitIdle();
+        app.Tab("Scanner");
         if (app.Page == nameof(ScannerIntroView))
             app.Do("do CloseIntroCommand");
         return app;
@@ -88,13 +87,11 @@ public class PointShopTests
     public void J36_IntroShowsOnFirstVisitAndFromTheCameraInfo()
     {
         using var app = AppSession.StartLoggedIn();
-        app.Host.Run(() => Shell.Current.GoToAsync("//Scanner"));
-        app.Host.WaitIdle();
+        app.Tab("Scanner");
         Assert.Equal(nameof(ScannerIntroView), app.Page);
         app.Do("do CloseIntroCommand");
-        app.Host.Run(() => Shell.Current.GoToAsync("//Story"));
-        app.Host.Run(() => Shell.Current.GoToAsync("//Scanner"));
-        app.Host.WaitIdle();
+        app.Tab("Story");
+        app.Tab("Scanner");
         Assert.Equal(nameof(ScannerView), app.Page);
         OpenCamera(app);
         app.Do("do InfoCommand");

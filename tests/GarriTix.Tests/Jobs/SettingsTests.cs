@@ -20,20 +20,18 @@ public class SettingsTests
         arrange?.Invoke(st, anna);
         foreach (var command in new[] { "do SwedenCommand", "do LoginCommand", "set Email.Value " + email, "set Password.Value Secret123", "do SignInCommand" })
             app.Do(command);
-        app.Host.Run(() => Shell.Current.GoToAsync("//HamburgerMenu"));
-        app.Host.WaitIdle();
+        app.Tab("HamburgerMenu");
         return app;
     }
 
     internal static Member Anna(AppSession app) => app.Store.Members.Values.First(m => m.First == "Anna");
-    internal static T Vm<T>(AppSession app) => (T)app.Host.CurrentPage.BindingContext;
     internal static void Saw(AppSession app, string start) => Assert.True(app.Host.Lines.Any(l => l.StartsWith(start)), string.Join("\n", app.Host.Lines));
 
     [Fact]
     public void J48_MoreMenuShowsTheMemberAndOpensTheProfile()
     {
         using var app = MoreTab();
-        Assert.Equal("Anna Svensson", Vm<HamburgerMenuViewModel>(app).FullName);
+        Assert.Equal("Anna Svensson", app.Vm<HamburgerMenuViewModel>().FullName);
         app.Do("do YourProfileTapCommand");
         Assert.Equal("YourProfileView", app.Page);
     }
@@ -43,7 +41,7 @@ public class SettingsTests
     {
         using var app = MoreTab();
         app.Do("do YourProfileTapCommand");
-        var vm = Vm<YourProfileViewModel>(app);
+        var vm = app.Vm<YourProfileViewModel>();
         Assert.Equal(("Anna Svensson", $"Membership Number: {Anna(app).Id:D8}", true), (vm.UserName, vm.MembershipNumber, vm.UpdateVisible));
         app.Do("do UpdateCommand");
         Saw(app, "OPEN https://play.google.com/store/apps");
@@ -62,7 +60,7 @@ public class SettingsTests
         app.Do("do ContactDetailsCommand");
         app.Do("set Email.Value anna@");
         app.Do("do UpdateContactDetailsCommand");
-        Assert.Equal(("ContactDetailsView", "Please Enter A Valid Email"), (app.Page, Vm<ContactDetailsViewModel>(app).Errors.Single()));
+        Assert.Equal(("ContactDetailsView", "Please Enter A Valid Email"), (app.Page, app.Vm<ContactDetailsViewModel>().Errors.Single()));
 
         app.Do("set Email.Value anna.new@example.se");
         app.Do("set City.Value Lund");
@@ -81,7 +79,7 @@ public class SettingsTests
         using var app = MoreTab();
         app.Do("do YourProfileTapCommand");
         app.Do("do NoticeSettingsCommand");
-        Assert.Equal("Likes", Vm<NotificationSettingsViewModel>(app).NotificationSettings.LikeNotificationType.Title);
+        Assert.Equal("Likes", app.Vm<NotificationSettingsViewModel>().NotificationSettings.LikeNotificationType.Title);
         app.Do("set NotificationSettings.LikeNotificationType.Enabled false");
         app.Do("do SaveCommand");
         Assert.Equal("YourProfileView", app.Page);
@@ -162,11 +160,11 @@ public class SettingsTests
     public void J62_DemoMemberChatLogsTheQuestion()
     {
         using var app = MoreTab(email: "demo.tester01@mail.example");
-        Assert.True(Vm<HamburgerMenuViewModel>(app).ShowOpenAIChat);
+        Assert.True(app.Vm<HamburgerMenuViewModel>().ShowOpenAIChat);
         app.Do("do OpenAiChatCommand");
         app.Do("set Question When does the baby sleep?");
         app.Do("do ChatCommand");
-        var vm = Vm<OpenAiViewModel>(app);
+        var vm = app.Vm<OpenAiViewModel>();
         Assert.Equal(("When does the baby sleep?", ""), (vm.MessagesLog.Single().Message, vm.Question));
     }
 

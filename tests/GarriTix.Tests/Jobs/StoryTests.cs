@@ -45,9 +45,8 @@ static class People
         (await http.PostAsync("ClubApp.ful/api/" + pathAndQuery, new StringContent(body, null, "application/json"))).EnsureSuccessStatusCode();
     }
 
-    public static T Vm<T>(AppSession app) => (T)app.Host.CurrentPage.BindingContext;
     public static void Saw(AppSession app, string start) => Assert.True(app.Host.Lines.Any(l => l.StartsWith(start)), string.Join("\n", app.Host.Lines));
-    public static int Index(AppSession app, Func<StoryItem, bool> which) => Vm<StoryViewModel>(app).StoryItemsList.ToList().FindIndex(i => which(i));
+    public static int Index(AppSession app, Func<StoryItem, bool> which) => app.Vm<StoryViewModel>().StoryItemsList.ToList().FindIndex(i => which(i));
 }
 
 [Collection("App")]
@@ -70,24 +69,24 @@ public class StoryTests
     {
         var (app, _, boPost, _) = Feed();
         using var _app = app;
-        var vm = People.Vm<StoryViewModel>(app);
+        var vm = app.Vm<StoryViewModel>();
         Assert.Equal(["Anna's own post", "Bo's first post"], vm.StoryItemsList.Take(2).Select(i => i.Text));
         Assert.Equal(["user_post_no_image", "snackable_tip_of_week", "snackable_true_false", "snackable_poll", "campaign", "articlepost", "offer"],
             vm.StoryItemsList.Skip(1).Select(i => i.StoryType));
         Assert.True(vm.ArticlesList.Last().IsNavigateLocalItem);
 
         app.Do($"do ListItemSelectCommand StoryItemsList[{Post(app, boPost)}]");
-        Assert.Equal(("StoryFeedCommentView", "Bo's first post"), (app.Page, People.Vm<StoryFeedCommentViewModel>(app).Post.Text));
+        Assert.Equal(("StoryFeedCommentView", "Bo's first post"), (app.Page, app.Vm<StoryFeedCommentViewModel>().Post.Text));
         app.Do("back");
         app.Do($"do CampaignTappedCommand StoryItemsList[{People.Index(app, i => i.StoryType == "offer")}]");
-        Assert.Equal(("OffersAndBenefitsDetailsView", "20% off diapers"), (app.Page, People.Vm<ViewModels.OffersBenefits.OffersAndBenefitsDetailsViewModel>(app).OfferDetails.Heading));
+        Assert.Equal(("OffersAndBenefitsDetailsView", "20% off diapers"), (app.Page, app.Vm<ViewModels.OffersBenefits.OffersAndBenefitsDetailsViewModel>().OfferDetails.Heading));
     }
 
     [Fact]
     public void J24_QuizAndPollAnswersTurnIntoResults()
     {
         using var app = People.Start();
-        var items = People.Vm<StoryViewModel>(app).StoryItemsList;
+        var items = app.Vm<StoryViewModel>().StoryItemsList;
         app.Do($"do TappedOnTrueCommand StoryItemsList[{People.Index(app, i => i.StoryType == "snackable_true_false")}]");
         var poll = People.Index(app, i => i.StoryType == "snackable_poll");
         app.Do($"set StoryItemsList[{poll}].Options[1].IsSelected true");
@@ -108,10 +107,10 @@ public class StoryTests
         using var _app = app;
         app.Do($"do LikesCommand StoryItemsList[{Post(app, boPost)}]");
         Assert.Equal([app.Member.Id], boPost.Likes);
-        Assert.Equal("Like (1)", People.Vm<StoryViewModel>(app).StoryItemsList[Post(app, boPost)].LikesCount);
+        Assert.Equal("Like (1)", app.Vm<StoryViewModel>().StoryItemsList[Post(app, boPost)].LikesCount);
 
         app.Do($"do StoryFeedLikeViewCommand StoryItemsList[{Post(app, boPost)}]");
-        var likes = People.Vm<StoryFeedLikeViewModel>(app);
+        var likes = app.Vm<StoryFeedLikeViewModel>();
         Assert.Equal(("StoryFeedLikeView", "1 like", "Anna Svensson"), (app.Page, likes.PageTitle, likes.PeopleWhoLikePost.Single().FullName));
     }
 
@@ -127,10 +126,10 @@ public class StoryTests
         app.Do("set CommentsList[0].UpdatedText Really nice post!");
         app.Do("do EditCommand CommentsList[0]");
 
-        Assert.Equal("Really nice post!", People.Vm<StoryFeedCommentViewModel>(app).CommentsList.Single().Text);
+        Assert.Equal("Really nice post!", app.Vm<StoryFeedCommentViewModel>().CommentsList.Single().Text);
         Assert.Equal(("Really nice post!", app.Member.Id), (boPost.Comments.Single().Text, boPost.Comments.Single().AuthorId));
         app.Do("back");
-        Assert.Equal(1, People.Vm<StoryViewModel>(app).StoryItemsList[Post(app, boPost)].Comments);
+        Assert.Equal(1, app.Vm<StoryViewModel>().StoryItemsList[Post(app, boPost)].Comments);
     }
 
     [Fact]
@@ -138,7 +137,7 @@ public class StoryTests
     {
         using var app = People.Start();
         app.Do("do AddStoryCommand");
-        var vm = People.Vm<StoryPostViewModel>(app);
+        var vm = app.Vm<StoryPostViewModel>();
         app.Do("set PostMessage Hi");
         app.Do("do TextChangeCommand");
         Assert.False(vm.CanPublish);
@@ -198,20 +197,19 @@ public class StoryTests
         var cia = People.Add(app, "Cia");
         await People.Call(app, cia, $"v1/member/sendfriendrequest?gbwUserId={app.Member.Id}");
         await People.Call(app, bo, $"v1/addcomment?parentPostId={own.Id}", "{\"Comment\":\"Lovely\"}");
-        app.Host.Run(() => Shell.Current.GoToAsync("//HamburgerMenu"));
-        app.Host.Run(() => Shell.Current.GoToAsync("//Story"));
-        app.Host.WaitIdle();
-        Assert.Equal(2, People.Vm<StoryViewModel>(app).NotificationCount);
+        app.Tab("HamburgerMenu");
+        app.Tab("Story");
+        Assert.Equal(2, app.Vm<StoryViewModel>().NotificationCount);
 
         app.Do("do ShowNotificationsCommand");
-        var vm = People.Vm<NotificationsViewModel>(app);
+        var vm = app.Vm<NotificationsViewModel>();
         Assert.Equal(["Bo Berg commented on your post", "Cia Berg wants to be your friend"], vm.NotificationItems.Select(n => n.Title).Order());
         app.Do($"do AcceptCommand NotificationItems[{vm.NotificationItems.ToList().FindIndex(n => n.Title.StartsWith("Cia"))}]");
         Assert.Contains(cia.Id, app.Member.Friends);
 
         app.Host.Run(() => vm.SelectedItem = vm.NotificationItems.Single());
         app.Host.WaitIdle();
-        Assert.Equal(("StoryFeedCommentView", "Lovely"), (app.Page, People.Vm<StoryFeedCommentViewModel>(app).CommentsList.Single().Text));
+        Assert.Equal(("StoryFeedCommentView", "Lovely"), (app.Page, app.Vm<StoryFeedCommentViewModel>().CommentsList.Single().Text));
         Assert.All(app.Store.Notes.Where(n => n.UserId == app.Member.Id), n => Assert.True(n.Read));
     }
 
@@ -224,7 +222,7 @@ public class StoryTests
         app.Store.Fam(bo).AllowComments = false;
         app.Do($"do LikesCommand StoryItemsList[{Post(app, boPost)}]");
         People.Saw(app, "ALERT : Likes are turned off for this post.");
-        var item = People.Vm<StoryViewModel>(app).StoryItemsList[Post(app, boPost)];
+        var item = app.Vm<StoryViewModel>().StoryItemsList[Post(app, boPost)];
         Assert.Equal((false, 0), (item.LikedByMe, item.Likes));
         Assert.Empty(boPost.Likes);
     }
@@ -238,7 +236,7 @@ public class StoryTests
         for (var i = 1; i <= 12; i++)
             People.Post(app, bo, $"Post {i}", minutesAgo: i);
         app.Do("do RefreshCommand");
-        var vm = People.Vm<StoryViewModel>(app);
+        var vm = app.Vm<StoryViewModel>();
         Assert.Equal(10, vm.StoryItemsList.Count);
 
         app.Host.Run(() => vm.ListItemAppearingCommand.Execute(new ItemVisibilityEventArgs(vm.StoryItemsList[7], 7)));
