@@ -279,6 +279,13 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
 
     void Tap(Page page, string key)
     {
+        // The tab bar belongs to the platform's window, not to the page: a tab is tapped by its title or route.
+        if (Window?.Page is Shell shell && shell.Items.SelectMany(i => i.Items).SelectMany(t => t.Items)
+                .FirstOrDefault(c => string.Equals(c.Title, key, StringComparison.OrdinalIgnoreCase) || string.Equals(c.Route, key, StringComparison.OrdinalIgnoreCase)) is { } tab)
+        {
+            _ = shell.GoToAsync("//" + tab.Route);
+            return;
+        }
         for (var e = Find(page, key); e != null && e != page.Parent; e = e.Parent)
         {
             if (e is VisualElement { IsEnabled: false })
