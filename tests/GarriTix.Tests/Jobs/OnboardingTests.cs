@@ -141,6 +141,8 @@ public class OnboardingTests
             Assert.Contains("is confirmed", http.GetStringAsync(Link(app, m.Email)).Result);
         WaitFor(app, () => Step(app) != OnboardingTemplateTypeEnum.VerifyAccount);
         Assert.Equal(OnboardingTemplateTypeEnum.CreatedJoinFamily, Step(app));
+        using var second = StartAgain(app); // the stored login is the corrected address
+        Assert.Equal("OnboardingTemplateView", second.CurrentPage.GetType().Name);
     }
 
     [Fact]
@@ -274,14 +276,13 @@ public class OnboardingTests
         Assert.Equal("StoryView", app.Page);
     }
 
-    [Fact]
-    public void J67_J69_SecondStartWithTheStoredLoginGoesStraightToTheTabs()
+    // The app closed and started again on the same data.
+    static HostRuntime StartAgain(AppSession app)
     {
-        using var app = AppSession.StartLoggedIn();
         var dataDir = Path.GetDirectoryName(FileSystem.Current.AppDataDirectory);
         var url = BramezoGlobals.AppSettings.BackendStatus.BaseUrl;
         app.Host.Dispose();
-        using var second = new HostRuntime();
+        var second = new HostRuntime();
         second.Start(() =>
         {
             var maui = MauiProgram.CreateMauiApp();
@@ -289,6 +290,14 @@ public class OnboardingTests
             return maui;
         }, dataDir);
         second.WaitIdle();
+        return second;
+    }
+
+    [Fact]
+    public void J67_J69_SecondStartWithTheStoredLoginGoesStraightToTheTabs()
+    {
+        using var app = AppSession.StartLoggedIn();
+        using var second = StartAgain(app);
         Assert.Equal("StoryView", second.CurrentPage.GetType().Name);
         Assert.DoesNotContain(second.Lines, l => l.Contains("LoginView") || l.Contains("WelcomeView"));
     }

@@ -378,6 +378,7 @@ public class ClubAppMembers : IClubAppMembers
             return new Result<bool>(result.GenericResponse, false);
         }
 
+        settingsService.LoginUserName = newEmail;
         return new Result<bool>(true, true);
     }
 
