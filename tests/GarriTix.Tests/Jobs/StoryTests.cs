@@ -87,7 +87,12 @@ public class StoryTests
     {
         using var app = People.Start();
         var items = app.Vm<StoryViewModel>().StoryItemsList;
-        app.Do($"do TappedOnTrueCommand StoryItemsList[{People.Index(app, i => i.StoryType == "snackable_true_false")}]");
+        var quiz = items.Single(i => i.StoryType == "snackable_true_false");
+        app.Do($"do TappedOnTrueCommand StoryItemsList[{items.IndexOf(quiz)}]");
+        app.Ui(() => app.Vm<StoryViewModel>().TappedOnFalseCommand.Execute(quiz)); // a second tap on the card before it redraws
+        app.Do($"do ListItemSelectCommand StoryItemsList[{People.Index(app, i => i.StoryType == "articlepost")}]");
+        Assert.Equal("ArticleView", app.Page);
+        app.Do("back");
         var poll = People.Index(app, i => i.StoryType == "snackable_poll");
         app.Do($"set StoryItemsList[{poll}].Options[1].IsSelected true");
         app.Do($"do VoteTappedCommand StoryItemsList[{poll}]");

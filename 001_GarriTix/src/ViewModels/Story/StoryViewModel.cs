@@ -492,26 +492,26 @@ namespace GarriTix.ViewModels.Story
         /// </summary>
         private async Task InitTrueCommand(object e)
         {
-            IsLoading = true;
             var selectedItemModel = (StoryItem)e;
             if (selectedItemModel.Answered)
             {
                 return;
             }
 
+            IsLoading = true;
             await HandleTrueFalseAnswer(selectedItemModel, 1);
             IsLoading = false;
         }
 
         private async Task InitFalseCommand(object e)
         {
-            IsLoading = true;
             var selectedItemModel = (StoryItem)e;
             if (selectedItemModel.Answered)
             {
                 return;
             }
 
+            IsLoading = true;
             await HandleTrueFalseAnswer(selectedItemModel, 0);
             IsLoading = false;
         }
