@@ -67,6 +67,12 @@ public class GrowthTests
         Assert.Equal(["3,5 Kg", "6,1 Kg"], vm.WeightHeightData.Select(d => d.WeightValue));
         app.Do("do ShowMenuCommand WeightHeightData[1]");
         app.Do("answer Edit");
+        var date = app.Vm<WeightHeightAddEditViewModel>().Date;
+        app.Do($"set Date {DateTime.Today.AddMonths(-9):yyyy-MM-dd}"); // before Elsa was born
+        app.Do("do SaveCommand");
+        Assert.StartsWith("ALERT : Date Must Be Between Date Of Birth And Today", app.Host.OpenDialog);
+        app.Do("answer Ok");
+        app.Do($"set Date {date:yyyy-MM-dd}");
         app.Do("set Weight.Value 6.3");
         app.Do("do SaveCommand");
         Assert.Equal("WeightHeightHistoryView", app.Page);

@@ -291,6 +291,7 @@ public class WeightHeightHistoryViewModel : BaseViewModel
                     {
                         Name = SelectedChild.Name,
                         Id = SelectedChild.Id,
+                        BirthDate = SelectedChild.BirthDate,
                         Measurements = new()
                     };
                     childWhModel.Measurements.WeightHeightMeasurement = new List<Measurement>
