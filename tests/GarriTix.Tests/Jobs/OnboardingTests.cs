@@ -313,14 +313,19 @@ public class OnboardingTests
         Assert.Equal("StoryView", app.Page);
     }
 
+    // Anna is in week 25; Elsa is 8 months old.
     [Theory]
-    [InlineData("type=9 stage=20 period=1 familyMemberMobileId=1000", "StagesView")]
-    [InlineData("type=3", "NotificationsView")]
-    public void J71_TappedPushOpensStagesOrNotifications(string data, string page)
+    [InlineData("type=9 stage=1 period=20 familyMemberMobileId=1000", "StagesView", "Week 20")]
+    [InlineData("type=10 stage=2 period=5 familyMemberMobileId={0}", "StagesView", "Month 5")]
+    [InlineData("type=3", "NotificationsView", null)]
+    public void J71_TappedPushOpensStagesOrNotifications(string data, string page, string shown)
     {
         using var app = AppSession.StartLoggedIn();
-        app.Do("push " + data);
+        var elsa = app.AddChild("Elsa", 8);
+        app.Do("push " + string.Format(data, elsa.ChildId));
         WaitFor(app, () => app.Page == page, 5);
         Assert.Equal(page, app.Page);
+        if (shown != null)
+            Assert.Equal(shown, app.Vm<ViewModels.Stage.StagesViewModel>().StagePage.Section_Info[0].SectionTitle);
     }
 }
