@@ -174,6 +174,6 @@ static class HostEssentials
         public Task<IEnumerable<Locale>> GetLocalesAsync() => Task.FromResult(new[] { "sv-SE", "nb-NO", "da-DK", "fi-FI", "en-US" }
             .Select(l => (Locale)typeof(Locale).GetConstructors(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .First(c => c.GetParameters().Length == 4).Invoke(new object[] { l, l[3..], l, l })));
-        public Task SpeakAsync(string text, SpeechOptions options = null, CancellationToken cancelToken = default) => Task.CompletedTask;
+        public Task SpeakAsync(string text, SpeechOptions options = null, CancellationToken cancelToken = default) { emit($"SPEAK {options?.Locale?.Language}: {Line(text)}"); return Task.CompletedTask; }
     }
 }
