@@ -129,6 +129,7 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
             case "set": Set(page.BindingContext, args[0], rest[args[0].Length..].Trim()); break;
             case "tap": Tap(page, rest); break;
             case "touch": Touch(page, args); break;
+            case "scroll": Scroll(page, rest); break;
             case "back": if (!((IWindow)Window).BackButtonClicked()) Emit("back: not handled, the app would close"); break;
             case "answer": Answer(rest); break;
             case "sleep": ((IWindow)Window).Deactivated(); ((IWindow)Window).Stopped(); break;
@@ -308,6 +309,20 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
             }
         }
         Emit($"tap: nothing to tap at {key}");
+    }
+
+    // A finger flings a list to its end: the platform reports the last items as visible (Scrolled), and the remaining-items threshold when it is set.
+    static void Scroll(Page page, string key)
+    {
+        if (Find(page, key) is not ItemsView list)
+            throw new HostError($"scroll: {key} is not a list");
+        var count = list.ItemsSource?.Cast<object>().Count() ?? 0;
+        if (count == 0)
+            throw new HostError($"scroll: {key} is empty");
+        var first = Math.Max(0, count - 3);
+        list.SendScrolled(new ItemsViewScrolledEventArgs { VerticalDelta = 1, FirstVisibleItemIndex = first, CenterItemIndex = (first + count - 1) / 2, LastVisibleItemIndex = count - 1 });
+        if (list.RemainingItemsThreshold >= 0) // the last item is in view, so the threshold is reached
+            list.SendRemainingItemsThresholdReached();
     }
 
     void Touch(Page page, string[] args)

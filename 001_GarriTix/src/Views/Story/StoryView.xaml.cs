@@ -40,6 +40,19 @@ public partial class StoryView : BaseContentPage
         }
     }
 
+    (int First, int Last) _visible = (-1, -1);
+
+    // A CollectionView reports the visible range when it scrolls; each item that comes into view is
+    // handed to the view model as an appearing item, which loads the next page near the end.
+    private void OnNewsListScrolled(object sender, ItemsViewScrolledEventArgs e)
+    {
+        var items = (ObservableCollection<StoryItem>)NewsListView.ItemsSource;
+        for (var i = e.FirstVisibleItemIndex; i <= e.LastVisibleItemIndex && i < items.Count; i++)
+            if (i < _visible.First || i > _visible.Last)
+                ((StoryViewModel)BindingContext).ListItemAppearingCommand.Execute(new ItemVisibilityEventArgs(items[i], i));
+        _visible = (e.FirstVisibleItemIndex, e.LastVisibleItemIndex);
+    }
+
     protected override void OnAppearing()
     {
         if (NewsListView != null)
