@@ -275,7 +275,9 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
         var dot = path.LastIndexOf('.');
         var target = dot < 0 ? context : Resolve(context, path[..dot]);
         var prop = Prop(target.GetType(), path[(dot + 1)..]) ?? throw new HostError($"set: no property {path}");
-        prop.SetValue(target, Convert(text, prop.PropertyType));
+        object found = null;
+        var item = !prop.PropertyType.IsValueType && prop.PropertyType != typeof(string) && text != "null" && TryResolve(context, text, out found); // a property path: an item of a list
+        prop.SetValue(target, item ? found ?? throw new HostError($"set: no {text}") : Convert(text, prop.PropertyType));
     }
 
     void Tap(Page page, string key)

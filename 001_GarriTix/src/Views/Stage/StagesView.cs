@@ -16,4 +16,21 @@ public partial class StagesView : BaseContentPage
         vm.VideoPlayerCurrent = VideoPlayerCurrent;
         OverrideBackButtonBehaviour = false;
     }
+
+    // From StagesView.xaml.cs: the arrows and swipes step to the previous or next week (or month) of the
+    // range menu; selecting it there loads its page as a tap in the menu does.
+    private void OnPreviousStageTapped(object sender, EventArgs e) => StepStage(-1);
+
+    private void OnNextStageTapped(object sender, EventArgs e) => StepStage(1);
+
+    private void StepStage(int step)
+    {
+        if (BindingContext is StagesViewModel viewModel &&
+            viewModel.StagesRange?.StageRanges is { Count: > 0 } ranges)
+        {
+            var index = ranges.IndexOf(viewModel.SelectedStageItem) + step;
+            if (index >= 0 && index < ranges.Count)
+                RangeMenu.SelectedItem = ranges[index];
+        }
+    }
 }
