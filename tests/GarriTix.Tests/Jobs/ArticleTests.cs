@@ -35,11 +35,14 @@ public class ArticleTests
         Assert.Equal(["Eating well when pregnant", "Packing the hospital bag"], vm.ArticlesList.Single().ArticleItems.Select(a => a.ArticleTitle));
         app.Do("do SelectedTabCommand ArticleTabMenuItems[2]");
         Assert.Equal("Potty training", vm.ArticlesList.Single().ArticleItems.Single().ArticleTitle);
+        app.Do("tap Potty training");
+        Assert.Equal(("ArticleView", "Potty training"), (app.Page, app.Vm<ArticleViewModel>().PageTitle));
+        app.Do("back");
 
         app.Do("set SearchQuery bag");
         app.Do("do SearchCommand");
         Assert.Equal((false, "Packing the hospital bag"), (vm.IsBrowserMode, vm.ArticleHitList.Single().Title));
-        app.Do("do ShowArticleCommand ArticleHitList[0]");
+        app.Do("tap Packing the hospital bag");
         Assert.Equal(("ArticleView", "Packing the hospital bag"), (app.Page, app.Vm<ArticleViewModel>().PageTitle));
     }
 
@@ -53,6 +56,8 @@ public class ArticleTests
         Assert.Contains("Join the diaper club", html);
         Assert.Contains("<a href=\"relatedarticle:-2\"", html);
         Assert.Contains("<h2>PACKING THE HOSPITAL BAG</h2>", html);
+        app.Do("tap Speak");
+        People.Saw(app, "SPEAK sv-SE: <p>Eat varied food. Avoid raw fish.</p>");
 
         app.Do("do ShowShareCommand");
         People.Saw(app, $"SHARE Share: {app.Backend.Urls.First()}/site/a/1");

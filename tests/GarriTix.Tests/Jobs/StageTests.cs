@@ -1,4 +1,5 @@
 using GarriTix.Tests.App;
+using Microsoft.Maui.Controls;
 using GarriTix.ViewModels.Settings;
 using GarriTix.ViewModels.Stage;
 using Xunit;
@@ -8,11 +9,12 @@ namespace GarriTix.Tests.Jobs;
 [Collection("App")]
 public class StageTests
 {
-    // Anna is due in 100 days: day 180 of 280, week 25.
+    // Anna is due in 100 days: day 180 of 280, week 25; Lisa is 5 months old.
     [Fact]
     public void J11_StagesTabShowsTheCurrentWeekAndAnyWeekTapped()
     {
         using var app = AppSession.StartLoggedIn();
+        app.AddChild("Lisa", 5);
         app.Tab("Stages");
         var vm = app.Vm<StagesViewModel>();
         var header = vm.StagePage.StageHeader;
@@ -24,6 +26,18 @@ public class StageTests
         Assert.False(vm.AllowStageShare);
         app.Do("do ShareArticleCommand");
         Assert.Contains(app.Host.Lines, l => l.StartsWith("SHARE Share: ") && l.EndsWith("/site/stages/1/10"));
+
+        app.Do("tap NextStageLabel");
+        Assert.Equal("Week 11", vm.StagePage.Section_Info[0].SectionTitle);
+        app.Do("tap PreviousStageLabel");
+        app.Do("tap PreviousStageLabel");
+        Assert.Equal(("Week 9", 9), (vm.StagePage.Section_Info[0].SectionTitle, vm.SelectedStageItem.StageNumber));
+
+        app.Do("set SelectedChild Children[1]");
+        var month = app.Host.Run(() => app.Host.CurrentPage.FindByName<Label>("ChildStageLabel"));
+        Assert.Equal(("Lisa", "Month 5", true), (vm.StagePage.Section_Info[0].SectionSubTitle, month.Text, month.IsVisible));
+        app.Do("tap NextStageLabel");
+        Assert.Equal(("Month 6", "Month 6"), (vm.StagePage.Section_Info[0].SectionTitle, month.Text));
     }
 
     [Fact]

@@ -67,7 +67,7 @@ public class StoryTests
     [Fact]
     public void J23_FeedShowsFamilyAndFriendsPostsAndTheClubsContent()
     {
-        var (app, _, boPost, _) = Feed();
+        var (app, bo, boPost, _) = Feed();
         using var _app = app;
         var vm = app.Vm<StoryViewModel>();
         Assert.Equal(["Anna's own post", "Bo's first post"], vm.StoryItemsList.Take(2).Select(i => i.Text));
@@ -80,6 +80,18 @@ public class StoryTests
         app.Do("back");
         app.Do($"do CampaignTappedCommand StoryItemsList[{People.Index(app, i => i.StoryType == "offer")}]");
         Assert.Equal(("OffersAndBenefitsDetailsView", "20% off diapers"), (app.Page, app.Vm<ViewModels.OffersBenefits.OffersAndBenefitsDetailsViewModel>().OfferDetails.Heading));
+
+        // Scrolled to its end, the feed loads its next page (ten a page).
+        app.Do("back");
+        for (var i = 1; i <= 15; i++)
+            People.Post(app, bo, $"Bo's post {i}", 10 + i);
+        app.Do("do RefreshCommand");
+        Assert.Equal(10, vm.StoryItemsList.Count);
+        app.Do("scroll NewsListView");
+        Assert.Equal(20, vm.StoryItemsList.Count);
+        app.Do("scroll NewsListView");
+        Assert.Equal(23, vm.StoryItemsList.Select(i => i.CursorId).Distinct().Count());
+        Assert.Equal(15, vm.StoryItemsList.Count(i => i.Text.StartsWith("Bo's post")));
     }
 
     [Fact]

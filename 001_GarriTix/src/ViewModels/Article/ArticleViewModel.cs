@@ -503,7 +503,10 @@ public class ArticleViewModel : BaseViewModel
                 Locale = locale
             };
 
-            await TextToSpeech.Default.SpeakAsync(Article.DetailInformation, options, cts.Token);
+            // An article opened by its id (the feed) or as a related article is a RelatedArticle,
+            // whose Body is the text that DetailInformation holds for an Article.
+            var text = string.IsNullOrEmpty(Article.DetailInformation) ? RelatedArticle.Body : Article.DetailInformation;
+            await TextToSpeech.Default.SpeakAsync(text, options, cts.Token);
         }
         else
         {
