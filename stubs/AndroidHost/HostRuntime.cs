@@ -208,12 +208,15 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
         new[] { root }.Concat(((IVisualTreeElement)root).GetVisualChildren().OfType<Element>().SelectMany(Tree));
 
     // By x:Name (the page's or a control's name scope), StyleId/AutomationId, else by its Text.
+    // On screen: neither it nor a parent is hidden.
+    static bool Shown(Element e) => e is not VisualElement { IsVisible: false } && (e.Parent == null || Shown(e.Parent));
+
     static Element Find(Page page, string key)
     {
         var all = Tree(page).ToList();
         return all.Select(e => NameScope.GetNameScope(e)?.FindByName(key) as Element).FirstOrDefault(e => e != null)
             ?? all.FirstOrDefault(e => e.StyleId == key || e.AutomationId == key)
-            ?? all.FirstOrDefault(e => string.Equals((Prop(e.GetType(), "Text")?.GetValue(e) as string)?.Trim(), key, StringComparison.OrdinalIgnoreCase))
+            ?? all.Where(Shown).Concat(all).FirstOrDefault(e => string.Equals((Prop(e.GetType(), "Text")?.GetValue(e) as string)?.Trim(), key, StringComparison.OrdinalIgnoreCase))
             ?? throw new HostError($"no element \"{key}\" on {page.GetType().Name}");
     }
 
@@ -289,7 +292,13 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
             _ = shell.GoToAsync("//" + tab.Route);
             return;
         }
-        for (var e = Find(page, key); e != null && e != page.Parent; e = e.Parent)
+        var found = Find(page, key);
+        if (!Shown(found))
+        {
+            Emit($"tap: {key} is not on screen");
+            return;
+        }
+        for (var e = found; e != null && e != page.Parent; e = e.Parent)
         {
             if (e is VisualElement { IsEnabled: false })
             {
