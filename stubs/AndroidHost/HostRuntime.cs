@@ -129,6 +129,7 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
             case "set": Set(page.BindingContext, args[0], rest[args[0].Length..].Trim()); break;
             case "tap": Tap(page, rest); break;
             case "touch": Touch(page, args); break;
+            case "scroll": Scroll(page, rest); break;
             case "back": if (!((IWindow)Window).BackButtonClicked()) Emit("back: not handled, the app would close"); break;
             case "answer": Answer(rest); break;
             case "sleep": ((IWindow)Window).Deactivated(); ((IWindow)Window).Stopped(); break;
@@ -207,12 +208,15 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
         new[] { root }.Concat(((IVisualTreeElement)root).GetVisualChildren().OfType<Element>().SelectMany(Tree));
 
     // By x:Name (the page's or a control's name scope), StyleId/AutomationId, else by its Text.
+    // On screen: neither it nor a parent is hidden.
+    static bool Shown(Element e) => e is not VisualElement { IsVisible: false } && (e.Parent == null || Shown(e.Parent));
+
     static Element Find(Page page, string key)
     {
         var all = Tree(page).ToList();
         return all.Select(e => NameScope.GetNameScope(e)?.FindByName(key) as Element).FirstOrDefault(e => e != null)
             ?? all.FirstOrDefault(e => e.StyleId == key || e.AutomationId == key)
-            ?? all.FirstOrDefault(e => string.Equals((Prop(e.GetType(), "Text")?.GetValue(e) as string)?.Trim(), key, StringComparison.OrdinalIgnoreCase))
+            ?? all.Where(Shown).Concat(all).FirstOrDefault(e => string.Equals((Prop(e.GetType(), "Text")?.GetValue(e) as string)?.Trim(), key, StringComparison.OrdinalIgnoreCase))
             ?? throw new HostError($"no element \"{key}\" on {page.GetType().Name}");
     }
 
@@ -274,7 +278,9 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
         var dot = path.LastIndexOf('.');
         var target = dot < 0 ? context : Resolve(context, path[..dot]);
         var prop = Prop(target.GetType(), path[(dot + 1)..]) ?? throw new HostError($"set: no property {path}");
-        prop.SetValue(target, Convert(text, prop.PropertyType));
+        object found = null;
+        var item = !prop.PropertyType.IsValueType && prop.PropertyType != typeof(string) && text != "null" && TryResolve(context, text, out found); // a property path: an item of a list
+        prop.SetValue(target, item ? found ?? throw new HostError($"set: no {text}") : Convert(text, prop.PropertyType));
     }
 
     void Tap(Page page, string key)
@@ -286,7 +292,13 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
             _ = shell.GoToAsync("//" + tab.Route);
             return;
         }
-        for (var e = Find(page, key); e != null && e != page.Parent; e = e.Parent)
+        var found = Find(page, key);
+        if (!Shown(found))
+        {
+            Emit($"tap: {key} is not on screen");
+            return;
+        }
+        for (var e = found; e != null && e != page.Parent; e = e.Parent)
         {
             if (e is VisualElement { IsEnabled: false })
             {
@@ -308,6 +320,20 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
             }
         }
         Emit($"tap: nothing to tap at {key}");
+    }
+
+    // A finger flings a list to its end: the platform reports the last items as visible (Scrolled), and the remaining-items threshold when it is set.
+    static void Scroll(Page page, string key)
+    {
+        if (Find(page, key) is not ItemsView list)
+            throw new HostError($"scroll: {key} is not a list");
+        var count = list.ItemsSource?.Cast<object>().Count() ?? 0;
+        if (count == 0)
+            throw new HostError($"scroll: {key} is empty");
+        var first = Math.Max(0, count - 3);
+        list.SendScrolled(new ItemsViewScrolledEventArgs { VerticalDelta = 1, FirstVisibleItemIndex = first, CenterItemIndex = (first + count - 1) / 2, LastVisibleItemIndex = count - 1 });
+        if (list.RemainingItemsThreshold >= 0) // the last item is in view, so the threshold is reached
+            list.SendRemainingItemsThresholdReached();
     }
 
     void Touch(Page page, string[] args)
