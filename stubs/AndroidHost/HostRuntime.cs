@@ -43,6 +43,7 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
     public void Start(Func<MauiApp> create, string dataDir)
     {
         Directory.CreateDirectory(dataDir);
+        HostTrust.Install();
         console = Console.Out;
         Console.SetOut(new LineWriter(Emit));
         ui = new HostDispatcher { OnError = Error, AfterEach = Sync };

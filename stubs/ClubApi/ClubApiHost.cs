@@ -1,4 +1,5 @@
 // Stand-in for the club's backend: host setup, shared helpers, backend status and the web pages the mails link to.
+using System.Security.Cryptography.X509Certificates;
 using System.Text.Json;
 using System.Text.Json.Nodes;
 using System.Text.Json.Serialization;
@@ -13,6 +14,8 @@ public sealed class Req(HttpContext c, JsonNode body, Store st)
     public Member Me => (Member)C.Items["me"];
     public Family Fam => st.Fam(Me);
     public string B => $"{C.Request.Scheme}://{C.Request.Host}/";
+    // Media and files go out on the https address, as phones download them over https only.
+    public string M => st.MediaBase;
     public JsonNode Seed => st.Seed(B);
     public string Q(string k) => C.Request.Query.TryGetValue(k, out var v) ? v.ToString() : null;
     public int QI(string k) => int.TryParse(Q(k), out var i) ? i : 0;
@@ -22,15 +25,18 @@ public sealed class Req(HttpContext c, JsonNode body, Store st)
 
 public static partial class ClubApiHost
 {
-    public const string DefaultUrl = "http://127.0.0.1:5080";
+    public const string DefaultUrl = "http://127.0.0.1:5080", DefaultHttpsUrl = "https://127.0.0.1:5443";
+    // Self-signed for 127.0.0.1 and localhost; the host stand-in trusts it as a phone trusts the club's.
+    public static X509Certificate2 Certificate() =>
+        X509CertificateLoader.LoadPkcs12(File.ReadAllBytes(Path.Combine(AppContext.BaseDirectory, "clubapi.pfx")), null);
     static readonly JsonSerializerOptions Opts = new(JsonSerializerDefaults.Web) { DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull, IncludeFields = true };
     static readonly byte[] Png = Convert.FromBase64String("iVBORw0KGgoAAAANSUhEUgAAAAEAAAABCAYAAAAfFcSJAAAADUlEQVR42mP8/5+hHgAHggJ/PchI7wAAAABJRU5ErkJggg==");
     // Paths (ends) the real service answers without a login token.
     static readonly string[] Anon = { "members/login", "members/register", "members/isactivated", "members/forgotpassword", "members/registrationchangeemail", "v1/epicontent", "members/unregisterdevice" };
 
-    public static async Task<WebApplication> StartAsync(string url)
+    public static async Task<WebApplication> StartAsync(string url, string httpsUrl)
     {
-        var app = Build(new[] { "--urls", url });
+        var app = Build(new[] { "--urls", url, "--HttpsUrl", httpsUrl });
         await app.StartAsync();
         return app;
     }
@@ -39,12 +45,20 @@ public static partial class ClubApiHost
     {
         // No watching of settings files: every test starts a stand-in, and file watchers are limited per user.
         var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = [.. args, "--hostBuilder:reloadConfigOnChange=false"], ContentRootPath = AppContext.BaseDirectory });
-        if (string.IsNullOrEmpty(builder.Configuration["urls"])) builder.WebHost.UseUrls(DefaultUrl);
+        var cfg = builder.Configuration;
+        builder.WebHost.UseUrls(cfg["urls"] is { Length: > 0 } urls ? urls : DefaultUrl, cfg["HttpsUrl"] ?? DefaultHttpsUrl);
+        builder.WebHost.ConfigureKestrel(k => k.ConfigureHttpsDefaults(h => h.ServerCertificate = Certificate()));
         builder.Logging.AddFilter("Microsoft.AspNetCore", LogLevel.Warning);
         using var seed = new StreamReader(typeof(ClubApiHost).Assembly.GetManifestResourceStream("seed.json")!);
-        var st = new Store(seed.ReadToEnd());
+        // The operator's switches, set at start (--ServiceModeType=1 ...).
+        var st = new Store(seed.ReadToEnd())
+        {
+            ServiceModeType = cfg.GetValue("ServiceModeType", 0), ServiceMessage = cfg["ServiceMessage"] ?? "", ServiceMessageId = cfg.GetValue("ServiceMessageId", 0),
+            MinAppVersion = cfg["MinAppVersion"] ?? "1.0.0", Reconsent = cfg.GetValue("Reconsent", false)
+        };
         builder.Services.AddSingleton(st);
         var app = builder.Build();
+        app.Lifetime.ApplicationStarted.Register(() => st.MediaBase = app.Urls.First(u => u.StartsWith("https")).TrimEnd('/') + "/");
 
         // One request at a time: the state is plain collections.
         app.Use(async (c, next) =>
@@ -55,7 +69,7 @@ public static partial class ClubApiHost
 
         app.MapGet("/api/backendstatus", (HttpContext c) => J(new
         {
-            seviceModeOn = st.ServiceModeType > 0, seviceModeType = st.ServiceModeType, modulesAndFunctions = 127, photobookPrice = 2000, headerTitle = st.ServiceModeType > 0 ? "Service" : "", seviceMessage = st.ServiceMessage, backendVersion = 2,
+            seviceModeOn = st.ServiceModeType > 0, seviceModeType = st.ServiceModeType, modulesAndFunctions = 127, photobookPrice = 2000, headerTitle = st.ServiceModeType > 0 ? "Service" : "", seviceMessage = st.ServiceMessage, oneTimeMessageId = st.ServiceMessageId, backendVersion = 2,
             apiUrl = new Req(c, null, st).B, siteUrl = new Req(c, null, st).B + "site/", apim = "stand-in", marketKey = c.Request.Query["country"].ToString(),
             minAppVersion = st.MinAppVersion, latestAppVersion = "4.1.0"
         }));
@@ -84,6 +98,12 @@ public static partial class ClubApiHost
     static void MapPages(WebApplication app, Store st)
     {
         app.MapGet("/media/{name}", (string name) => Results.File(st.Media.TryGetValue(name, out var d) ? d : Png, name.EndsWith(".png") ? "image/png" : "image/jpeg"));
+        app.MapGet("/reconsent/{token}", (string token) =>
+        {
+            if (!st.MailTokens.Remove(token, out var t) || !st.Members.TryGetValue(t.User, out var m)) return Page("This link is no longer valid.", 404);
+            m.Reconsent = false;
+            return Page($"Thank you, {m.First}! You have accepted the new membership terms. Go back to the app.");
+        });
         app.MapGet("/confirm/{token}", (string token) =>
         {
             if (!st.MailTokens.Remove(token, out var t) || !st.Members.TryGetValue(t.User, out var m)) return Page("This link is no longer valid.", 404);

@@ -34,7 +34,7 @@ public static partial class ClubApiHost
             return J(new
             {
                 childStageType = type, stageUnitType = I(s, "unit"), stageNumber = n, isCurrentStage = k != null && StageOf(k, s) == n, external_url = $"{x.B}site/stages/{type}/{n}",
-                shareImages = new { imageUrlColored = $"{x.B}media/polaroid-color.png", imageUrlBlackAndWhite = $"{x.B}media/polaroid-bw.png" },
+                shareImages = new { imageUrlColored = $"{x.M}media/polaroid-color.png", imageUrlBlackAndWhite = $"{x.M}media/polaroid-bw.png" },
                 stageHeader = new { imageUrl = S(s, "image"), videoUrl = S(s, "video"), stageNumber = n, week = days / 7, day = days % 7, pregnancyDaysLeft = 280 - days, pregnancyPassedPercentage = days * 100 / 280 },
                 section_Info = s["sections"]!.AsArray().Select(t => new { sectionTitle = Fill(t, "title"), sectionSubTitle = Fill(t, "sub"), sectionText = Fill(t, "text") }),
                 articles = Articles(x).Where(a => I(a, "category") == type).Select(ArticleView)
@@ -182,7 +182,7 @@ public static partial class ClubApiHost
             if (x.R?["Pages"] is not JsonArray { Count: > 0 } pages) return Err(400, "A photo book needs pages.");
             var id = st.NewId();
             var book = new JsonObject { ["PhotoBookId"] = id, ["LastModifiedDate"] = DateTime.Now, ["HasPlacedOrder"] = false, ["BookTemplateType"] = x.I("BookTemplateType") };
-            book["Pages"] = new JsonArray(pages.Select(p => SavePage(st, new JsonObject { ["PhotoBookPageId"] = st.NewId(), ["PhotobookRefId"] = id }, p, x.B)).ToArray());
+            book["Pages"] = new JsonArray(pages.Select(p => SavePage(st, new JsonObject { ["PhotoBookPageId"] = st.NewId(), ["PhotobookRefId"] = id }, p, x.M)).ToArray());
             Books(st, x.Me).Add(book);
             return J(book);
         });
@@ -194,7 +194,7 @@ public static partial class ClubApiHost
             if (page == null && x.I("PhotoBookPageId") != 0) return Gone("page");
             if (page == null) pages.Add(page = new JsonObject { ["PhotoBookPageId"] = st.NewId(), ["PhotobookRefId"] = I(book, "PhotoBookId") });
             book["LastModifiedDate"] = DateTime.Now;
-            return J(SavePage(st, page, x.R, x.B));
+            return J(SavePage(st, page, x.R, x.M));
         });
         post("v2/photobook/RemovePhotobook", x => Books(st, x.Me).RemoveAll(b => I(b, "PhotoBookId") == x.QI("photobookId")) > 0 ? Bool() : Gone("photo book"));
         put("v2/photobook/ChangePageOrder", x =>
@@ -227,7 +227,7 @@ public static partial class ClubApiHost
             if (x.I("FileSize") != ms.Length) return Err(400, $"Received {ms.Length} bytes, expected {x.I("FileSize")}.");
             var name = $"order{x.I("photobookId")}-{(Bo(x.R, "IsCoverPage") ? "cover" : "pages")}.pdf";
             st.Media[name] = ms.ToArray();
-            Console.WriteLine($"UPLOAD {x.B}media/{name} ({ms.Length} bytes)");
+            Console.WriteLine($"UPLOAD {x.M}media/{name} ({ms.Length} bytes)");
             return Bool();
         });
     }

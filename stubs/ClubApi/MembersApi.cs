@@ -15,7 +15,7 @@ public static partial class ClubApiHost
             if (NewEmail(st, email) is { } e) return e;
             if (pw is not { Length: >= 6 }) return Err(400, "The password needs at least 6 characters.");
             if (!Bo(x.R, "AgreeToTerms")) return Err(400, "You need to accept the membership terms.");
-            var m = new Member { Id = st.NewId(), ProfileId = st.NewId(), Email = email, Password = pw, First = x.S("Firstname") ?? "", Last = x.S("Lastname") ?? "", Phone = x.S("CellPhone") ?? "" };
+            var m = new Member { Id = st.NewId(), ProfileId = st.NewId(), Email = email, Password = pw, First = x.S("Firstname") ?? "", Last = x.S("Lastname") ?? "", Phone = x.S("CellPhone") ?? "", Reconsent = st.Reconsent };
             st.Members[m.Id] = m;
             st.NewFamily(m);
             st.Mail(email, $"confirm {x.B}confirm/{st.MailToken(m.Id, "confirm")}");
@@ -41,7 +41,7 @@ public static partial class ClubApiHost
             return Done("We have sent you an e-mail.");
         });
         get("v1/members/getmemberdetails", x => J(st.Details(x.Me)));
-        get("v1/members/isreconsentrequired", x => J(x.Me.Reconsent ? new { isReconsentRequired = true, message = "Our membership terms have changed. Please read and accept them.", reconsentUrl = $"{x.B}site/reconsent" }
+        get("v1/members/isreconsentrequired", x => J(x.Me.Reconsent ? new { isReconsentRequired = true, message = "Our membership terms have changed. Please read and accept them.", reconsentUrl = $"{x.B}reconsent/{st.MailToken(x.Me.Id, "reconsent")}" }
             : new { isReconsentRequired = false, message = "", reconsentUrl = "" }));
         get("v1/getuseractivity", x => { x.Me.LastActivity = DateTime.Now; return Bool(); });
         get("v1/members/singlesignon", x => string.IsNullOrEmpty(x.Q("pageName")) ? Err(400, "pageName is missing.") : J(new
@@ -112,7 +112,7 @@ public static partial class ClubApiHost
         patch("v1/settings/updateaccountdetails", x =>
         {
             var m = x.Me;
-            (m.Image, m.First, m.Last) = (st.SaveImage(x.S("Image"), x.B, m.Image), x.Q("firstName") is { Length: > 0 } f ? f : m.First, x.Q("lastName") is { Length: > 0 } l ? l : m.Last);
+            (m.Image, m.First, m.Last) = (st.SaveImage(x.S("Image"), x.M, m.Image), x.Q("firstName") is { Length: > 0 } f ? f : m.First, x.Q("lastName") is { Length: > 0 } l ? l : m.Last);
             return Done();
         });
         post("v1/settings/updatecontactdetails", x =>
@@ -161,7 +161,7 @@ public static partial class ClubApiHost
             if (x.Fam.Kids.FirstOrDefault(k => k.ProfileId == x.I("FamilyProfileId")) is not { } k) return Gone("family member");
             if (!string.IsNullOrWhiteSpace(x.S("Name"))) k.Name = x.S("Name");
             if (Dt(x.R, "BirthDate") is var d && d != DateTime.MinValue) k.BirthDate = d;
-            k.Image = Bo(x.R, "RemoveProfileImage") ? "" : st.SaveImage(S(x.R["Media"], "Image"), x.B, k.Image);
+            k.Image = Bo(x.R, "RemoveProfileImage") ? "" : st.SaveImage(S(x.R["Media"], "Image"), x.M, k.Image);
             if (k.ChildId == 1000 && !Bo(x.R, "IsPregnancy")) k.ChildId = st.NewId(); // the child is born
             return Done();
         });
@@ -170,7 +170,7 @@ public static partial class ClubApiHost
         post("v1/settings/setfamilybackground", x =>
         {
             if (string.IsNullOrEmpty(x.S("Image"))) return Err(400, "The image is missing.");
-            x.Fam.Image = st.SaveImage(x.S("Image"), x.B) + "?404=default"; // the app offers removal only for an address with a fallback
+            x.Fam.Image = st.SaveImage(x.S("Image"), x.M) + "?404=default"; // the app offers removal only for an address with a fallback
             return J(Store.FamilyView(x.Fam));
         });
         del("v1/settings/deletefamilybackground", x => { x.Fam.Image = ""; return Done(); });

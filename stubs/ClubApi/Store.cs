@@ -45,15 +45,19 @@ public class Store(string seedText)
     public readonly Dictionary<string, (int User, string Token)> Devices = new();
     public readonly HashSet<string> UsedCodes = new();
     public readonly DateTime Started = Now();
-    // What the backend status answers: maintenance (1 blocks, 2 tells once) and the lowest app version allowed.
-    public int ServiceModeType;
+    // What the backend status answers: maintenance (1 blocks, 2 tells once per message id) and the lowest app version allowed;
+    // whether new members must accept changed terms. Set at start from the settings.
+    public int ServiceModeType, ServiceMessageId;
     public string ServiceMessage = "", MinAppVersion = "1.0.0";
+    public bool Reconsent;
+    // The https address (with a slash) that media and file addresses use.
+    public string MediaBase;
     readonly Dictionary<string, JsonNode> seeds = new();
     int next = 100;
 
     public static DateTime Now() => new(DateTime.Now.Ticks / TimeSpan.TicksPerSecond * TimeSpan.TicksPerSecond);
     public int NewId() => ++next;
-    public JsonNode Seed(string b) => seeds.TryGetValue(b, out var s) ? s : seeds[b] = JsonNode.Parse(seedText.Replace("{base}", b), null, new() { CommentHandling = System.Text.Json.JsonCommentHandling.Skip });
+    public JsonNode Seed(string b) => seeds.TryGetValue(b, out var s) ? s : seeds[b] = JsonNode.Parse(seedText.Replace("{base}media/", MediaBase + "media/").Replace("{base}", b), null, new() { CommentHandling = System.Text.Json.JsonCommentHandling.Skip });
     public void Mail(string to, string text)
     {
         lock (Mails) Mails.Add($"MAIL to {to}: {text}");

@@ -125,7 +125,7 @@ public static partial class ClubApiHost
     {
         var medias = (x.R?["StoryPostMedias"] as JsonArray ?? new()).ToList();
         var media = p.Media.Where(m => !medias.Any(n => I(n, "Status") == 1 && S(n, "MediaFileId") == m.Id))
-            .Concat(medias.Where(n => I(n, "Status") != 1 && S(n, "Image") is { Length: > 0 }).Select(n => (Id: st.NewId().ToString(), Url: st.SaveImage(S(n, "Image"), x.B)))).ToList();
+            .Concat(medias.Where(n => I(n, "Status") != 1 && S(n, "Image") is { Length: > 0 }).Select(n => (Id: st.NewId().ToString(), Url: st.SaveImage(S(n, "Image"), x.M)))).ToList();
         if (string.IsNullOrWhiteSpace(x.S("Text")) && media.Count == 0 && x.I("MilestoneId") == 0) return Err(400, "Write something or add a photo.");
         var ids = st.Members.Values.Where(m => m.FamilyId == p.FamilyId).Select(m => m.ProfileId).Concat(x.Fam.Kids.Select(k => k.ProfileId)).ToList();
         (p.Text, p.Subject, p.Media, p.MilestoneId) = (x.S("Text") ?? "", x.S("Subject") ?? "", media, x.I("MilestoneId"));

@@ -30,7 +30,7 @@ public sealed class AppSession : IDisposable
         var url = "http://127.0.0.1:9/";
         if (backendRunning)
         {
-            session.Backend = ClubApiHost.StartAsync("http://127.0.0.1:0").GetAwaiter().GetResult();
+            session.Backend = ClubApiHost.StartAsync("http://127.0.0.1:0", "https://127.0.0.1:0").GetAwaiter().GetResult();
             url = session.Backend.Urls.First().TrimEnd('/') + "/";
         }
         session.Host.Start(() =>

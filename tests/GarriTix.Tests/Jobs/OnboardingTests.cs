@@ -203,8 +203,9 @@ public class OnboardingTests
         Assert.StartsWith("ALERT : Our membership terms have changed", app.Host.OpenDialog);
         app.Do("answer Ok");
         Assert.Equal("ReconsentView", app.Page);
-        Assert.Contains(app.Host.Lines, l => l.StartsWith("OPEN ") && l.Contains("/site/reconsent"));
-        m.Reconsent = false; // accepted on the web page
+        var page = app.Host.Lines.Single(l => l.StartsWith("OPEN ") && l.Contains("/reconsent/"))[5..];
+        using (var browser = new HttpClient())
+            Assert.Contains("You have accepted the new membership terms", browser.GetStringAsync(page).Result);
         app.Do("sleep");
         app.Do("resume");
         Assert.Equal("StoryView", app.Page);
