@@ -25,7 +25,7 @@ public class PhotoBookTests
     }
 
     // A book as the app stores it: front cover, photo pages in the given format, back cover; a finished book has a photo on every
-    // page, also in the phone's cache (made on this phone: the app downloads images over https only, the stand-in is http).
+    // page, which the phone downloads from the stand-in's https address.
     static Action<AppSession> Book(string title, bool finished = false, bool ordered = false, ImageFormatType format = ImageFormatType.Square) => app =>
     {
         var (st, id) = (app.Store, app.Store.NewId());
@@ -43,8 +43,7 @@ public class PhotoBookTests
                 {
                     var name = $"b{id}p{n}{key}.jpg";
                     st.Media[name] = Jpeg(1800, 1800);
-                    File.WriteAllBytes(Path.Combine(EvriLia.Shared.BramezoGlobals.PrivMediaFolder(), name), st.Media[name]);
-                    (page[key], page[key + "CacheName"]) = (app.Backend.Urls.First() + "/media/" + name, name);
+                    (page[key], page[key + "CacheName"]) = (st.MediaBase + "media/" + name, name);
                 }
             pages.Add(page);
         }
@@ -89,10 +88,12 @@ public class PhotoBookTests
     [Fact]
     public void J40_TabsSplitTheMembersBooksIntoOngoingAndOrdered()
     {
-        using var app = OnPhotoBookTab(Book("Our summer"), Book("First year", ordered: true));
+        using var app = OnPhotoBookTab(Book("Our summer", finished: true), Book("First year", ordered: true));
         Assert.Equal("MyProductsView", app.Page);
         var vm = app.Vm<MyProductsViewModel>();
         Assert.Equal(["Our summer"], vm.PhotoBooks.Select(b => b.Title));
+        var cover = (string)app.Store.Books[app.Member.Id][0]["Pages"]![0]!["ImageCacheName"];
+        Assert.Equal(app.Store.Media[cover], File.ReadAllBytes(Path.Combine(EvriLia.Shared.BramezoGlobals.PrivMediaFolder(), cover)));
 
         app.Do("do SelectedTabCommand ProductTabMenuItems[2]");
         Assert.Equal(["First year"], vm.PhotoBooks.Select(b => b.Title));
@@ -167,7 +168,7 @@ public class PhotoBookTests
     [Fact]
     public void J42_DuplicatingABookCopiesItsPages()
     {
-        using var app = OnPhotoBookTab(Book("Our summer"));
+        using var app = OnPhotoBookTab(Book("Our summer", finished: true));
         app.Do("do ShowPhotoBookCommand PhotoBooks[0]");
         app.Do("do ExportPhotoBookCommand");
         app.Do("answer Duplicate Photobook");
@@ -175,6 +176,8 @@ public class PhotoBookTests
         var books = app.Store.Books[app.Member.Id];
         Assert.Equal(2, books.Count);
         Assert.Equal(22, books[1]["Pages"]!.AsArray().Count);
+        byte[] Photo(JsonNode book) => app.Store.Media[(string)book["Pages"]!.AsArray().Single(p => (int)p!["PageNumber"]! == 2)!["ImageCacheName"]];
+        Assert.Equal(Photo(books[0]), Photo(books[1]));
     }
 
     [Fact]

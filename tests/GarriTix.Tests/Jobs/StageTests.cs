@@ -36,6 +36,10 @@ public class StageTests
         var holder = app.Vm<ComposeShareViewModel>().StageShareTypeHolder;
         Assert.Equal(("(25+5)", "Week 25", 100, 64), (holder.WeekDayText, holder.WeeksPastText, holder.DaysRemaining, holder.PercentHasPassed));
         Assert.EndsWith("/media/polaroid-bw.png", holder.PolaroidUrlBlackAndWhite);
+        Assert.True(app.Vm<ComposeShareViewModel>().HasLoadedPhoto); // the frames came down over https
+        app.Do("do ChoosePictureColorCommand");
+        app.Do("do ShareVideoCommand");
+        Assert.DoesNotContain(app.Host.Lines, l => l.StartsWith("ERROR") || l.StartsWith("ALERT"));
     }
 
     [Fact]
