@@ -27,6 +27,7 @@ static class HostEssentials
         foreach (var t in new[] { typeof(Launcher), typeof(Browser), typeof(Share), typeof(Email), typeof(Sms), typeof(Clipboard), typeof(MediaPicker), typeof(TextToSpeech) })
             Set(t, "SetDefault", apps);
         Set(typeof(MainThread), "SetCustomImplementation", (Func<bool>)(() => !ui.IsDispatchRequired), (Action<Action>)(a => ui.Dispatch(a)));
+        PlatformPart.Patch();
     }
 
     static void Set(Type type, string method, params object[] args) =>
@@ -175,5 +176,42 @@ static class HostEssentials
             .Select(l => (Locale)typeof(Locale).GetConstructors(System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
                 .First(c => c.GetParameters().Length == 4).Invoke(new object[] { l, l[3..], l, l })));
         public Task SpeakAsync(string text, SpeechOptions options = null, CancellationToken cancelToken = default) => Task.CompletedTask;
+    }
+}
+
+// Essentials' members that only a platform build carries (net10.0's portable build throws for them), given the phone's behaviour with Harmony:
+// the user grants every permission asked for; a picked file opens at its path; its content type comes from its extension.
+static class PlatformPart
+{
+    static readonly HarmonyLib.Harmony harmony = new("AndroidHost.Essentials");
+
+    public static void Patch()
+    {
+        if (HarmonyLib.Harmony.HasAnyPatches(harmony.Id))
+            return;
+        var permission = typeof(Permissions.BasePlatformPermission);
+        foreach (var name in new[] { "CheckStatusAsync", "RequestAsync" })
+            Prefix(permission, name, nameof(Granted));
+        Prefix(typeof(FileBase), "PlatformOpenReadAsync", nameof(OpenRead));
+        Prefix(typeof(FileBase), "PlatformGetContentType", nameof(ContentType));
+    }
+
+    static void Prefix(Type type, string name, string prefix) =>
+        harmony.Patch(HarmonyLib.AccessTools.DeclaredMethod(type, name) ?? throw new MissingMethodException(type.Name, name),
+            new HarmonyLib.HarmonyMethod(typeof(PlatformPart), prefix));
+
+    static bool Granted(ref Task<PermissionStatus> __result) { __result = Task.FromResult(PermissionStatus.Granted); return false; }
+
+    static bool OpenRead(FileBase __instance, ref Task<Stream> __result) { __result = Task.FromResult<Stream>(File.OpenRead(__instance.FullPath)); return false; }
+
+    // Android's MIME type map, for the files this app picks and makes.
+    static bool ContentType(string extension, ref string __result)
+    {
+        __result = extension?.TrimStart('.').ToLowerInvariant() switch
+        {
+            "jpg" or "jpeg" => "image/jpeg", "png" => "image/png", "gif" => "image/gif", "webp" => "image/webp", "bmp" => "image/bmp",
+            "heic" => "image/heic", "pdf" => "application/pdf", "mp4" => "video/mp4", "txt" => "text/plain", _ => null
+        };
+        return false;
     }
 }

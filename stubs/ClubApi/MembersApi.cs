@@ -62,14 +62,14 @@ public static partial class ClubApiHost
         patch("v1/members/completeregister", x =>
         {
             if (x.R is JsonArray { Count: > 0 } && CheckKids(x.R) is { } e) return Err(400, e);
-            AddKids(st, x.Fam, x.R as JsonArray ?? new());
+            AddKids(st, x.Fam, x.R as JsonArray ?? new(), x.B);
             if (x.Me.Status == 1) x.Me.Status = 6; // confirmed -> pre-onboarded (the address step is next)
             return J(st.Details(x.Me));
         });
         patch("v1/members/addchildren", x =>
         {
             if (CheckKids(x.R) is { } e) return Err(400, e);
-            AddKids(st, x.Fam, (JsonArray)x.R);
+            AddKids(st, x.Fam, (JsonArray)x.R, x.B);
             return J(st.Details(x.Me));
         });
         patch("v1/members/RegisterAdditionalInfo", x =>
@@ -302,13 +302,13 @@ public static partial class ClubApiHost
     }
 
     // A pregnancy is the family's child with id 1000 (that is how the app tells it apart); a new one replaces the old.
-    static void AddKids(Store st, Family f, JsonArray list)
+    static void AddKids(Store st, Family f, JsonArray list, string b)
     {
         foreach (var k in list)
         {
             var preg = Bo(k, "IsPregnancy");
             if (preg) f.Kids.RemoveAll(x => x.ChildId == 1000);
-            f.Kids.Add(new Kid { ChildId = preg ? 1000 : st.NewId(), ProfileId = st.NewId(), Name = S(k, "ChildName") ?? "", BirthDate = Dt(k, "BirthDate") });
+            f.Kids.Add(new Kid { ChildId = preg ? 1000 : st.NewId(), ProfileId = st.NewId(), Name = S(k, "ChildName") ?? "", BirthDate = Dt(k, "BirthDate"), Image = st.SaveImage(S(k, "Image"), b) });
         }
     }
 }

@@ -80,8 +80,9 @@ public class Store(string seedText)
     public string SaveImage(string base64, string b, string old = "")
     {
         if (string.IsNullOrEmpty(base64) || base64.StartsWith("http")) return string.IsNullOrEmpty(base64) ? old : base64;
-        var name = $"m{NewId()}.jpg";
-        Media[name] = Convert.FromBase64String(base64[(base64.IndexOf(',') + 1)..]);
+        var data = Convert.FromBase64String(base64[(base64.IndexOf(',') + 1)..]);
+        var name = $"m{NewId()}.{(data is [0x89, (byte)'P', ..] ? "png" : "jpg")}";
+        Media[name] = data;
         return $"{b}media/{name}";
     }
 
