@@ -45,9 +45,16 @@ public class FamilyTests
     }
 
     [Fact]
-    public void J54_FamilyBackgroundIsRemoved()
+    public void J54_FamilyBackgroundIsSetAndRemoved()
     {
-        using var app = MoreTab((st, anna) => st.Fam(anna).Image = "http://127.0.0.1/media/m1.jpg?404=default");
+        using var app = MoreTab();
+        app.Do("do MyFamilyViewTapCommand");
+        app.Do("pick " + PhotoBookTests.Picture("us.jpg", PhotoBookTests.Jpeg(1600, 1200)));
+        app.Do("do TakePhotoCommand");
+        app.Do("answer Choose From Library");
+        app.Do("do SaveCommand");
+        Assert.True(app.Store.Media.ContainsKey(app.Store.Fam(Anna(app)).Image.Split('/', '?')[^2]));
+        app.Do("back");
         app.Do("do MyFamilyViewTapCommand");
         app.Do("do TakePhotoCommand");
         app.Do("answer Remove Image");
@@ -68,6 +75,10 @@ public class FamilyTests
         Saw(app, "ALERT Date Error: Please Change Date Of Birth");
         app.Do("answer Ok");
         app.Do("set ChildDate 2024-03-01");
+        app.Do("pick " + PhotoBookTests.Picture("olle.jpg", PhotoBookTests.Jpeg(800, 600)));
+        app.Do("do TakePhotoCommand");
+        app.Do("answer Choose From Library");
+        app.Do("do SaveCommand");
         app.Do("do AddChildCommand");
         Assert.Equal(("MyFamilyView", "Olle"), (app.Page, app.Vm<MyFamilyViewModel>().Children.Single().ChildName));
 
@@ -75,6 +86,7 @@ public class FamilyTests
         app.Do("set Name Olof");
         app.Do("do AddChildCommand");
         Assert.Equal("Olof", Kids(app).Single(k => k.ChildId != 1000).Name);
+        Assert.True(app.Store.Media.ContainsKey(Kids(app).Single(k => k.ChildId != 1000).Image.Split('/')[^1]));
 
         app.Do("do EditChildCommand Children[0]");
         app.Do("do RemoveProfileCommand");

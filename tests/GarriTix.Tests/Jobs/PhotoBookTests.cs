@@ -56,14 +56,14 @@ public class PhotoBookTests
     // A demo tester (the app offers name tags to these members only).
     static void Demo(AppSession app) => app.Host.Run(() => ((GarriTix.Services.IMemberService)app.Host.Services.GetService(typeof(GarriTix.Services.IMemberService))).GetUserDetails().Email = app.Member.Email = "demo.tester01@mail.example");
 
-    static byte[] Jpeg(int width, int height)
+    internal static byte[] Jpeg(int width, int height)
     {
         using var bitmap = new SKBitmap(width, height);
         bitmap.Erase(SKColors.CornflowerBlue);
         return bitmap.Encode(SKEncodedImageFormat.Jpeg, 80).ToArray();
     }
 
-    static string Picture(string name, byte[] data)
+    internal static string Picture(string name, byte[] data)
     {
         var path = Path.Combine(Directory.CreateTempSubdirectory("garritix-pick").FullName, name);
         File.WriteAllBytes(path, data);

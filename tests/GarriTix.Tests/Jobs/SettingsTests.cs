@@ -1,6 +1,7 @@
 using ClubApi;
 using GarriTix.Tests.App;
 using GarriTix.ViewModels.Settings;
+using SkiaSharp;
 using Xunit;
 
 namespace GarriTix.Tests.Jobs;
@@ -32,6 +33,12 @@ public class SettingsTests
     {
         using var app = MoreTab();
         Assert.Equal("Anna Svensson", app.Vm<HamburgerMenuViewModel>().FullName);
+        app.Do("pick " + PhotoBookTests.Picture("me.jpg", PhotoBookTests.Jpeg(1200, 900)));
+        app.Do("do TakePhotoCommand");
+        app.Do("answer Take New Picture");
+        app.Do("do SaveCommand");
+        using (var saved = SKBitmap.Decode(app.Store.Media[Anna(app).Image.Split('/')[^1]]))
+            Assert.Equal(saved.Width, saved.Height);
         app.Do("do YourProfileTapCommand");
         Assert.Equal("YourProfileView", app.Page);
     }

@@ -146,17 +146,28 @@ public class StoryTests
         app.Do("do TextChangeCommand");
         app.Host.Run(() => vm.TaggedFamilyMembers.Add(vm.FamilyMembers.Single(f => f.Title == "Bump")));
         app.Do("do TagSelectedCommand");
+        foreach (var name in new[] { "a.jpg", "b.jpg" })
+        {
+            app.Do("pick " + PhotoBookTests.Picture(name, PhotoBookTests.Jpeg(1200, 900)));
+            app.Do("do AddMediaFromButtonCommand");
+            app.Do("answer Pick Photo");
+        }
         app.Do("do PublishPostCommand");
         People.Saw(app, "TOAST Your Post Has Now Been Published");
         var post = app.Store.Posts.Single();
         var bump = app.Store.Fam(app.Member).Kids.Single().ProfileId;
         Assert.Equal(("StoryView", "Our first ultrasound!", bump, DateTime.Today), (app.Page, post.Text, post.Tags.Single(), post.Date.Date));
+        Assert.Equal(2, post.Media.Count);
 
         app.Do($"do DirectEditCommand StoryItemsList[{Post(app, post)}]");
         app.Do("set PostMessage Our first ultrasound, week 20!");
         app.Do("do TextChangeCommand");
+        app.Do("pick " + PhotoBookTests.Picture("c.jpg", PhotoBookTests.Jpeg(900, 1200)));
+        app.Do("do AddMediaFromButtonCommand");
+        app.Do("answer Pick Photo");
         app.Do("do PublishPostCommand");
         Assert.Equal(("StoryView", "Our first ultrasound, week 20!", bump), (app.Page, post.Text, post.Tags.Single()));
+        Assert.Equal(3, post.Media.Count(m => app.Store.Media.ContainsKey(m.Url.Split('/')[^1])));
     }
 
     [Fact]
