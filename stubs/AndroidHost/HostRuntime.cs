@@ -135,8 +135,11 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
             case "resume": ((IWindow)Window).Resumed(); ((IWindow)Window).Activated(); break;
             case "pick":
                 lock (picks)
+                {
+                    picks.Clear(); // a pick replaces one that no picker took
                     foreach (var file in args)
                         picks.Enqueue(file);
+                }
                 NativeMedia.MediaGallery.QueueFiles(args.Select(Path.GetFullPath).ToArray()); // hook: stubs/Plugins NativeMedia
                 break;
             case "push":

@@ -37,12 +37,15 @@ public static class MediaGallery
 {
     static readonly Queue<string> queued = new();
 
-    // The host picks these files; the next PickAsync returns them (up to its limit).
+    // The host picks these files (in place of any that no pick took); the next PickAsync returns them (up to its limit).
     public static void QueueFiles(params string[] paths)
     {
         lock (queued)
+        {
+            queued.Clear();
             foreach (var path in paths)
                 queued.Enqueue(path);
+        }
     }
 
     public static Task<MediaPickResult> PickAsync(MediaPickRequest request, CancellationToken token = default)

@@ -41,7 +41,7 @@ public class PointShopTests
         return app;
     }
 
-    // What ScanNative opens once the camera is allowed (Permissions never grant on plain net10.0).
+    // The camera page that ScanNative opens, pushed directly.
     static void OpenCamera(AppSession app)
     {
         app.Host.Run(() => Shell.Current.Navigation.PushModalAsync(ServiceHelper.GetService<BarcodeView>()));
@@ -76,7 +76,7 @@ public class PointShopTests
         app.Do("do ValidateInputCommand");
         app.Do("do RegisterBrivanoCodeCommand");
         Assert.Equal("TOAST Your balance has been updated with 100 points", Last(app, "TOAST"));
-        OpenCamera(app);
+        app.Do("do StartScanCommand");
         app.Do("scan GT2000EFGH");
         Assert.Equal("GT2000EFGH", Scanner(app).BrivanoCode.Value);
         app.Do("do RegisterBrivanoCodeCommand");
