@@ -163,4 +163,14 @@ public partial class BaseViewModel : ObservableObject, IBaseViewModel, IQueryAtt
 	public virtual void ApplyQueryAttributes(IDictionary<string, object> query)
 	{
 	}
+
+	// Shell keeps the dictionary a page was opened with and sends it again on every return to the page:
+	// the view model gets its own copy (whole for readers after an await) and Shell's is emptied.
+	void IQueryAttributable.ApplyQueryAttributes(IDictionary<string, object> query)
+	{
+		var values = new Dictionary<string, object>(query);
+		if (!query.IsReadOnly)
+			query.Clear();
+		ApplyQueryAttributes(values);
+	}
 }

@@ -58,8 +58,6 @@ public class MyFriendsProfileViewModel :
                 // key throws KeyNotFoundException.
                 MyFriendsInfo = (Services.ApiService.Models.MyFriends)query["MyFriends"];
                 var friendPosts = await GetUserProfileAsync();
-                // Shell applies the query again on the way back from a post; the list is filled anew.
-                PostItemsList.Clear();
 
                 // Null means no internet or a failed call; an empty response from the catch path
                 // also lands in the else branch because its post list is empty.

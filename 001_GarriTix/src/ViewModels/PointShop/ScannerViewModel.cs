@@ -834,7 +834,5 @@ public class ScannerViewModel : BaseViewModel
 			}
 		}
 		base.ApplyQueryAttributes(query);
-		// Shell keeps these keys and merges them into the next return; each return's keys are read once.
-		query.Clear();
 	}
 }

@@ -4,10 +4,23 @@ using GarriTix.Resources.Translations;
 
 namespace GarriTix.Services.ApiService.Models;
 
-public class ChecklistResponse
+public class ChecklistResponse : ObservableObject
 {
+    private string _title = "";
+
     public int Id { get; set; }
-    public string Title { get; set; } = "";
+
+    // Renamed on the change page; the tasks page shows TitleDisplay.
+    public string Title
+    {
+        get => _title;
+        set
+        {
+            if (SetProperty(ref _title, value))
+                OnPropertyChanged(nameof(TitleDisplay));
+        }
+    }
+
     public string Description { get; set; } = "";
     public string ImageUrl { get; set; } = "";
     public int Fk_checklistTemplateId { get; set; }
