@@ -119,7 +119,7 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
     void Command(string cmd, string rest)
     {
         var args = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        if (args.Length == 0 && cmd is "do" or "set" or "tap" or "touch" or "scan" or "push" or "pick")
+        if (args.Length == 0 && cmd is "do" or "set" or "tap" or "touch" or "type" or "scan" or "push" or "pick")
             throw new HostError($"{cmd}: missing argument");
         var page = CurrentOnScreen();
         switch (cmd)
@@ -129,6 +129,7 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
             case "set": Set(page.BindingContext, args[0], rest[args[0].Length..].Trim()); break;
             case "tap": Tap(page, rest); break;
             case "touch": Touch(page, args); break;
+            case "type": Type(page, rest); break;
             case "back": if (!((IWindow)Window).BackButtonClicked()) Emit("back: not handled, the app would close"); break;
             case "answer": Answer(rest); break;
             case "sleep": ((IWindow)Window).Deactivated(); ((IWindow)Window).Stopped(); break;
@@ -309,6 +310,41 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
         }
         Emit($"tap: nothing to tap at {key}");
     }
+
+    // The keyboard writes the input control's Text from the platform side; the field's bindings carry it on.
+    // The field is found by its x:Name or by a title or placeholder of the control around it (the longest that matches).
+    void Type(Page page, string rest)
+    {
+        var words = rest.Split(' ');
+        for (var n = words.Length; n > 0; n--)
+        {
+            var key = string.Join(' ', words[..n]);
+            var field = Field(page, key);
+            if (field == null)
+                continue;
+            if (!field.IsEnabled || field.IsReadOnly)
+                Emit($"type: {key} takes no input");
+            else
+                ((ITextInput)field).Text = string.Join(' ', words[n..]);
+            return;
+        }
+        throw new HostError($"type: no field {words[0]} on {page.GetType().Name}");
+    }
+
+    static InputView Field(Page page, string key)
+    {
+        var all = Inside(page).ToList();
+        return all.Select(e => NameScope.GetNameScope(e)?.FindByName(key) as Element)
+            .Concat(all.Where(e => e.StyleId == key || e is not Page && e.GetType().GetProperties().Any(p => p.PropertyType == typeof(string) && p.GetIndexParameters().Length == 0
+                && (p.Name.EndsWith("Title") || p.Name.EndsWith("Placeholder")) && Same(p.GetValue(e) as string, key))))
+            .Select(e => e == null ? null : Inside(e).OfType<InputView>().FirstOrDefault())
+            .FirstOrDefault(f => f != null);
+    }
+
+    // The visual tree with a ListView's header and footer (the platform lays these out, not the tree).
+    static IEnumerable<Element> Inside(Element root) =>
+        new[] { root }.Concat(((IVisualTreeElement)root).GetVisualChildren().OfType<Element>()
+            .Concat(root is ListView list ? new[] { list.HeaderElement, list.FooterElement }.Where(e => e != null) : []).SelectMany(Inside));
 
     void Touch(Page page, string[] args)
     {
