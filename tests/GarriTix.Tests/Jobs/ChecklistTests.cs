@@ -62,10 +62,14 @@ public class ChecklistTests
         app.Do("set NewChecklistTitle Names");
         app.Do("do CreateNewUserChecklistCommand");
         app.Do("do OpenChecklistCommand CheckLists[2]");
+        app.Do("type Add New Item Lisa");
+        app.Do("do CreateNewTaskCommand");
         app.Do("do MakeChangesToChecklistCommand");
-        app.Do("set Checklist.Title Baby names");
+        app.Do("type Name Of List Baby names");
         app.Do("do SaveCommand");
         Assert.Equal("Baby names", lists[2].Title);
+        var header = app.Host.Run(() => ((IVisualTreeElement)app.Host.CurrentPage).GetVisualTreeDescendants().OfType<EvriLia.Maui.Controls.TmTitleView>().Single().TitleText);
+        Assert.Equal(("Baby names", "0 of 1 tasks completed"), (header, app.Vm<ChecklistTasksViewModel>().ChecklistTaskDoneStatus));
         app.Do("do MakeChangesToChecklistCommand");
         app.Do("do RemoveChecklistCommand");
         app.Do("answer Delete");

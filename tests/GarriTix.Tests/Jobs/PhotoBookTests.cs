@@ -178,19 +178,25 @@ public class PhotoBookTests
     }
 
     [Fact]
-    public void J43_EditingAPageSavesItsTitleAndFormat()
+    public void J43_EditingAPageSavesItsTextsTemplateAndFormat()
     {
         using var app = OnPhotoBookTab(Book("Our summer", format: ImageFormatType.Landscape));
         app.Do("do ShowPhotoBookCommand PhotoBooks[0]");
         app.Do("do ListItemSelectCommand PagesObservable[4]");
         Assert.Equal("MyProductsPageEditView", app.Page);
 
-        app.Do("set PhotoBookPage.Title At the beach");
+        app.Do("type Text 1 At the beach");
+        app.Do("type Text 3 (valfritt) Sand and sun");
+        app.Do("do ChangeTemplateCommand");
+        app.Do("do ChangeTemplateCommand PagesTypObservable[1]");
+        Assert.Equal("MyProductsPageEditView", app.Page);
         app.Host.Run(() => app.Vm<MyProductsPageEditViewModel>().ImageFormatCommand.Execute(ImageFormatType.Square));
         app.Do("do SaveCommand");
 
-        Assert.Equal("At the beach", (string)StoredPage(app, 4)["Title"]);
-        Assert.Equal((int)ImageFormatType.Square, (int)StoredPage(app, 4)["ImageFormatType"]);
+        var page = StoredPage(app, 4);
+        Assert.Equal(("At the beach", "Sand and sun"), ((string)page["Title"], (string)page["Text"]));
+        Assert.Equal((int)PageTemplateType.EmojiStandard, (int)page["PageTemplateType"]);
+        Assert.Equal((int)ImageFormatType.Square, (int)page["ImageFormatType"]);
     }
 
     [Fact]
