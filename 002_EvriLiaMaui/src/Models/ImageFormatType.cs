@@ -9,7 +9,7 @@ public enum ImageFormatType {
     Portrait = 3,
     FullScreen = 4,
     Fullscreen = FullScreen,
-    Image = 5,
+    Image = FullScreen,
     ImageAndTitle = 6,
     Title = 7,
     TitleAndText = 8,
