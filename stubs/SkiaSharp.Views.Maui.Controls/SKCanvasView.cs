@@ -13,11 +13,13 @@ public class SKCanvasView : View
     public event EventHandler<SKPaintSurfaceEventArgs> PaintSurface;
     public event EventHandler<SKTouchEventArgs> Touch;
 
-    // No layout pass runs without a screen, so the requested size stands in for an unset one.
+    // No layout pass runs without a screen, so the requested size stands in for an unset one. The surface
+    // is in pixels, the view's size times the display density, as the platform's view makes it.
     public void InvalidateSurface()
     {
-        var width = (int)(Width > 0 ? Width : WidthRequest);
-        var height = (int)(Height > 0 ? Height : HeightRequest);
+        var density = DeviceDisplay.Current.MainDisplayInfo.Density;
+        var width = (int)((Width > 0 ? Width : WidthRequest) * density);
+        var height = (int)((Height > 0 ? Height : HeightRequest) * density);
         if (width <= 0 || height <= 0)
             return;
         var info = new SKImageInfo(width, height);
