@@ -103,13 +103,18 @@ public class PhotoBookTests
     public void J41_CreatingABookUploadsThePickedPhotosToItsPages()
     {
         using var app = OnPhotoBookTab();
-        CreateBook(app, "Our first year", Picture("a.jpg", Jpeg(2000, 2000)), Picture("b.jpg", Jpeg(2400, 1600)));
+        CreateBook(app, "Our first year", Picture("a.jpg", Jpeg(2000, 2000)), Picture("b.jpg", Jpeg(2400, 1800)), Picture("c.jpg", Jpeg(1800, 2400)));
 
         Assert.Equal("MyProductsEditView", app.Page);
         Assert.Equal("Our first year", (string)StoredPage(app, 1)["Title"]);
-        Assert.StartsWith("http", (string)StoredPage(app, 2)["Image"]);
-        Assert.StartsWith("http", (string)StoredPage(app, 3)["Image"]);
-        Assert.Equal("", (string)StoredPage(app, 4)["Image"]);
+        foreach (var n in new[] { 2, 3, 4 })
+        {
+            Assert.StartsWith("https", (string)StoredPage(app, n)["Image"]);
+            using var thumbnail = SKBitmap.Decode(app.Store.Media[(string)StoredPage(app, n)["PageThumbnailCacheName"]]);
+            var c = thumbnail.GetPixel(thumbnail.Width / 2, thumbnail.Height / 2);
+            Assert.True(Math.Abs(c.Red - SKColors.CornflowerBlue.Red) + Math.Abs(c.Blue - SKColors.CornflowerBlue.Blue) < 16, $"page {n}: {c}");
+        }
+        Assert.Equal("", (string)StoredPage(app, 5)["Image"]);
     }
 
     [Fact]
