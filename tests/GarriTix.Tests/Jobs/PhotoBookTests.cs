@@ -204,7 +204,7 @@ public class PhotoBookTests
     [Fact]
     public void J44_J66_PreviewRendersTheBookAsAPdfAndOpensIt()
     {
-        using var app = OnPhotoBookTab(Book("Our summer"));
+        using var app = OnPhotoBookTab(Book("Our summer", finished: true));
         app.Do("do PhotoBookMenuCommand PhotoBooks[0]");
         app.Do("answer Preview");
         app.Host.WaitIdle(60000);
@@ -213,6 +213,10 @@ public class PhotoBookTests
         Assert.EndsWith("Preview.pdf", open);
         using var pdf = PdfSharp.Pdf.IO.PdfReader.Open(open.Split(' ').Last(), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import);
         Assert.Equal(22, pdf.PageCount);
+        // Every page shows its photo: an image (or a form holding one) larger than the 64-pixel placeholders.
+        static bool HasPhoto(PdfSharp.Pdf.PdfDictionary d) => d.Elements.GetDictionary("/Resources")?.Elements.GetDictionary("/XObject")?.Elements.Values
+            .Select(x => (PdfSharp.Pdf.PdfDictionary)((PdfSharp.Pdf.Advanced.PdfReference)x).Value).Any(x => x.Elements.GetInteger("/Width") > 64 || HasPhoto(x)) == true;
+        Assert.All(pdf.Pages.Cast<PdfSharp.Pdf.PdfPage>(), p => Assert.True(HasPhoto(p)));
     }
 
     [Fact]
