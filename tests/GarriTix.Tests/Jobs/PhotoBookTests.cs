@@ -69,6 +69,12 @@ public class PhotoBookTests
         return path;
     }
 
+    // The photos a PDF page shows: the widths of its images (also inside a form) larger than the 64-pixel placeholders.
+    static IEnumerable<int> Photos(PdfSharp.Pdf.PdfDictionary d) => d.Elements.GetDictionary("/Resources")?.Elements.GetDictionary("/XObject")?.Elements.Values
+        .Select(x => (PdfSharp.Pdf.PdfDictionary)((PdfSharp.Pdf.Advanced.PdfReference)x).Value)
+        .SelectMany(x => x.Elements.GetInteger("/Width") > 64 ? [x.Elements.GetInteger("/Width")] : Photos(x)) ?? [];
+    static PdfSharp.Pdf.PdfDocument Pdf(byte[] data) => PdfSharp.Pdf.IO.PdfReader.Open(new MemoryStream(data), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import);
+
     static JsonObject StoredBook(AppSession app) => app.Store.Books[app.Member.Id].Single();
     static JsonObject StoredPage(AppSession app, int number) => (JsonObject)StoredBook(app)["Pages"]!.AsArray().Single(p => (int)p!["PageNumber"]! == number);
 
@@ -194,11 +200,19 @@ public class PhotoBookTests
         Assert.Equal("MyProductsPageEditView", app.Page);
 
         app.Do("set PhotoBookPage.Title At the beach");
+        app.Do("pick " + Picture("beach.jpg", Jpeg(2000, 2600)));
+        app.Do("do AddPictureCommand");
+        Assert.Equal("PhotoCroppingView", app.Page);
+        app.Do("tap Save");
+        Assert.Equal("MyProductsPageEditView", app.Page);
         app.Host.Run(() => app.Vm<MyProductsPageEditViewModel>().ImageFormatCommand.Execute(ImageFormatType.Square));
         app.Do("do SaveCommand");
 
         Assert.Equal("At the beach", (string)StoredPage(app, 4)["Title"]);
         Assert.Equal((int)ImageFormatType.Square, (int)StoredPage(app, 4)["ImageFormatType"]);
+        using var photo = SKBitmap.Decode(app.Store.Media[(string)StoredPage(app, 4)["ImageCacheName"]]);
+        Assert.Equal((2000, 2600), (photo.Width, photo.Height));
+        Assert.Equal((2000f, 2000f), ((float)StoredPage(app, 4)["BaseImageWidth"], (float)StoredPage(app, 4)["BaseImageHeight"]));
     }
 
     [Fact]
@@ -213,24 +227,37 @@ public class PhotoBookTests
         Assert.EndsWith("Preview.pdf", open);
         using var pdf = PdfSharp.Pdf.IO.PdfReader.Open(open.Split(' ').Last(), PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import);
         Assert.Equal(22, pdf.PageCount);
-        // Every page shows its photo: an image (or a form holding one) larger than the 64-pixel placeholders.
-        static bool HasPhoto(PdfSharp.Pdf.PdfDictionary d) => d.Elements.GetDictionary("/Resources")?.Elements.GetDictionary("/XObject")?.Elements.Values
-            .Select(x => (PdfSharp.Pdf.PdfDictionary)((PdfSharp.Pdf.Advanced.PdfReference)x).Value).Any(x => x.Elements.GetInteger("/Width") > 64 || HasPhoto(x)) == true;
-        Assert.All(pdf.Pages.Cast<PdfSharp.Pdf.PdfPage>(), p => Assert.True(HasPhoto(p)));
+        Assert.All(pdf.Pages.Cast<PdfSharp.Pdf.PdfPage>(), p => Assert.NotEmpty(Photos(p)));
     }
 
     [Fact]
     public void J45_OrderingAFinishedBookOpensTheShopsCheckout()
     {
         using var app = OnPhotoBookTab(Book("Our summer", finished: true));
-        app.Do("do PhotoBookMenuCommand PhotoBooks[0]");
-        app.Do("answer Order Photo Book");
+        app.Do("do ShowPhotoBookCommand PhotoBooks[0]");
+        app.Host.WaitIdle(30000);
+        app.Do("do ListItemSelectCommand PagesObservable[22]");
+        app.Do("pick " + Picture("back.jpg", Jpeg(1000, 1000)));
+        app.Do("do AddPictureCommand");
+        app.Do("answer Pick From Album");
+        app.Do("tap Save");
+        app.Do("do SaveCommand");
+        using (var back = SKBitmap.Decode(app.Store.Media[(string)StoredPage(app, 22)["ImageCacheName"]]))
+            Assert.Equal(1000, back.Width);
+        app.Do("back");
+        app.Do("do OrderEditCommand");
         app.Host.WaitIdle(30000);
         Assert.Equal("MyProductsOrderView", app.Page);
 
+        app.Do("do GoToWebOrderCommand");
+        app.Host.WaitIdle(60000);
+        var book = (int)StoredBook(app)["PhotoBookId"];
+        using (var covers = Pdf(app.Store.Media[$"order{book}-cover.pdf"]))
+            Assert.Equal(2, Photos(covers.Pages[0]).Distinct().Count());
+        using (var pages = Pdf(app.Store.Media[$"order{book}-pages.pdf"]))
+            Assert.Equal(20, pages.Pages.Cast<PdfSharp.Pdf.PdfPage>().Count(p => Photos(p).Any()));
         app.Do("do GoToCheckoutCommand");
 
-        var book = (int)StoredBook(app)["PhotoBookId"];
         Assert.Contains(app.Host.Lines, l => l.StartsWith("OPEN ") && l.Contains("/sso/photobook") && l.Contains($"link=photobook {book}&"));
     }
 
