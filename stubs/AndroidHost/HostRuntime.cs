@@ -218,7 +218,7 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
 
     static Element Find(Page page, string key)
     {
-        var all = Tree(page).ToList();
+        var all = Inside(page).ToList();
         return all.Select(e => NameScope.GetNameScope(e)?.FindByName(key) as Element).FirstOrDefault(e => e != null)
             ?? all.FirstOrDefault(e => e.StyleId == key || e.AutomationId == key)
             ?? all.Where(Shown).Concat(all).FirstOrDefault(e => string.Equals((Prop(e.GetType(), "Text")?.GetValue(e) as string)?.Trim(), key, StringComparison.OrdinalIgnoreCase))
@@ -378,9 +378,13 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
 
     void Touch(Page page, string[] args)
     {
-        if (Find(page, args[0]) is not IGraphicsView view)
-            throw new HostError($"touch: {args[0]} is not a GraphicsView");
+        var target = Find(page, args[0]);
         PointF[] points = [new(float.Parse(args[2], CultureInfo.InvariantCulture), float.Parse(args[3], CultureInfo.InvariantCulture))];
+        if (target is not IGraphicsView view)
+        {
+            Swipe(target, args[1], points[0]);
+            return;
+        }
         if (((IView)view).Frame.Width <= 0)
             Layout(page, new Rect(0, 0, 412, 915)); // a touched view is on screen: the page gets a phone's size (dp)
         switch (args[1])
@@ -390,6 +394,26 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
             case "end": view.EndInteraction(points, true); break;
             default: throw new HostError("touch: start, drag or end");
         }
+    }
+
+    // A drag over a view with swipe recognizers: at its end each recognizer gets the drag's distance and
+    // raises Swiped when it passes the threshold in the recognizer's direction, as the platform's swipe handler does.
+    PointF swipeStart;
+
+    void Swipe(Element target, string phase, PointF point)
+    {
+        var view = Inside(target).OfType<View>().FirstOrDefault(v => v.GestureRecognizers.OfType<SwipeGestureRecognizer>().Any())
+            ?? throw new HostError($"touch: {target.GetType().Name} is neither a GraphicsView nor swipeable");
+        if (phase == "start")
+            swipeStart = point;
+        else if (phase == "end")
+            foreach (var swipe in view.GestureRecognizers.OfType<SwipeGestureRecognizer>().ToList())
+            {
+                ((ISwipeGestureController)swipe).SendSwipe(view, point.X - swipeStart.X, point.Y - swipeStart.Y);
+                ((ISwipeGestureController)swipe).DetectSwipe(view, swipe.Direction);
+            }
+        else if (phase != "drag")
+            throw new HostError("touch: start, drag or end");
     }
 
     // What the platform's layout pass does: each view gets its frame, each layout arranges its children.

@@ -63,10 +63,8 @@ public partial class BaseViewModel : ObservableObject, IBaseViewModel, IQueryAtt
 			return;
 		if (Navigation?.ModalStack.Count > 0)
 			await Navigation.PopModalAsync();
-		else if (Shell.Current != null)
-			await Shell.Current.GoToAsync("..");
-		else if (Navigation?.NavigationStack.Count > 1)
-			await Navigation.PopAsync();
+		else
+			await PlatformFunctions.GoBack();
 	}
 
 	public void RemovePreviousPage()

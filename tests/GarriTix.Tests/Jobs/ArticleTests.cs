@@ -41,7 +41,7 @@ public class ArticleTests
 
         app.Do("set SearchQuery bag");
         app.Do("do SearchCommand");
-        Assert.Equal((false, "Packing the hospital bag"), (vm.IsBrowserMode, vm.ArticleHitList.Single().Title));
+        Assert.Equal((false, "Packing the hospital bag", "Search results: 1"), (vm.IsBrowserMode, vm.ArticleHitList.Single().Title, vm.SearchResultCountText));
         app.Do("tap Packing the hospital bag");
         Assert.Equal(("ArticleView", "Packing the hospital bag"), (app.Page, app.Vm<ArticleViewModel>().PageTitle));
     }

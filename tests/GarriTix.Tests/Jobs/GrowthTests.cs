@@ -65,6 +65,7 @@ public class GrowthTests
         app.Do("do ViewHistoryCommand");
         var vm = app.Vm<WeightHeightHistoryViewModel>();
         Assert.Equal(["3,5 Kg", "6,1 Kg"], vm.WeightHeightData.Select(d => d.WeightValue));
+        Assert.Equal("3 mo", vm.WeightHeightData[1].AgeOnDate);
         app.Do("do ShowMenuCommand WeightHeightData[1]");
         app.Do("answer Edit");
         var date = app.Vm<WeightHeightAddEditViewModel>().Date;

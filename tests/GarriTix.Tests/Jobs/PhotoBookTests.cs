@@ -241,12 +241,17 @@ public class PhotoBookTests
         using var app = OnPhotoBookTab(Book("Our summer", finished: true));
         app.Do("do ShowPhotoBookCommand PhotoBooks[0]");
         app.Host.WaitIdle(30000);
+        var front = (string)StoredPage(app, 1)["ImageCacheName"];
+        app.Do("do ListItemSelectCommand PagesObservable[0]");
+        app.Do("back"); // the front cover's editor, left without saving
         app.Do("do ListItemSelectCommand PagesObservable[22]");
         app.Do("pick " + Picture("back.jpg", Jpeg(1000, 1000)));
         app.Do("do AddPictureCommand");
         app.Do("answer Pick From Album");
         app.Do("tap Save");
         app.Do("do SaveCommand");
+        Assert.DoesNotContain(app.Host.Lines, l => l.StartsWith("ALERT"));
+        Assert.Equal(front, (string)StoredPage(app, 1)["ImageCacheName"]);
         using (var back = SKBitmap.Decode(app.Store.Media[(string)StoredPage(app, 22)["ImageCacheName"]]))
             Assert.Equal(1000, back.Width);
         app.Do("back");

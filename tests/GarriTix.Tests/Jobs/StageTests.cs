@@ -31,6 +31,11 @@ public class StageTests
         Assert.Equal("Week 11", vm.StagePage.Section_Info[0].SectionTitle);
         app.Do("tap PreviousStageLabel");
         app.Do("tap PreviousStageLabel");
+        app.Do("touch ScrollView start 300 400");
+        app.Do("touch ScrollView end 100 420"); // a swipe to the left: the next week
+        Assert.Equal("Week 10", vm.StagePage.Section_Info[0].SectionTitle);
+        app.Do("touch ScrollView start 100 400");
+        app.Do("touch ScrollView end 300 380");
         Assert.Equal(("Week 9", 9), (vm.StagePage.Section_Info[0].SectionTitle, vm.SelectedStageItem.StageNumber));
 
         app.Do("set SelectedChild Children[1]");
@@ -62,7 +67,7 @@ public class StageTests
         using var app = AppSession.StartLoggedIn();
         app.Tab("HamburgerMenu");
         app.Do("do ContractionTimerTapCommand");
-        app.Do("do TimerCommand");
+        app.Do("tap Start");
         app.Do("wait 1600");
         app.Do("do TimerCommand");
         app.Do("do TimerCommand");

@@ -153,6 +153,10 @@ public class StoryTests
     public void J27_WriteAPostWithATagThenEditIt()
     {
         using var app = People.Start();
+        var earlier = People.Post(app, app.Member, "Anna's earlier post", 5);
+        app.Do("do RefreshCommand");
+        app.Do($"do ListItemSelectCommand StoryItemsList[{Post(app, earlier)}]"); // its page, left open before the edit below
+        app.Do("back");
         app.Do("do AddStoryCommand");
         var vm = app.Vm<StoryPostViewModel>();
         app.Do("set PostMessage Hi");
@@ -171,20 +175,27 @@ public class StoryTests
         }
         app.Do("do PublishPostCommand");
         People.Saw(app, "TOAST Your Post Has Now Been Published");
-        var post = app.Store.Posts.Single();
+        var post = app.Store.Posts.Single(p => p != earlier);
         var bump = app.Store.Fam(app.Member).Kids.Single().ProfileId;
         Assert.Equal(("StoryView", "Our first ultrasound!", bump, DateTime.Today), (app.Page, post.Text, post.Tags.Single(), post.Date.Date));
         Assert.Equal(2, post.Media.Count);
 
+        var first = post.Media[0].Url;
+        var earlierAt = Post(app, earlier);
         app.Do($"do DirectEditCommand StoryItemsList[{Post(app, post)}]");
         app.Do("set PostMessage Our first ultrasound, week 20!");
         app.Do("do TextChangeCommand");
+        app.Do("tap RemoveMedia1");
         app.Do("pick " + PhotoBookTests.Picture("c.jpg", PhotoBookTests.Jpeg(900, 1200)));
         app.Do("do AddMediaFromButtonCommand");
         app.Do("answer Pick Photo");
         app.Do("do PublishPostCommand");
         Assert.Equal(("StoryView", "Our first ultrasound, week 20!", bump), (app.Page, post.Text, post.Tags.Single()));
-        Assert.Equal(3, post.Media.Count(m => app.Store.Media.ContainsKey(m.Url.Split('/')[^1])));
+        Assert.Equal(2, post.Media.Count(m => app.Store.Media.ContainsKey(m.Url.Split('/')[^1])));
+        Assert.DoesNotContain(first, post.Media.Select(m => m.Url));
+
+        app.Do($"do ListItemSelectCommand StoryItemsList[{earlierAt}]"); // the earlier post's item still holds that post
+        Assert.Equal(("StoryFeedCommentView", "Anna's earlier post"), (app.Page, app.Vm<StoryFeedCommentViewModel>().Post.Text));
     }
 
     [Fact]

@@ -1076,9 +1076,7 @@ public class StoryFeedCommentViewModel : BaseViewModel
 
     public override void CleanUp()
     {
-        // This unregisters StoryFeedBackToStoryViewMessage, which is a different message type from
-        // the StoryFeedCommentRefreshPostMessage registered in the constructor.
-        WeakReferenceMessenger.Default.Unregister<StoryFeedBackToStoryViewMessage>(this);
+        WeakReferenceMessenger.Default.Unregister<StoryFeedCommentRefreshPostMessage>(this);
         base.CleanUp();
     }
 }
