@@ -95,6 +95,8 @@ public class Fake<T> : DispatchProxy where T : class
     protected override object Invoke(MethodInfo method, object[] args)
     {
         lock (calls) calls.Add(method.Name + "(" + string.Join(",", args) + ")");
-        return method.ReturnType == typeof(Task) ? Task.CompletedTask : null;
+        return method.ReturnType == typeof(Task) ? Task.CompletedTask
+            : method.ReturnType.IsGenericType && method.ReturnType.GetGenericTypeDefinition() == typeof(Task<>)
+                ? typeof(Task).GetMethod(nameof(Task.FromResult)).MakeGenericMethod(method.ReturnType.GenericTypeArguments).Invoke(null, [null]) : null;
     }
 }

@@ -25,7 +25,7 @@ public class PhotoCroppingTests
     public PhotoCroppingTests()
     {
         Ui.Install();
-        vm = new(media.It, dialogs.It, null, null, Fake<ILogService>.Make().It, null);
+        vm = new(media.It, dialogs.It, null, null, Fake<ILogService>.Make().It, Fake<IPlatformFunctions>.Make().It);
         vm.ApplyQueryAttributes(new Dictionary<string, object> { ["PhotoCropModel"] = new PhotoCropModel
         {
             Media = new FileResult("picture.jpg"), CompletionMessageToken = "T" + Guid.NewGuid(), AspectRatio = 1.5f,
