@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.Globalization;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Input;
@@ -210,7 +211,36 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
     }
 
     static IEnumerable<Element> Tree(Element root) =>
-        new[] { root }.Concat(((IVisualTreeElement)root).GetVisualChildren().OfType<Element>().SelectMany(Tree));
+        new[] { root }.Concat(((IVisualTreeElement)root).GetVisualChildren().OfType<Element>().Union(InView(root)).SelectMany(Tree));
+
+    // A CollectionView or ListView builds its items' templates for the items in view, as the platform does; the host lays out
+    // no screen, so in view are ten items from the first the list last reported in view (`scroll`), else from its start.
+    static readonly ConditionalWeakTable<Element, List<(object Item, DataTemplate Template, Element View)>> realized = new();
+    static readonly ConditionalWeakTable<Element, StrongBox<int>> firstInView = new();
+
+    static IEnumerable<Element> InView(Element list)
+    {
+        var (source, template) = list switch { ItemsView v => (v.ItemsSource, v.ItemTemplate), ListView l => (l.ItemsSource, l.ItemTemplate), _ => (null, null) };
+        if (source == null || template == null)
+            return [];
+        var first = firstInView.TryGetValue(list, out var box) ? box.Value : 0;
+        var old = realized.GetOrCreateValue(list);
+        var now = source.Cast<object>().Skip(first).Take(10).Select(item => (Item: item, Template: template is DataTemplateSelector s ? s.SelectTemplate(item, list) : template))
+            .Select(x => old.FirstOrDefault(o => o.Item == x.Item && o.Template == x.Template) is { View: not null } kept ? kept : (x.Item, x.Template, View: x.Template?.CreateContent() as Element)).ToList();
+        if (!now.Select(x => x.View).SequenceEqual(old.Select(x => x.View)))
+        {
+            foreach (var x in old)
+                list.RemoveLogicalChild(x.View);
+            foreach (var x in now.Where(x => x.View != null))
+            {
+                x.View.BindingContext = x.Item;
+                list.AddLogicalChild(x.View);
+            }
+            old.Clear();
+            old.AddRange(now);
+        }
+        return now.Select(x => x.View is ViewCell cell ? cell.View : x.View).Where(v => v != null);
+    }
 
     // By x:Name (the page's or a control's name scope), StyleId/AutomationId, else by its Text.
     // On screen: neither it nor a parent is hidden.
@@ -310,7 +340,7 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
                 Emit($"tap: {key} is disabled");
                 return;
             }
-            if (e is VisualElement { InputTransparent: true })
+            if (Transparent(e))
                 continue; // the touch passes through to the parent
             var tap = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
             switch (e)
@@ -322,10 +352,20 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
                 case View when tap != null:
                     typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tap, [e, null]);
                     return;
+                case View when e.Parent is SelectableItemsView { SelectionMode: not SelectionMode.None } list: // a tap on a list's item selects it
+                    list.SelectedItem = e.BindingContext;
+                    return;
+                case View when e.Parent is ViewCell { Parent: ListView list }:
+                    list.SelectedItem = e.BindingContext;
+                    return;
             }
         }
         Emit($"tap: nothing to tap at {key}");
     }
+
+    // Input transparent, or inside an element that is and cascades it to its children (as a layout does unless told not to).
+    static bool Transparent(Element e) => e is VisualElement { InputTransparent: true }
+        || e.Parent is VisualElement and not Page and not Layout { InputTransparent: true, CascadeInputTransparent: false } && Transparent(e.Parent);
 
     // A finger flings a list to its end: the platform reports the last items as visible (Scrolled), and the remaining-items threshold when it is set.
     static void Scroll(Page page, string key)
@@ -336,6 +376,7 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
         if (count == 0)
             throw new HostError($"scroll: {key} is empty");
         var first = Math.Max(0, count - 3);
+        firstInView.AddOrUpdate(list, new StrongBox<int>(first));
         list.SendScrolled(new ItemsViewScrolledEventArgs { VerticalDelta = 1, FirstVisibleItemIndex = first, CenterItemIndex = (first + count - 1) / 2, LastVisibleItemIndex = count - 1 });
         if (list.RemainingItemsThreshold >= 0) // the last item is in view, so the threshold is reached
             list.SendRemainingItemsThresholdReached();

@@ -71,15 +71,22 @@ public class StoryTests
         using var _app = app;
         var vm = app.Vm<StoryViewModel>();
         Assert.Equal(["Anna's own post", "Bo's first post"], vm.StoryItemsList.Take(2).Select(i => i.Text));
-        Assert.Equal(["user_post_no_image", "snackable_tip_of_week", "snackable_true_false", "snackable_poll", "campaign", "articlepost", "offer"],
+        Assert.Equal(["user_post_no_image", "snackable_tip_of_week", "snackable_true_false", "snackable_true_false", "snackable_poll", "campaign", "articlepost", "offer", "video_campaign"],
             vm.StoryItemsList.Skip(1).Select(i => i.StoryType));
         Assert.True(vm.ArticlesList.Last().IsNavigateLocalItem);
 
-        app.Do($"do ListItemSelectCommand StoryItemsList[{Post(app, boPost)}]");
+        // Each card draws its own controls: the post's text, the offer's button, the video's play icon, the article's card.
+        app.Do("tap Bo's first post");
         Assert.Equal(("StoryFeedCommentView", "Bo's first post"), (app.Page, app.Vm<StoryFeedCommentViewModel>().Post.Text));
         app.Do("back");
-        app.Do($"do CampaignTappedCommand StoryItemsList[{People.Index(app, i => i.StoryType == "offer")}]");
+        app.Do("tap Get the offer");
         Assert.Equal(("OffersAndBenefitsDetailsView", "20% off diapers"), (app.Page, app.Vm<ViewModels.OffersBenefits.OffersAndBenefitsDetailsViewModel>().OfferDetails.Heading));
+        app.Do("back");
+        app.Do("tap PlayIcon");
+        Assert.Equal("SimpleWebView", app.Page);
+        app.Do("back");
+        app.Do("tap Read More");
+        Assert.Equal("ArticleView", app.Page);
 
         // Scrolled to its end, the feed loads its next page (ten a page).
         app.Do("back");
@@ -90,7 +97,7 @@ public class StoryTests
         app.Do("scroll NewsListView");
         Assert.Equal(20, vm.StoryItemsList.Count);
         app.Do("scroll NewsListView");
-        Assert.Equal(23, vm.StoryItemsList.Select(i => i.CursorId).Distinct().Count());
+        Assert.Equal(28, vm.StoryItemsList.Select(i => i.CursorId).Distinct().Count());
         Assert.Equal(15, vm.StoryItemsList.Count(i => i.Text.StartsWith("Bo's post")));
     }
 
@@ -99,19 +106,19 @@ public class StoryTests
     {
         using var app = People.Start();
         var items = app.Vm<StoryViewModel>().StoryItemsList;
-        var quiz = items.Single(i => i.StoryType == "snackable_true_false");
-        app.Do($"do TappedOnTrueCommand StoryItemsList[{items.IndexOf(quiz)}]");
-        app.Ui(() => app.Vm<StoryViewModel>().TappedOnFalseCommand.Execute(quiz)); // a second tap on the card before it redraws
-        app.Do($"do ListItemSelectCommand StoryItemsList[{People.Index(app, i => i.StoryType == "articlepost")}]");
+        app.Do("tap True"); // the first quiz in view; its card becomes a result card
+        app.Do("tap False"); // the next quiz
+        app.Do("tap 5 to 7 hours");
+        app.Do("tap Vote");
+        app.Do("tap Your Answer: True"); // the first result card: nothing happens, and the feed still opens an article
+        app.Do("tap Read More");
         Assert.Equal("ArticleView", app.Page);
         app.Do("back");
-        var poll = People.Index(app, i => i.StoryType == "snackable_poll");
-        app.Do($"set StoryItemsList[{poll}].Options[1].IsSelected true");
-        app.Do($"do VoteTappedCommand StoryItemsList[{poll}]");
 
-        Assert.Equal("Your Answer: True", items.Single(i => i.StoryType == "snackable_true_false_result").Statistics.YourAnswerString);
+        Assert.Equal(["Your Answer: True", "Your Answer: False"], items.Where(i => i.StoryType == "snackable_true_false_result").Select(i => i.Statistics.YourAnswerString));
+        var poll = People.Index(app, i => i.StoryType == "snackable_poll_result");
         Assert.Equal(["0%", "100%", "0%"], items[poll].Options.Select(o => o.ResultPercentageText));
-        Assert.Equal([((app.Member.Id, 9002), 1), ((app.Member.Id, 9003), 2)], app.Store.Votes.Select(v => (v.Key, v.Value)).Order());
+        Assert.Equal([((app.Member.Id, 9002), 1), ((app.Member.Id, 9003), 2), ((app.Member.Id, 9009), 0)], app.Store.Votes.Select(v => (v.Key, v.Value)).Order());
 
         app.Do("do RefreshCommand");
         Assert.Equal("5 to 7 hours", items.Single(i => i.StoryType == "snackable_poll_result").AnsweredOptions.Single(o => o.IsYourAnswer).Text);
@@ -120,13 +127,17 @@ public class StoryTests
     [Fact]
     public void J25_LikeAPostAndSeeWhoLiked()
     {
-        var (app, _, boPost, _) = Feed();
-        using var _app = app;
-        app.Do($"do LikesCommand StoryItemsList[{Post(app, boPost)}]");
+        using var app = People.Start();
+        var boPost = People.Post(app, People.Add(app, "Bo", friend: true), "Bo's first post");
+        app.Do("do RefreshCommand");
+        app.Do("tap Like"); // the like control of the first post in view
         Assert.Equal([app.Member.Id], boPost.Likes);
+        app.Do("tap Like");
+        Assert.Empty(boPost.Likes);
+        app.Do("tap Like");
         Assert.Equal("Like (1)", app.Vm<StoryViewModel>().StoryItemsList[Post(app, boPost)].LikesCount);
 
-        app.Do($"do StoryFeedLikeViewCommand StoryItemsList[{Post(app, boPost)}]");
+        app.Do("tap Like (1)");
         var likes = app.Vm<StoryFeedLikeViewModel>();
         Assert.Equal(("StoryFeedLikeView", "1 like", "Anna Svensson"), (app.Page, likes.PageTitle, likes.PeopleWhoLikePost.Single().FullName));
     }
@@ -192,29 +203,29 @@ public class StoryTests
     {
         var (app, _, boPost, own) = Feed();
         using var _app = app;
-        app.Do($"do MoreCommand StoryItemsList[{Post(app, boPost)}]");
+        app.Do("tap PostMenu"); // the menu of the first post in view: her own
+        app.Do("answer Delete Post");
+        app.Do("answer Remove");
+        Assert.Equal((-1, false), (Post(app, own), app.Store.Posts.Contains(own)));
+
+        app.Do("tap PostMenu"); // now Bo's
         app.Do("answer Hide Post");
         app.Do("answer Undo");
         Assert.Empty(app.Member.Hidden);
 
-        app.Do($"do MoreCommand StoryItemsList[{Post(app, boPost)}]");
+        app.Do("tap PostMenu");
         app.Do("answer Report");
-        app.Do("do ListItemSelectCommand ReportList[3]");
-        app.Do("do ReportCommand");
+        app.Do("tap Suspected spam");
+        app.Do("tap Report");
         app.Host.WaitIdle();
         People.Saw(app, $"REPORT postId={boPost.Id} by {app.Member.Email}: Suspected spam");
         People.Saw(app, "TOAST Report Post Desc");
 
-        app.Do($"do MoreCommand StoryItemsList[{Post(app, boPost)}]");
+        app.Do("tap PostMenu");
         app.Do("answer Hide Post");
         app.Do("answer Ok");
         Assert.Equal([boPost.Id], app.Member.Hidden);
         Assert.Equal(-1, Post(app, boPost));
-
-        app.Do($"do MoreCommand StoryItemsList[{Post(app, own)}]");
-        app.Do("answer Delete Post");
-        app.Do("answer Remove");
-        Assert.Equal((-1, false), (Post(app, own), app.Store.Posts.Contains(own)));
     }
 
     [Fact]
@@ -270,6 +281,6 @@ public class StoryTests
         app.Host.Run(() => vm.ListItemAppearingCommand.Execute(new ItemVisibilityEventArgs(vm.StoryItemsList[7], 7)));
         app.Host.WaitIdle();
         Assert.Equal(["Post 11", "Post 12", "Read a book together every evening."], vm.StoryItemsList.Skip(10).Take(3).Select(i => i.Text));
-        Assert.Equal(18, vm.StoryItemsList.Select(i => i.CursorId).Distinct().Count());
+        Assert.Equal(20, vm.StoryItemsList.Select(i => i.CursorId).Distinct().Count());
     }
 }

@@ -544,7 +544,8 @@ namespace GarriTix.ViewModels.Story
 
             };
             StoryItemsList.Insert(position,
-                new StoryItem { Statistics = statistics, Text = selectedItemModel.Text, StoryType = "snackable_true_false_result" });
+                new StoryItem { Statistics = statistics, Text = selectedItemModel.Text, StoryType = "snackable_true_false_result",
+                    Answered = true, StoryId = selectedItemModel.StoryId, Options = options, CursorId = selectedItemModel.CursorId, Published = selectedItemModel.Published });
         }
 
         private async Task InitPlayCommand(object e)
