@@ -229,7 +229,7 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
             .Select(x => old.FirstOrDefault(o => o.Item == x.Item && o.Template == x.Template) is { View: not null } kept ? kept : (x.Item, x.Template, View: x.Template?.CreateContent() as Element)).ToList();
         if (!now.Select(x => x.View).SequenceEqual(old.Select(x => x.View)))
         {
-            foreach (var x in old)
+            foreach (var x in old.Where(x => x.View != null))
                 list.RemoveLogicalChild(x.View);
             foreach (var x in now.Where(x => x.View != null))
             {
@@ -267,6 +267,9 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
                 Emit($"  {p.Name} = {Show(() => p.GetValue(context))}");
             Emit("  commands: " + string.Join(", ", props.Where(p => typeof(ICommand).IsAssignableFrom(p.PropertyType)).Select(p => p.Name)));
         }
+        foreach (var list in Tree(page).Where(e => e is ItemsView or ListView && Shown(e)).ToList()) // each item in view: the texts its template shows
+            foreach (var view in InView(list))
+                Emit($"  {list.StyleId ?? list.GetType().Name}: {string.Join(" | ", Tree(view).Where(Shown).Select(e => (Prop(e.GetType(), "Text")?.GetValue(e) as string)?.Trim()).Where(t => t is { Length: > 0 } && !t.All(c => c >= '\uE000' && c <= '\uF8FF')))}");
         if (dialogs.Count > 0)
             Emit("  open: " + dialogs.Peek().Text);
     }

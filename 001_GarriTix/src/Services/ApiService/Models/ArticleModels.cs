@@ -20,6 +20,7 @@ public class Article
     public string ExternalUrl { get; set; } = "";
     public List<int> RelatedArticleIds { get; set; } = new();
     public bool IsNavigateLocalItem { get; set; }
+    public bool PopularArticle { get; set; }
 }
 
 public class ArticlesInCategory
