@@ -545,7 +545,7 @@ namespace GarriTix.ViewModels.Story
             };
             StoryItemsList.Insert(position,
                 new StoryItem { Statistics = statistics, Text = selectedItemModel.Text, StoryType = "snackable_true_false_result",
-                    Answered = true, StoryId = selectedItemModel.StoryId, Options = options, CursorId = selectedItemModel.CursorId, Published = selectedItemModel.Published });
+                    Answered = true, StoryId = selectedItemModel.StoryId, Options = options, CursorId = selectedItemModel.CursorId, CreateDate = selectedItemModel.CreateDate, Published = selectedItemModel.Published });
         }
 
         private async Task InitPlayCommand(object e)
