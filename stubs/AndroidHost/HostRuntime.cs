@@ -219,9 +219,12 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
     static Element Find(Page page, string key)
     {
         var all = Tree(page).ToList();
+        bool HasText(Element e, string text) => string.Equals((Prop(e.GetType(), "Text")?.GetValue(e) as string)?.Trim(), text, StringComparison.OrdinalIgnoreCase);
+        if (Regex.Match(key, @"^(.+)#(\d+)$") is { Success: true } nth) // where several on screen show one text: the n-th of them
+            return all.Where(Shown).Where(e => HasText(e, nth.Groups[1].Value)).ElementAtOrDefault(int.Parse(nth.Groups[2].Value) - 1) ?? throw new HostError($"no element \"{key}\" on {page.GetType().Name}");
         return all.Select(e => NameScope.GetNameScope(e)?.FindByName(key) as Element).FirstOrDefault(e => e != null)
             ?? all.FirstOrDefault(e => e.StyleId == key || e.AutomationId == key)
-            ?? all.Where(Shown).Concat(all).FirstOrDefault(e => string.Equals((Prop(e.GetType(), "Text")?.GetValue(e) as string)?.Trim(), key, StringComparison.OrdinalIgnoreCase))
+            ?? all.Where(Shown).Concat(all).FirstOrDefault(e => HasText(e, key))
             ?? throw new HostError($"no element \"{key}\" on {page.GetType().Name}");
     }
 

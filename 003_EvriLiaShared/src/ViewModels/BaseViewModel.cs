@@ -136,7 +136,8 @@ public partial class BaseViewModel : ObservableObject, IBaseViewModel, IQueryAtt
 		IsLoading = showProgress && layoutState == TsViewState.Loading;
 		IsRefreshing = layoutState == TsViewState.Refreshing;
 		IsEmpty = layoutState == TsViewState.Empty;
-		IsSuccess = layoutState == TsViewState.Success;
+		// The code names the shown content Success, Ok, Normal, Content, Loaded, MainView or Ready.
+		IsSuccess = layoutState is TsViewState.Success or TsViewState.Ok or TsViewState.Normal or TsViewState.Content or TsViewState.Loaded or TsViewState.MainView or TsViewState.Ready;
 		IsError = layoutState == TsViewState.Error;
 		IsSaving = layoutState == TsViewState.Saving;
 	}
