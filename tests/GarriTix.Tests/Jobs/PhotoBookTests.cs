@@ -19,9 +19,23 @@ public class PhotoBookTests
         var app = AppSession.StartLoggedIn();
         foreach (var book in books)
             book(app);
-        app.Tab("PhotoBook");
-        app.Do("do CloseIntroCommand");
+        app.Do("tap PhotoBook");
+        app.Do("tap Continue"); // the first visit's intro
         return app;
+    }
+
+    // A tap on a tab of My products' tab list selects it (the host's tap reaches no list item yet; issue 17 makes it).
+    static void TapTab(AppSession app, string name) => app.Ui(() =>
+    {
+        var tabs = ((IVisualTreeElement)app.Host.CurrentPage).GetVisualTreeDescendants().OfType<CollectionView>().Single(c => c.ItemsSource is IEnumerable<GarriTix.Models.Local.StandardTabModel>);
+        tabs.SelectedItem = ((IEnumerable<GarriTix.Models.Local.StandardTabModel>)tabs.ItemsSource).Single(t => t.Name == name);
+    });
+
+    // A book's menu on My products: the icon at the right of its card (the n-th card).
+    static void Menu(AppSession app, string answer, int card = 1)
+    {
+        app.Do("tap \uEA4F#" + card);
+        app.Do("answer " + answer);
     }
 
     // A book as the app stores it: front cover, photo pages in the given format, back cover; a finished book has a photo on every
@@ -78,17 +92,25 @@ public class PhotoBookTests
     static JsonObject StoredBook(AppSession app) => app.Store.Books[app.Member.Id].Single();
     static JsonObject StoredPage(AppSession app, int number) => (JsonObject)StoredBook(app)["Pages"]!.AsArray().Single(p => (int)p!["PageNumber"]! == number);
 
-    // Photo book wizard: book type, cover title, photos from the gallery.
+    // Photo book wizard by taps: the Create New tile, the book type (the box switches between its two kinds), the cover's title and
+    // picture, the photos from the gallery.
     static void CreateBook(AppSession app, string title, params string[] pictures)
     {
-        app.Do("do AddPhotoBookCommand PhotoBooks[0]");
-        app.Do("do TemplateNextCommand");
-        app.Do("set SelectedTemplateType.Item.PhotoBookPageCover.Title " + title);
-        app.Do("do TemplateValidateStepCommand");
-        app.Do("do TemplateNextCommand");
+        app.Do("tap Photo Book");
+        app.Do("tap Use The My First Year Template");
+        Assert.Equal([false, true], app.Host.Run(() => ((IVisualTreeElement)app.Host.CurrentPage).GetVisualTreeDescendants().OfType<RadioButton>().Select(r => r.IsChecked).ToArray()));
+        app.Do("tap Create From Scratch");
+        app.Do("tap Continue");
+        app.Do("type Cover Title " + title);
+        app.Do("pick " + Picture("cover.jpg", Jpeg(2000, 2000)));
+        app.Do("tap Choose Picture");
+        app.Do("tap Save"); // the crop
+        app.Do("wait 2100"); // the wizard's button takes one tap in two seconds
+        app.Do("tap Continue");
         app.Do("pick " + string.Join(" ", pictures));
-        app.Do("do PickImagesCommand SelectedTemplateType.Item");
-        app.Do("do TemplateNextCommand");
+        app.Do("tap Add Pictures");
+        app.Do("wait 2100");
+        app.Do("tap Save");
     }
 
     [Fact]
@@ -98,11 +120,15 @@ public class PhotoBookTests
         Assert.Equal("MyProductsView", app.Page);
         var vm = app.Vm<MyProductsViewModel>();
         Assert.Equal(["Our summer"], vm.PhotoBooks.Select(b => b.Title));
-        var cover = (string)app.Store.Books[app.Member.Id][0]["Pages"]![0]!["ImageCacheName"];
+        var cover = (string)app.Store.Books[app.Member.Id][0]["Pages"]![0]!["PageThumbnailCacheName"];
         Assert.Equal(app.Store.Media[cover], File.ReadAllBytes(Path.Combine(EvriLia.Shared.BramezoGlobals.PrivMediaFolder(), cover)));
+        Assert.Contains(cover, app.Host.Run(() => ((IVisualTreeElement)app.Host.CurrentPage).GetVisualTreeDescendants().OfType<Image>().Select(i => (i.Source as FileImageSource)?.File)));
 
-        app.Do("do SelectedTabCommand ProductTabMenuItems[2]");
+        TapTab(app, "Ordered");
         Assert.Equal(["First year"], vm.PhotoBooks.Select(b => b.Title));
+        TapTab(app, "Ongoing");
+        app.Do("tap Our summer");
+        Assert.Equal("MyProductsEditView", app.Page);
     }
 
     [Fact]
@@ -112,7 +138,9 @@ public class PhotoBookTests
         CreateBook(app, "Our first year", Picture("a.jpg", Jpeg(2000, 2000)), Picture("b.jpg", Jpeg(2400, 1800)), Picture("c.jpg", Jpeg(1800, 2400)));
 
         Assert.Equal("MyProductsEditView", app.Page);
+        Assert.Equal((int)BookTemplateType.PhotobookGeneric, (int)StoredBook(app)["BookTemplateType"]);
         Assert.Equal("Our first year", (string)StoredPage(app, 1)["Title"]);
+        Assert.StartsWith("https", (string)StoredPage(app, 1)["Image"]);
         foreach (var n in new[] { 2, 3, 4 })
         {
             Assert.StartsWith("https", (string)StoredPage(app, n)["Image"]);
@@ -121,30 +149,35 @@ public class PhotoBookTests
             Assert.True(Math.Abs(c.Red - SKColors.CornflowerBlue.Red) + Math.Abs(c.Blue - SKColors.CornflowerBlue.Blue) < 16, $"page {n}: {c}");
         }
         Assert.Equal("", (string)StoredPage(app, 5)["Image"]);
+
+        app.Do("tap Page 2");
+        app.Do("tap Purple");
+        app.Do("tap Save");
+        Assert.Equal((int)ColorThemeType.Purple, (int)StoredPage(app, 2)["ColorThemeType"]);
     }
 
     [Fact]
-    public void J41_APictureThatIsNoImageIsReportedWithItsPage()
+    public void J41_PicturesThatCannotBeUsedAreReportedWithTheirPages()
     {
         using var app = OnPhotoBookTab();
-        CreateBook(app, "Our first year", Picture("a.jpg", Jpeg(2000, 2000)), Picture("notes.jpg", "not a picture"u8.ToArray()));
+        CreateBook(app, "Our first year", Picture("a.jpg", Jpeg(2000, 2000)), Picture("notes.jpg", "not a picture"u8.ToArray()), Picture("small.jpg", Jpeg(300, 300)));
 
-        Assert.Contains("ALERT GarriTix: Page 3:One Or Several Of The Images Are Not Supported", app.Host.OpenDialog);
+        Assert.Contains("ALERT GarriTix: Page 3:One Or Several Of The Images Are Not Supported Page 4:Image To Small", app.Host.OpenDialog);
         app.Do("answer Ok");
         Assert.Equal("MyProductsEditView", app.Page);
-        Assert.Equal("", (string)StoredPage(app, 3)["Image"]);
+        Assert.Equal(["", ""], new[] { 3, 4 }.Select(n => (string)StoredPage(app, n)["Image"]));
     }
 
     [Fact]
     public void J41_NameTagsOpenInTheTagEditorAndKeepTheName()
     {
         using var app = OnPhotoBookTab(Demo);
-        app.Do("do AddPhotoBookCommand PhotoBooks[1]");
-        app.Do("do TemplateNextCommand");
+        app.Do("tap Namnlappar");
+        app.Do("tap Continue");
         Assert.Equal("MyProductsPageEditView", app.Page);
 
-        app.Do("set PhotoBookPage.Title Alva");
-        app.Do("do SaveCommand");
+        app.Do("type Text 1 Alva");
+        app.Do("tap Save");
 
         Assert.Equal((int)BookTemplateType.NameTagStandard, (int)StoredBook(app)["BookTemplateType"]);
         Assert.Equal("Alva", (string)StoredPage(app, 1)["Title"]);
@@ -154,7 +187,7 @@ public class PhotoBookTests
     public void J42_DraggingAPageOntoAnotherMovesItThere()
     {
         using var app = OnPhotoBookTab(Book("Our summer"));
-        app.Do("do ShowPhotoBookCommand PhotoBooks[0]");
+        app.Do("tap Our summer");
         Assert.Equal("MyProductsEditView", app.Page);
         var moved = (int)StoredPage(app, 3)["PhotoBookPageId"];
 
@@ -169,7 +202,7 @@ public class PhotoBookTests
     public void J42_TheCoversCannotBeMoved()
     {
         using var app = OnPhotoBookTab(Book("Our summer"));
-        app.Do("do ShowPhotoBookCommand PhotoBooks[0]");
+        app.Do("tap Our summer");
 
         app.Do("do ItemDragged PagesObservable[0]");
 
@@ -180,9 +213,7 @@ public class PhotoBookTests
     public void J42_DuplicatingABookCopiesItsPages()
     {
         using var app = OnPhotoBookTab(Book("Our summer", finished: true));
-        app.Do("do ShowPhotoBookCommand PhotoBooks[0]");
-        app.Do("do ExportPhotoBookCommand");
-        app.Do("answer Duplicate Photobook");
+        Menu(app, "Duplicate Photobook");
 
         var books = app.Store.Books[app.Member.Id];
         Assert.Equal(2, books.Count);
@@ -296,16 +327,21 @@ public class PhotoBookTests
     [Fact]
     public void J47_DeletingABookRemovesItFromTheBackend()
     {
-        using var app = OnPhotoBookTab(Book("Our summer"));
-        app.Do("do PhotoBookMenuCommand PhotoBooks[0]");
-        app.Do("answer Delete Photo Book");
+        using var app = OnPhotoBookTab(Book("Our summer", finished: true));
+        var book = (int)StoredBook(app)["PhotoBookId"];
+        Menu(app, "Duplicate Photobook");
+        Menu(app, "Delete Photo Book", card: 2);
         Assert.Equal("PhotoBookRemoveView", app.Page);
 
-        app.Do("do DeleteCommand");
+        app.Do("tap I Understand That This Action Cannot Be Undone");
+        app.Do("tap Delete Photo Book#2"); // the button below the page's title
 
-        Assert.Empty(app.Store.Books[app.Member.Id]);
+        Assert.Equal(book, (int)StoredBook(app)["PhotoBookId"]);
         Assert.Equal("MyProductsView", app.Page);
         Assert.Contains(app.Host.Lines, l => l.StartsWith("TOAST The photo book Our summer has now been removed"));
+        Menu(app, "Order Photo Book");
+        app.Host.WaitIdle(30000);
+        Assert.Equal("MyProductsOrderView", app.Page);
     }
 
     [Fact]
