@@ -59,7 +59,7 @@ namespace EvriLia.Shared.ViewModels
         public ICommand CancelCommand => new RelayCommand(async () => { await TemplateCancel(); });
 
         /// <inheritdoc />
-        public ICommand TemplateSwipeBackCommand => new RelayCommand<bool>(async (swipe) => { await TemplateGoBack(swipe); });
+        public ICommand TemplateSwipeBackCommand => new RelayCommand<bool?>(async (swipe) => { await TemplateGoBack(swipe ?? true); }); // a swipe recognizer sends no parameter
 
         /// <inheritdoc />
         public ICommand TemplateSkipCommand => new RelayCommand(async () => { await TemplateSkip(); });

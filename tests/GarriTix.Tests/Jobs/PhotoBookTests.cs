@@ -94,6 +94,11 @@ public class PhotoBookTests
         Assert.Equal([false, true], app.Host.Run(() => ((IVisualTreeElement)app.Host.CurrentPage).GetVisualTreeDescendants().OfType<RadioButton>().Select(r => r.IsChecked).ToArray()));
         app.Do("tap Create From Scratch");
         app.Do("tap Continue");
+        app.Do("touch ScrollControl start 100 400");
+        app.Do("touch ScrollControl end 300 400"); // a swipe to the right: back to the book type
+        Assert.Equal(0, app.Vm<MyProductsCreateTemplateViewModel>().CurrentIndex);
+        app.Do("wait 2100");
+        app.Do("tap Continue");
         app.Do("type Cover Title " + title);
         app.Do("pick " + Picture("cover.jpg", Jpeg(2000, 2000)));
         app.Do("tap Choose Picture");
