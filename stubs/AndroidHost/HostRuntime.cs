@@ -210,6 +210,7 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
         }
     }
 
+    // The visual tree with a ListView's header and footer and a list's items in view (the platform lays these out, not the tree).
     static IEnumerable<Element> Tree(Element root) =>
         new[] { root }.Concat(((IVisualTreeElement)root).GetVisualChildren().OfType<Element>().Union(InView(root))
             .Concat(root is ListView list ? new[] { list.HeaderElement, list.FooterElement }.Where(e => e != null) : []).SelectMany(Tree));
@@ -247,10 +248,12 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
     // On screen: neither it nor a parent is hidden.
     static bool Shown(Element e) => e is not VisualElement { IsVisible: false } && (e.Parent == null || Shown(e.Parent));
 
+    static string TextOf(Element e) => (Prop(e.GetType(), "Text")?.GetValue(e) as string)?.Trim();
+
     static Element Find(Page page, string key)
     {
         var all = Tree(page).ToList();
-        bool HasText(Element e, string text) => string.Equals((Prop(e.GetType(), "Text")?.GetValue(e) as string)?.Trim(), text, StringComparison.OrdinalIgnoreCase);
+        bool HasText(Element e, string text) => string.Equals(TextOf(e), text, StringComparison.OrdinalIgnoreCase);
         if (Regex.Match(key, @"^(.+)#(\d+)$") is { Success: true } nth) // where several on screen show one text: the n-th of them
             return all.Where(Shown).Where(e => HasText(e, nth.Groups[1].Value)).ElementAtOrDefault(int.Parse(nth.Groups[2].Value) - 1) ?? throw new HostError($"no element \"{key}\" on {page.GetType().Name}");
         return all.Select(e => NameScope.GetNameScope(e)?.FindByName(key) as Element).FirstOrDefault(e => e != null)
@@ -273,7 +276,7 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
         }
         foreach (var list in Tree(page).Where(e => e is ItemsView or ListView && Shown(e)).ToList()) // each item in view: the texts its template shows
             foreach (var view in InView(list))
-                Emit($"  {list.StyleId ?? list.GetType().Name}: {string.Join(" | ", Tree(view).Where(Shown).Select(e => (Prop(e.GetType(), "Text")?.GetValue(e) as string)?.Trim()).Where(t => t is { Length: > 0 } && !t.All(c => c >= '\uE000' && c <= '\uF8FF')))}");
+                Emit($"  {list.StyleId ?? list.GetType().Name}: {string.Join(" | ", Tree(view).Where(Shown).Select(TextOf).Where(t => t is { Length: > 0 } && !t.All(c => c >= '\uE000' && c <= '\uF8FF')))}");
         if (dialogs.Count > 0)
             Emit("  open: " + dialogs.Peek().Text);
     }
@@ -411,18 +414,13 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
 
     static InputView Field(Page page, string key)
     {
-        var all = Inside(page).ToList();
+        var all = Tree(page).ToList();
         return all.Select(e => NameScope.GetNameScope(e)?.FindByName(key) as Element)
             .Concat(all.Where(e => e.StyleId == key || e is not Page && e.GetType().GetProperties().Any(p => p.PropertyType == typeof(string) && p.GetIndexParameters().Length == 0
                 && (p.Name.EndsWith("Title") || p.Name.EndsWith("Placeholder")) && Same(p.GetValue(e) as string, key))))
-            .Select(e => e == null ? null : Inside(e).OfType<InputView>().FirstOrDefault())
+            .Select(e => e == null ? null : Tree(e).OfType<InputView>().FirstOrDefault())
             .FirstOrDefault(f => f != null);
     }
-
-    // The visual tree with a ListView's header and footer (the platform lays these out, not the tree).
-    static IEnumerable<Element> Inside(Element root) =>
-        new[] { root }.Concat(((IVisualTreeElement)root).GetVisualChildren().OfType<Element>()
-            .Concat(root is ListView list ? new[] { list.HeaderElement, list.FooterElement }.Where(e => e != null) : []).SelectMany(Inside));
 
     void Touch(Page page, string[] args)
     {
@@ -450,7 +448,7 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
 
     void Swipe(Element target, string phase, PointF point)
     {
-        var view = Inside(target).OfType<View>().FirstOrDefault(v => v.GestureRecognizers.OfType<SwipeGestureRecognizer>().Any())
+        var view = Tree(target).OfType<View>().FirstOrDefault(v => v.GestureRecognizers.OfType<SwipeGestureRecognizer>().Any())
             ?? throw new HostError($"touch: {target.GetType().Name} is neither a GraphicsView nor swipeable");
         if (phase == "start")
             swipeStart = point;

@@ -102,8 +102,8 @@ public partial class StoryView : BaseContentPage
             SnakableTrueFalseVotedDataTemplate = new DataTemplate(() => CreateResultView(true)),
             SnakablePollResultTemplate = new DataTemplate(() => CreateResultView(false)),
             WelcomeDataTemplate = new DataTemplate(CreatePlainStoryView),
-            MultipleArticlePostsDataTemplate = new DataTemplate(CreateStoryArticlesView),
-            OffersCarouselDataTemplate = new DataTemplate(LoadOfferListView),
+            MultipleArticlePostsDataTemplate = new DataTemplate(() => CreateTileStripView(nameof(StoryItem.ArticleList), nameof(StoryViewModel.ListItemSelectCommand), false)),
+            OffersCarouselDataTemplate = new DataTemplate(() => CreateTileStripView(nameof(StoryItem.OfferList), nameof(StoryViewModel.CampaignTappedCommand), true)),
             ConvertPregnancyToChildTemplate = new DataTemplate(CreateMyChildIsBornView),
             AddPregnancyOrChildTemplate = CreateAddPregnancyOrChildTemplate()
         };
@@ -1065,9 +1065,10 @@ public partial class StoryView : BaseContentPage
     // ---- StoryView.19: an article list; StoryView.21: the offers carousel
 
     /// <summary>
-    /// Row 0 scrolls the story's ArticleList horizontally; row 1 holds the separator below it.
+    /// Row 0 scrolls the story's tiles (ArticleList or OfferList) horizontally; row 1 holds the
+    /// separator below it. The offers carousel (StoryView.21) runs edge to edge.
     /// </summary>
-    private View CreateStoryArticlesView()
+    private View CreateTileStripView(string itemsPath, string command, bool edgeToEdge)
     {
         var grid = new Grid
         {
@@ -1078,53 +1079,19 @@ public partial class StoryView : BaseContentPage
                 new RowDefinition(GridLength.Auto)
             }
         };
+        if (edgeToEdge)
+            grid.Padding = new Thickness(0);
 
-        var articlesLayout = new HorizontalStackLayout();
-        articlesLayout.SetBinding(BindableLayout.ItemsSourceProperty, nameof(StoryItem.ArticleList));
-        BindableLayout.SetItemTemplate(articlesLayout, new DataTemplate(() => CreateTileView(nameof(StoryViewModel.ListItemSelectCommand))));
-
-        var scrollView = new ScrollView
-        {
-            Margin = new Thickness(0, 16, 0, 0),
-            Style = FindStyle("ScrollViewBaseStyle"),
-            Orientation = ScrollOrientation.Horizontal,
-            Content = articlesLayout
-        };
-        grid.Children.Add(scrollView);
-
-        var separator = new BoxView
-        {
-            Style = FindStyle("StoryItemSeparatorLineTopStyle")
-        };
-        Grid.SetRow(separator, 1);
-        grid.Children.Add(separator);
-
-        return grid;
-    }
-
-    private View LoadOfferListView()
-    {
-        var grid = new Grid
-        {
-            Style = FindStyle("StoryItemGrid16X0Style"),
-            Padding = new Thickness(0),
-            RowDefinitions =
-            {
-                new RowDefinition(GridLength.Auto),
-                new RowDefinition(GridLength.Auto)
-            }
-        };
-
-        var offerStack = new HorizontalStackLayout();
-        offerStack.SetBinding(BindableLayout.ItemsSourceProperty, nameof(StoryItem.OfferList));
-        BindableLayout.SetItemTemplate(offerStack, new DataTemplate(() => CreateTileView(nameof(StoryViewModel.CampaignTappedCommand))));
+        var tiles = new HorizontalStackLayout();
+        tiles.SetBinding(BindableLayout.ItemsSourceProperty, itemsPath);
+        BindableLayout.SetItemTemplate(tiles, new DataTemplate(() => CreateTileView(command)));
 
         var scrollView = new ScrollView
         {
             Margin = new Thickness(0, 16, 0, 0),
             Style = FindStyle("ScrollViewBaseStyle"),
             Orientation = ScrollOrientation.Horizontal,
-            Content = offerStack
+            Content = tiles
         };
         grid.Children.Add(scrollView);
 
@@ -1224,18 +1191,6 @@ public partial class StoryView : BaseContentPage
         };
         tagsGrid.Children.Add(tagsIcon);
 
-        var withSpan = new Span
-        {
-            Style = FindStyle("SpanStyleNormalSmall")
-        };
-        withSpan.SetBinding(Span.TextProperty, nameof(StoryItem.With));
-
-        var tagsSpan = new Span
-        {
-            Style = FindStyle("SpanStyleNormalSmall")
-        };
-        tagsSpan.SetBinding(Span.TextProperty, nameof(StoryItem.TagsText));
-
         // The With and TagsText spans share one line and are cut at the tail. The icon sits in
         // the Auto column, so it is never truncated.
         var tagsLabel = new Label
@@ -1245,10 +1200,7 @@ public partial class StoryView : BaseContentPage
             LineHeight = 1,
             LineBreakMode = LineBreakMode.TailTruncation,
             MaxLines = 1,
-            FormattedText = new FormattedString
-            {
-                Spans = { withSpan, tagsSpan }
-            }
+            FormattedText = CreateTagsText()
         };
         Grid.SetColumn(tagsLabel, 1);
         tagsGrid.Children.Add(tagsLabel);
@@ -1296,6 +1248,16 @@ public partial class StoryView : BaseContentPage
         grid.Children.Add(bottomLine);
 
         return grid;
+    }
+
+    // The post's With and TagsText spans, on one line.
+    private FormattedString CreateTagsText()
+    {
+        var withSpan = new Span { Style = FindStyle("SpanStyleNormalSmall") };
+        withSpan.SetBinding(Span.TextProperty, nameof(StoryItem.With));
+        var tagsSpan = new Span { Style = FindStyle("SpanStyleNormalSmall") };
+        tagsSpan.SetBinding(Span.TextProperty, nameof(StoryItem.TagsText));
+        return new FormattedString { Spans = { withSpan, tagsSpan } };
     }
 
     private View CreateMediaImage()
@@ -1384,18 +1346,6 @@ public partial class StoryView : BaseContentPage
         };
         tagsGrid.Children.Add(tagIconLabel);
 
-        var withSpan = new Span
-        {
-            Style = FindStyle("SpanStyleNormalSmall")
-        };
-        withSpan.SetBinding(Span.TextProperty, nameof(StoryItem.With));
-
-        var tagsSpan = new Span
-        {
-            Style = FindStyle("SpanStyleNormalSmall")
-        };
-        tagsSpan.SetBinding(Span.TextProperty, nameof(StoryItem.TagsText));
-
         // Both spans share one label so the With text and the tag text truncate together on a
         // single line.
         var tagsTextLabel = new Label
@@ -1404,10 +1354,7 @@ public partial class StoryView : BaseContentPage
             VerticalOptions = LayoutOptions.Center,
             LineBreakMode = LineBreakMode.TailTruncation,
             MaxLines = 1,
-            FormattedText = new FormattedString
-            {
-                Spans = { withSpan, tagsSpan }
-            }
+            FormattedText = CreateTagsText()
         };
         Grid.SetColumn(tagsTextLabel, 1);
         tagsGrid.Children.Add(tagsTextLabel);
