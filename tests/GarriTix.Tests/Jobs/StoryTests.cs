@@ -97,8 +97,11 @@ public class StoryTests
         app.Do("scroll NewsListView");
         Assert.Equal(20, vm.StoryItemsList.Count);
         app.Do("scroll NewsListView");
-        Assert.Equal(28, vm.StoryItemsList.Select(i => i.CursorId).Distinct().Count());
+        Assert.Equal(30, vm.StoryItemsList.Select(i => i.CursorId).Distinct().Count());
         Assert.Equal(15, vm.StoryItemsList.Count(i => i.Text.StartsWith("Bo's post")));
+        app.Do("scroll NewsListView");
+        app.Do("tap Free baby book"); // a tile of the offers carousel, at the feed's end
+        Assert.Equal(("OffersAndBenefitsDetailsView", "Free baby book"), (app.Page, app.Vm<ViewModels.OffersBenefits.OffersAndBenefitsDetailsViewModel>().OfferDetails.Heading));
     }
 
     [Fact]
