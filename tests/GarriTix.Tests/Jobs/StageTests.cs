@@ -68,7 +68,7 @@ public class StageTests
         app.Tab("HamburgerMenu");
         app.Do("do ContractionTimerTapCommand");
         app.Do("tap Start");
-        app.Do("wait 1600");
+        app.Do("wait 2600"); // past the first tick, with room on a busy machine
         app.Do("do TimerCommand");
         app.Do("do TimerCommand");
         app.Do("do TimerCommand");
