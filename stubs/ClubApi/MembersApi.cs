@@ -18,6 +18,10 @@ public static partial class ClubApiHost
             var m = new Member { Id = st.NewId(), ProfileId = st.NewId(), Email = email, Password = pw, First = x.S("Firstname") ?? "", Last = x.S("Lastname") ?? "", Phone = x.S("CellPhone") ?? "", Reconsent = st.Reconsent };
             st.Members[m.Id] = m;
             st.NewFamily(m);
+            var book = x.Seed["orderedBook"]!.DeepClone().AsObject();
+            book["PhotoBookId"] = st.NewId();
+            foreach (var page in book["Pages"]!.AsArray()) (page!["PhotoBookPageId"], page["PhotobookRefId"]) = (st.NewId(), I(book, "PhotoBookId"));
+            st.Books[m.Id] = [book];
             st.Mail(email, $"confirm {x.B}confirm/{st.MailToken(m.Id, "confirm")}");
             return J(st.Details(m));
         });

@@ -107,21 +107,23 @@ public class Store(string seedText)
         {
             gbwUserId = m.Id, email = m.Email, firstname = m.First, lastname = m.Last, profileImageUrl = m.Image, bdpUserStatus = m.Status, isAccountInactivated = m.Inactive,
             membershipNumber = $"{m.Id:D8}", countryIsoCode = m.Country, familyMemberProfileId = m.ProfileId, pregnancyDueDate = f.Kids.FirstOrDefault(k => k.ChildId == 1000)?.BirthDate,
-            children = f.Kids.Select(k => new { childId = k.ChildId, familyMemberProfileId = k.ProfileId, childName = k.Name, birthDate = k.BirthDate, profileImageUrl = k.Image, birthdayVerified = true }),
+            children = f.Kids.Select(k => new { childId = k.ChildId, familyMemberProfileId = k.ProfileId, childName = KidName(k), birthDate = k.BirthDate, profileImageUrl = k.Image, birthdayVerified = true }),
             familyDetails = FamilyView(f),
             coParentDetails = partner == null ? null : new { firstname = partner.First, profileImageUrl = partner.Image },
             familyInviteDetails = Invites.Where(i => i.From == m.Id).Select(i => new { id = i.Id, inviteType = i.Type, toEmail = i.To })
                 .Concat(Invites.Where(i => i.For(m) && Members.ContainsKey(i.From)).Select(i => new { id = i.Id, inviteType = 3, toEmail = Members[i.From].Email })),
             addressForm = new { firstname = m.First, lastname = m.Last, email = m.Email, streetAddress1 = m.Street, coAddress = m.CoAddress, postalCode = m.PostalCode, city = m.City, cellPhone = m.Phone, countryIsoCode = m.Country },
-            tags = parents.Concat(f.Kids.Select(k => new { id = k.ProfileId, title = k.ChildId == 1000 ? "Bump" : k.Name, profileImageUrl = k.Image }))
+            tags = parents.Concat(f.Kids.Select(k => new { id = k.ProfileId, title = KidName(k), profileImageUrl = k.Image }))
         };
     }
+
+    public static string KidName(Kid k) => k.ChildId == 1000 ? "Bump" : k.Name;
 
     public static object FamilyView(Family f) => new { familyId = f.Id, familyName = f.Name, familyImageUrl = f.Image, ownerGbwUserId = f.OwnerId };
 
     public object Friend(Member me, Member o) => Request(me, o) is var r ? new
     {
-        gbwUserId = o.Id, fullName = Name(o), profileImageUrl = o.Image, familyImageUrl = Fam(o).Image, totalPoints = o.Points,
+        gbwUserId = o.Id, fullName = Name(o), email = o.Email, profileImageUrl = o.Image, familyImageUrl = Fam(o).Image, totalPoints = o.Points,
         isFriend = me.Friends.Contains(o.Id), hasPendingFriendRequest = r != null, friendRequestId = r?.Id ?? 0, requestCreatedByCurrentUser = r?.From == me.Id
     } : null;
 }

@@ -25,25 +25,42 @@ public class FriendsTests
     {
         using var app = Friends();
         Assert.Equal(("MyFriendsView", "The GarriTix Is More Fun With Friends"), (app.Page, List(app).TitleEmptyResult));
-        var (bo, cia) = (People.Add(app, "Bo"), People.Add(app, "Cia"));
+        var (bo, cia, dag, eva) = (People.Add(app, "Bo"), People.Add(app, "Cia"), People.Add(app, "Dag"), People.Add(app, "Eva"));
 
         app.Do("set SearchQuery bo");
         app.Do("do SearchCommand");
-        Assert.Equal("Bo Berg", List(app).Friends.Single().FullName);
-        app.Do("do ButtonActionCommand Friends[0]");
+        Assert.Equal(("Bo Berg", "bo@example.se"), (List(app).Friends.Single().FullName, List(app).Friends.Single().Email));
+        app.Do("tap Add Friend");
         People.Saw(app, "TOAST Successfully Sent Friend Req");
         var sent = app.Store.FriendRequests.Single();
         Assert.Equal((app.Member.Id, bo.Id), (sent.From, sent.To));
 
+        // From a search result's profile.
+        app.Do("set SearchQuery eva");
+        app.Do("do SearchCommand");
+        app.Do("tap eva@example.se");
+        Assert.Equal(("MyFriendsProfileView", "Send A Friend Request To See Posts And More"), (app.Page, app.Vm<MyFriendsProfileViewModel>().TitleEmptyResult));
+        app.Do("tap Add Friend");
+        Assert.Contains(app.Store.FriendRequests, r => (r.From, r.To) == (app.Member.Id, eva.Id));
+
         await People.Call(app, bo, $"v1/member/approvefriendrequest?friendRequestId={sent.Id}");
         await People.Call(app, cia, $"v1/member/sendfriendrequest?gbwUserId={app.Member.Id}");
+        await People.Call(app, dag, $"v1/member/sendfriendrequest?gbwUserId={app.Member.Id}");
         app.Do("back");
         app.Do("do FriendFollowersTapCommand");
-        Assert.Equal([("Cia Berg", false, true), ("Bo Berg", true, false)], List(app).Friends.Select(f => (f.FullName, f.IsFriend, f.HasPendingFriendRequest)));
+        Assert.Equal([("Cia Berg", false, true), ("Dag Berg", false, true), ("Eva Berg", false, true), ("Bo Berg", true, false)],
+            List(app).Friends.Select(f => (f.FullName, f.IsFriend, f.HasPendingFriendRequest)));
 
-        app.Do("do ButtonAcceptCommand Friends[0]");
+        app.Do("tap Deny Friend Request");
+        app.Do("answer Cancel Friend Request");
+        app.Do("tap Accept");
         People.Saw(app, "TOAST Accepted Friend");
-        Assert.Equal([bo.Id, cia.Id], app.Member.Friends.Order());
+        Assert.Equal([bo.Id, dag.Id], app.Member.Friends.Order());
+        Assert.DoesNotContain(app.Store.FriendRequests, r => r.From == cia.Id);
+
+        app.Do("tap Remove As Friend");
+        app.Do("answer Remove As Friend");
+        Assert.Single(app.Member.Friends);
     }
 
     [Fact]
@@ -94,7 +111,7 @@ public class FriendsTests
         ClubApi.Member cia = null;
         using var app = Friends(a => { cia = People.Add(a, "Cia"); a.Store.FriendRequests.Add(new ClubApi.FriendRequest { Id = a.Store.NewId(), From = cia.Id, To = a.Member.Id }); });
         await People.Call(app, cia, $"v1/member/cancelfriendrequest?requestId={app.Store.FriendRequests.Single().Id}");
-        app.Do("do ButtonAcceptCommand Friends[0]");
+        app.Do("tap Accept");
         People.Saw(app, "ALERT : Unknown friend request.");
         Assert.Empty(app.Member.Friends);
     }

@@ -166,9 +166,10 @@ public class SettingsTests
     [Fact]
     public void J62_DemoMemberChatLogsTheQuestion()
     {
+        using (var other = MoreTab())
+            Assert.Contains("not on screen", other.Do("tap AI Chat"));
         using var app = MoreTab(email: "demo.tester01@mail.example");
-        Assert.True(app.Vm<HamburgerMenuViewModel>().ShowOpenAIChat);
-        app.Do("do OpenAiChatCommand");
+        app.Do("tap AI Chat");
         app.Do("set Question When does the baby sleep?");
         app.Do("do ChatCommand");
         var vm = app.Vm<OpenAiViewModel>();

@@ -121,6 +121,15 @@ public partial class MyFriendsProfileView : BaseContentPage
         };
         headerGrid.Children.Add(profileImage);
 
+        // Send, cancel or deny a request (not shown for a friend)
+        var actionButton = new Button { HeightRequest = 34, FontAttributes = FontAttributes.Bold, FontSize = 11 };
+        Grid.SetRow(actionButton, 2);
+        Grid.SetColumnSpan(actionButton, 3);
+        actionButton.SetBinding(VisualElement.IsVisibleProperty, new Binding("ShowFrame"));
+        actionButton.SetBinding(Button.CommandProperty, new Binding("ButtonActionCommand"));
+        actionButton.SetBinding(Button.TextProperty, new Binding("MyFriendsInfo.ButtonTitle"));
+        headerGrid.Children.Add(actionButton);
+
         // No result
         var emptyResultLabel = new Label();
         Grid.SetRow(emptyResultLabel, 3);

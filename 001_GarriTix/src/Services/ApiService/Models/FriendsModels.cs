@@ -1,4 +1,6 @@
 // API models for friends, friend search, in-app notifications and family requests.
+using GarriTix.Resources.Translations;
+
 namespace GarriTix.Services.ApiService.Models;
 
 public class MyFriends
@@ -15,6 +17,12 @@ public class MyFriends
     public bool RequestCreatedByCurrentUser { get; set; }
     public bool IsSearchResult { get; set; }
     public bool IsLastItem { get; set; }
+
+    // The row's action, as MyFriendsViewModel.ButtonActionAsync branches on it.
+    public string ButtonTitle => IsFriend ? AppResources.Remove_As_Friend : !HasPendingFriendRequest ? AppResources.Add_Friend
+        : RequestCreatedByCurrentUser ? AppResources.Cancel_Friend_Request : AppResources.Deny_Friend_Request;
+
+    public bool HasPendingFriendRequestAndNotRequestCreatedByCurrentUser => HasPendingFriendRequest && !RequestCreatedByCurrentUser;
 }
 
 public class SearchResponse
