@@ -57,7 +57,7 @@ public class ArticleTests
         Assert.Contains("<a href=\"relatedarticle:-2\"", html);
         Assert.Contains("<h2>PACKING THE HOSPITAL BAG</h2>", html);
         app.Do("tap Speak");
-        People.Saw(app, "SPEAK sv-SE: <p>Eat varied food. Avoid raw fish.</p>");
+        People.Saw(app, "SPEAK sv-SE: Eat varied food. Avoid raw fish.");
 
         app.Do("do ShowShareCommand");
         People.Saw(app, $"SHARE Share: {app.Backend.Urls.First()}/site/a/1");

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.Input;
+using GarriTix.Helpers;
 using GarriTix.Models.Local;
 using GarriTix.Resources.Theming;
 using GarriTix.Services;
@@ -504,9 +505,9 @@ public class ArticleViewModel : BaseViewModel
             };
 
             // An article opened by its id (the feed) or as a related article is a RelatedArticle,
-            // whose Body is the text that DetailInformation holds for an Article.
+            // whose Body is the text that DetailInformation holds for an Article. Both are HTML: the tags are not read aloud.
             var text = string.IsNullOrEmpty(Article.DetailInformation) ? RelatedArticle.Body : Article.DetailInformation;
-            await TextToSpeech.Default.SpeakAsync(text, options, cts.Token);
+            await TextToSpeech.Default.SpeakAsync(text.StripTagsRegex(), options, cts.Token);
         }
         else
         {
