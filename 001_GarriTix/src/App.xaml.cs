@@ -494,20 +494,21 @@ namespace GarriTix
         }
 
         /// <summary>
-        /// Reloads user data silently. If that fails while the maintenance or backend page is
-        /// showing, the app restarts through the start-up shell and a full InitApp; otherwise it
-        /// returns false without changing the page. On success the app is marked Working and the
-        /// push token is registered.
+        /// Reloads user data silently. While the maintenance or backend page is showing (a root that
+        /// is no Shell), the app restarts through the start-up shell and a full InitApp; otherwise a
+        /// failed reload returns false without changing the page. On success the app is marked
+        /// Working and the push token is registered.
         /// </summary>
         private static async Task<bool> TryAutoLoginAndInitApp()
         {
             var memberService = ServiceHelper.GetService<IMemberService>();
             var notificationService = ServiceHelper.GetService<INotificationService>();
+            var backendPageShown = BramezoGlobals.App != null && ((App)BramezoGlobals.App).Windows[0].Page is NavigationPage && ((NavigationPage)((App)BramezoGlobals.App).Windows[0].Page).CurrentPage is BackendServicePromptView;
 
-            if (!await memberService.SilentReloadUserData(true))
+            if (!await memberService.SilentReloadUserData(true) || backendPageShown)
             {
                 //Its maintainence...its lets go
-                if (BramezoGlobals.App != null && ((App)BramezoGlobals.App).Windows[0].Page is NavigationPage && ((NavigationPage)((App)BramezoGlobals.App).Windows[0].Page).CurrentPage is BackendServicePromptView)
+                if (backendPageShown)
                 {
                     await MainThread.InvokeOnMainThreadAsync(() => { ((App)BramezoGlobals.App).Windows[0].Page = new StartupShell(); });
                     // Gives the new start-up shell time to show before InitApp replaces the root.

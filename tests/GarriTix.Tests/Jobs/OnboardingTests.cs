@@ -260,7 +260,19 @@ public class OnboardingTests
     [InlineData("old version", "ForceUpdateAppPromptView")]
     public void J10_BackendStatusBlocksOnResume(string status, string page)
     {
-        using var app = AppSession.StartLoggedIn();
+        using var app = AppSession.Start();
+        if (status == "maintenance") // a new install blocked before anyone logs in: lifted, the country page shows
+        {
+            app.Store.ServiceModeType = 1;
+            app.Do("sleep");
+            app.Do("resume");
+            Assert.Equal(page, app.Page);
+            app.Store.ServiceModeType = 0;
+            app.Do("sleep");
+            app.Do("resume");
+            Assert.Equal("CountrySelectionView", app.Page);
+        }
+        LogIn(app, AddMember(app, 2));
         if (status == "maintenance") (app.Store.ServiceModeType, app.Store.ServiceMessage) = (1, "We are upgrading.");
         else app.Store.MinAppVersion = "99.0.0";
         app.Do("sleep");
