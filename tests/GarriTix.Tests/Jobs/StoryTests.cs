@@ -74,6 +74,9 @@ public class StoryTests
         Assert.Equal(["user_post_no_image", "snackable_tip_of_week", "snackable_true_false", "snackable_true_false", "snackable_poll", "campaign", "articlepost", "offer", "video_campaign"],
             vm.StoryItemsList.Skip(1).Select(i => i.StoryType));
         Assert.True(vm.ArticlesList.Last().IsNavigateLocalItem);
+        app.Do("tap Show More"); // the article strip's last tile
+        Assert.Equal("ArticleLibraryView", app.Page);
+        app.Do("back");
 
         // Each card draws its own controls: the post's text, the offer's button, the video's play icon, the article's card.
         app.Do("tap Bo's first post");

@@ -107,7 +107,11 @@ public partial class StoryView : BaseContentPage
             ConvertPregnancyToChildTemplate = new DataTemplate(CreateMyChildIsBornView),
             AddPregnancyOrChildTemplate = CreateAddPregnancyOrChildTemplate()
         };
-        ArticleFeed.ItemTemplate = CreateArticleTemplate();
+        ArticleFeed.ItemTemplate = new ArticleTemplatesSelector
+        {
+            ArticleNavigateTemplate = CreateArticleTemplate(),
+            ArticleLibraryNavigateTemplate = CreateArticleLibraryTemplate()
+        };
     }
 
     /// <summary>
@@ -1707,4 +1711,36 @@ public partial class StoryView : BaseContentPage
             return grid;
         });
     }
+
+    // ---- StoryView.22: the article strip's last tile, which opens the article library
+
+    private DataTemplate CreateArticleLibraryTemplate() => new DataTemplate(() =>
+    {
+        var iconLabel = new Label { Margin = new Thickness(0), LineHeight = 1, TextColor = AppColors.WhiteColor, Style = FindStyle("LabelStyleIconFontXxxLarge"), Text = "\uea0c" };
+        Grid.SetRow(iconLabel, 1);
+        var titleLabel = new Label { Margin = new Thickness(0), LineHeight = 1, HorizontalOptions = LayoutOptions.Fill, HorizontalTextAlignment = TextAlignment.Center, LineBreakMode = LineBreakMode.WordWrap, TextColor = AppColors.WhiteColor, Style = FindStyle("LabelStyleNormalMedium"), Text = AppResources.See_More_Articles_In_The_Article_Library };
+        Grid.SetRow(titleLabel, 2);
+        // The button only shows the "show more" look: a tap passes through and selects the tile.
+        var openButton = new TmButton { InputTransparent = true, IsValid = true, TitleText = AppResources.Show_More };
+        Grid.SetRow(openButton, 3);
+        openButton.SetDynamicResource(TmButton.ControlStyleProperty, "ButtonStyleSmallSecondary");
+
+        // The empty star rows 0 and 4 centre the icon, title and button in the 180 by 180 square.
+        var border = new Border
+        {
+            Margin = new Thickness(10, 0, 0, 0),
+            HeightRequest = 180,
+            WidthRequest = 180,
+            BackgroundColor = AppColors.Primary500Color,
+            Style = FindStyle("StandardBorderJustRundCornerStyle"),
+            VerticalOptions = LayoutOptions.Start,
+            Content = new Grid
+            {
+                RowDefinitions = { new RowDefinition(GridLength.Star), new RowDefinition(GridLength.Auto), new RowDefinition(GridLength.Auto), new RowDefinition(GridLength.Auto), new RowDefinition(GridLength.Star) },
+                RowSpacing = 16,
+                Children = { iconLabel, titleLabel, openButton }
+            }
+        };
+        return new Grid { BackgroundColor = AppColors.PageBackgroundColor, VerticalOptions = LayoutOptions.Fill, Children = { border } };
+    });
 }
