@@ -151,9 +151,9 @@ public class StoryTests
     [Fact]
     public void J26_WriteAndEditACommentAndTheFeedCountsIt()
     {
-        var (app, _, boPost, _) = Feed();
+        var (app, _, boPost, own) = Feed();
         using var _app = app;
-        app.Do($"do ListItemSelectCommand StoryItemsList[{Post(app, boPost)}]");
+        app.Do("tap Bo's first post"); // its text: the second card
         app.Do("set Comment.Value Nice post!");
         app.Do("do AddCommentCommand");
         app.Do("do EditCommentCommand CommentsList[0]");
@@ -163,6 +163,7 @@ public class StoryTests
         Assert.Equal("Really nice post!", app.Vm<StoryFeedCommentViewModel>().CommentsList.Single().Text);
         Assert.Equal(("Really nice post!", app.Member.Id), (boPost.Comments.Single().Text, boPost.Comments.Single().AuthorId));
         app.Do("back");
+        Assert.Equal((0, 1), (Post(app, own), Post(app, boPost))); // the post came back to its own card
         Assert.Equal(1, app.Vm<StoryViewModel>().StoryItemsList[Post(app, boPost)].Comments);
     }
 

@@ -788,6 +788,9 @@ namespace GarriTix.ViewModels.Story
         {
             if (e is StoryItem storyItem)
             {
+                // As in NavigateToOtherView: the item's position for UpdateSelectedCell, and the filter kept.
+                _selectedIndex = StoryItemsList.IndexOf(storyItem);
+                _dontClearFilter = true;
 
                 if (IsSelfPost(storyItem))
                 {
