@@ -32,6 +32,20 @@ sealed class HostScrollHandler() : ViewHandler<IView, object>(new PropertyMapper
     protected override object CreatePlatformView() => new();
 }
 
+// A web view: a page it is given loads at once; the load raises Navigating (HTML: about:blank), then Navigated unless the app cancels it.
+sealed class HostWebHandler() : ViewHandler<IView, object>(new PropertyMapper<IView, IViewHandler>
+{
+    [nameof(IWebView.Source)] = (h, view) =>
+    {
+        var url = (view as WebView)?.Source switch { UrlWebViewSource u => u.Url, HtmlWebViewSource => "about:blank", _ => null };
+        if (url != null && !((IWebView)view).Navigating(WebNavigationEvent.NewPage, url))
+            ((IWebView)view).Navigated(WebNavigationEvent.NewPage, url, WebNavigationResult.Success);
+    }
+})
+{
+    protected override object CreatePlatformView() => new();
+}
+
 // The app's services as the platform's MauiContext sees them, plus the alert, action sheet and prompt dialogs.
 sealed class HostServices(IServiceProvider inner, HostRuntime host) : IServiceProvider, IKeyedServiceProvider
 {

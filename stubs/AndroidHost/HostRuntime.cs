@@ -28,6 +28,7 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
     MauiContext windowContext;
     TextWriter console;
     Page shown;
+    InputView typed; // the field typed in last has the keyboard's focus
 
     public event Action<string> Output;
     public MauiApp MauiApp { get; private set; }
@@ -121,7 +122,7 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
     void Command(string cmd, string rest)
     {
         var args = rest.Split(' ', StringSplitOptions.RemoveEmptyEntries);
-        if (args.Length == 0 && cmd is "do" or "set" or "tap" or "touch" or "type" or "scan" or "push" or "pick")
+        if (args.Length == 0 && cmd is "do" or "set" or "tap" or "touch" or "type" or "key" or "scan" or "push" or "pick")
             throw new HostError($"{cmd}: missing argument");
         var page = CurrentOnScreen();
         switch (cmd)
@@ -133,6 +134,8 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
             case "touch": Touch(page, args); break;
             case "scroll": Scroll(page, rest); break;
             case "type": Type(page, rest); break;
+            case "key" when rest == "Enter" && typed is Entry entry && Shown(entry) && Tree(page).Contains(entry): entry.SendCompleted(); break; // return/search key: Completed and ReturnCommand
+            case "key": throw new HostError($"key: no field takes {rest}");
             case "back": if (!((IWindow)Window).BackButtonClicked()) Emit("back: not handled, the app would close"); break;
             case "answer": Answer(rest); break;
             case "sleep": ((IWindow)Window).Deactivated(); ((IWindow)Window).Stopped(); break;
@@ -179,8 +182,8 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
             last = page;
             if (page.Handler == null)
                 Attach(page, new HostPageHandler(ui), windowContext);
-            foreach (var scroll in Tree(page).OfType<ScrollView>().Where(s => s.Handler == null))
-                Attach(scroll, new HostScrollHandler(), windowContext);
+            foreach (var view in Tree(page).Where(e => e is ScrollView or WebView && e.Handler == null))
+                Attach(view, view is WebView ? new HostWebHandler() : new HostScrollHandler(), windowContext);
             if (page is Shell shell && shell.CurrentItem?.CurrentItem?.CurrentItem is IShellContentController content && content.Page == null)
                 content.GetOrCreateContent();
             page = page switch
@@ -210,10 +213,11 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
         }
     }
 
-    // The visual tree with a ListView's header and footer and a list's items in view (the platform lays these out, not the tree).
+    // The visual tree with a ListView's header and footer, a label's spans and a list's items in view (the platform lays these out, not the tree).
     static IEnumerable<Element> Tree(Element root) =>
         new[] { root }.Concat(((IVisualTreeElement)root).GetVisualChildren().OfType<Element>().Union(InView(root))
-            .Concat(root is ListView list ? new[] { list.HeaderElement, list.FooterElement }.Where(e => e != null) : []).SelectMany(Tree));
+            .Concat(root is ListView list ? new[] { list.HeaderElement, list.FooterElement }.Where(e => e != null) : [])
+            .Concat(root is Label { FormattedText: { } text } ? text.Spans : []).SelectMany(Tree));
 
     // A CollectionView or ListView builds its items' templates for the items in view, as the platform does; the host lays out
     // no screen, so in view are ten items from the first the list last reported in view (`scroll`), else from its start.
@@ -225,8 +229,14 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
         var (source, template) = list switch { ItemsView v => (v.ItemsSource, v.ItemTemplate), ListView l => (l.ItemsSource, l.ItemTemplate), _ => (null, null) };
         if (source == null || template == null)
             return [];
+        if (!realized.TryGetValue(list, out var old)) // first seen: the platform's list follows the app's ScrollTo, and a new source starts at its top
+        {
+            realized.Add(list, old = new());
+            list.PropertyChanged += (_, e) => { if (e.PropertyName == "ItemsSource") firstInView.Remove(list); };
+            if (list is ItemsView items)
+                items.ScrollToRequested += (_, e) => ScrolledTo(items, e);
+        }
         var first = firstInView.TryGetValue(list, out var box) ? box.Value : 0;
-        var old = realized.GetOrCreateValue(list);
         var now = source.Cast<object>().Skip(first).Take(10).Select(item => (Item: item, Template: template is DataTemplateSelector s ? s.SelectTemplate(item, list) : template))
             .Select(x => old.FirstOrDefault(o => o.Item == x.Item && o.Template == x.Template) is { View: not null } kept ? kept : (x.Item, x.Template, View: x.Template?.CreateContent() as Element)).ToList();
         if (!now.Select(x => x.View).SequenceEqual(old.Select(x => x.View)))
@@ -244,6 +254,19 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
         return now.Select(x => x.View is ViewCell cell ? cell.View : x.View).Where(v => v != null);
     }
 
+    // The ten in view put the item at the start, the end, the middle, or (MakeVisible) move only as far as it needs.
+    static void ScrolledTo(ItemsView list, ScrollToRequestEventArgs e)
+    {
+        var index = e.Mode == ScrollToMode.Position ? e.Index : list.ItemsSource?.Cast<object>().ToList().IndexOf(e.Item) ?? -1;
+        var first = firstInView.TryGetValue(list, out var box) ? box.Value : 0;
+        if (index >= 0)
+            firstInView.AddOrUpdate(list, new StrongBox<int>(Math.Max(0, e.ScrollToPosition switch
+            {
+                ScrollToPosition.Start => index, ScrollToPosition.End => index - 9, ScrollToPosition.Center => index - 4,
+                _ => index < first ? index : index > first + 9 ? index - 9 : first
+            })));
+    }
+
     // By x:Name (the page's or a control's name scope), StyleId/AutomationId, else by its Text.
     // On screen: neither it nor a parent is hidden.
     static bool Shown(Element e) => e is not VisualElement { IsVisible: false } && (e.Parent == null || Shown(e.Parent));
@@ -253,7 +276,8 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
     static Element Find(Page page, string key)
     {
         var all = Tree(page).ToList();
-        bool HasText(Element e, string text) => string.Equals(TextOf(e), text, StringComparison.OrdinalIgnoreCase);
+        bool HasText(Element e, string text) => Same(TextOf(e)?.Split('\n')[0], text) // a text of several lines by its first line
+            || e is Image or ImageButton && ((IImageSourcePart)e).Source is FileImageSource { File: { } file } && (Same(file, text) || Same(Path.GetFileNameWithoutExtension(file), text)); // an image by its file
         if (Regex.Match(key, @"^(.+)#(\d+)$") is { Success: true } nth) // where several on screen show one text: the n-th of them
             return all.Where(Shown).Where(e => HasText(e, nth.Groups[1].Value)).ElementAtOrDefault(int.Parse(nth.Groups[2].Value) - 1) ?? throw new HostError($"no element \"{key}\" on {page.GetType().Name}");
         return all.Select(e => NameScope.GetNameScope(e)?.FindByName(key) as Element).FirstOrDefault(e => e != null)
@@ -337,41 +361,61 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
             _ = shell.GoToAsync("//" + tab.Route);
             return;
         }
+        // A link in a web view's page: the finger's tap raises the web view's Navigating with the link's address.
+        foreach (var web in Tree(page).OfType<WebView>().Where(Shown))
+            if (Links(web).FirstOrDefault(a => Same(a.Text, key) || Same(a.Href, key)) is { Href: { } href })
+            {
+                ((IWebView)web).Navigating(WebNavigationEvent.NewPage, href);
+                return;
+            }
         var found = Find(page, key);
         if (!Shown(found))
         {
             Emit($"tap: {key} is not on screen");
             return;
         }
-        for (var e = found; e != null && e != page.Parent; e = e.Parent)
+        // An element that takes no tap itself passes it to the controls on it, as the finger lands on them.
+        if (!TapAt(found) && !Tree(found).Skip(1).Where(Shown).Any(TapAt))
+            Emit($"tap: nothing to tap at {key}");
+
+        bool TapAt(Element found)
         {
-            if (e is VisualElement { IsEnabled: false })
+            for (var e = found; e != null && e != page.Parent; e = e.Parent)
             {
-                Emit($"tap: {key} is disabled");
-                return;
+                if (e is VisualElement { IsEnabled: false })
+                {
+                    Emit($"tap: {key} is disabled");
+                    return true;
+                }
+                if (Transparent(e))
+                    continue; // the touch passes through to the parent
+                var taps = (e as IGestureRecognizers)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() ?? [];
+                switch (e)
+                {
+                    case IButtonController button: button.SendClicked(); return true;
+                    case CheckBox box: box.IsChecked = !box.IsChecked; return true;
+                    case Microsoft.Maui.Controls.Switch toggle: toggle.IsToggled = !toggle.IsToggled; return true;
+                    case RadioButton radio: radio.IsChecked = true; return true;
+                    case IGestureRecognizers when taps.Count > 0: // each tap recognizer of the view (or span) fires, the span's from its label
+                        foreach (var tap in taps)
+                            typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tap, [e as View ?? e.Parent?.Parent, null]);
+                        return true;
+                    case View when e.Parent is SelectableItemsView { SelectionMode: not SelectionMode.None } list: // a tap on a list's item selects it
+                        list.SelectedItem = e.BindingContext;
+                        return true;
+                    case View when e.Parent is ViewCell { Parent: ListView list }:
+                        list.SelectedItem = e.BindingContext;
+                        return true;
+                }
             }
-            if (Transparent(e))
-                continue; // the touch passes through to the parent
-            var tap = (e as View)?.GestureRecognizers.OfType<TapGestureRecognizer>().FirstOrDefault();
-            switch (e)
-            {
-                case IButtonController button: button.SendClicked(); return;
-                case CheckBox box: box.IsChecked = !box.IsChecked; return;
-                case Microsoft.Maui.Controls.Switch toggle: toggle.IsToggled = !toggle.IsToggled; return;
-                case RadioButton radio: radio.IsChecked = true; return;
-                case View when tap != null:
-                    typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tap, [e, null]);
-                    return;
-                case View when e.Parent is SelectableItemsView { SelectionMode: not SelectionMode.None } list: // a tap on a list's item selects it
-                    list.SelectedItem = e.BindingContext;
-                    return;
-                case View when e.Parent is ViewCell { Parent: ListView list }:
-                    list.SelectedItem = e.BindingContext;
-                    return;
-            }
+            return false;
         }
-        Emit($"tap: nothing to tap at {key}");
     }
+
+    // The links of a web view's page (HTML it was given): address and the text shown.
+    static IEnumerable<(string Href, string Text)> Links(WebView web) =>
+        Regex.Matches((web.Source as HtmlWebViewSource)?.Html ?? "", @"<a\s[^>]*href=""([^""]*)""[^>]*>(.*?)</a>", RegexOptions.Singleline | RegexOptions.IgnoreCase)
+            .Select(m => (m.Groups[1].Value, Regex.Replace(Regex.Replace(m.Groups[2].Value, "<[^>]*>", " "), @"\s+", " ").Trim()));
 
     // Input transparent, or inside an element that is and cascades it to its children (as a layout does unless told not to).
     static bool Transparent(Element e) => e is VisualElement { InputTransparent: true }
@@ -393,6 +437,7 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
     }
 
     // The keyboard writes the input control's Text from the platform side; the field's bindings carry it on.
+    // A date picker takes its Date (yyyy-MM-dd) as the date dialog's OK sets it, a list picker its item by the item's text.
     // The field is found by its x:Name or by a title or placeholder of the control around it (the longest that matches).
     void Type(Page page, string rest)
     {
@@ -403,22 +448,27 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
             var field = Field(page, key);
             if (field == null)
                 continue;
-            if (!field.IsEnabled || field.IsReadOnly)
+            var text = string.Join(' ', words[n..]);
+            if (!field.IsEnabled || field is InputView { IsReadOnly: true })
                 Emit($"type: {key} takes no input");
+            else if (field is DatePicker date)
+                date.Date = DateTime.TryParseExact(text, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var day) ? day : throw new HostError($"type: {text} is no date (yyyy-MM-dd)");
+            else if (field is Picker picker)
+                picker.SelectedIndex = picker.Items.IndexOf(picker.Items.FirstOrDefault(i => Same(i, text)) ?? throw new HostError($"type: {key} has no item {text}"));
             else
-                ((ITextInput)field).Text = string.Join(' ', words[n..]);
+                ((ITextInput)(typed = (InputView)field)).Text = text;
             return;
         }
         throw new HostError($"type: no field {words[0]} on {page.GetType().Name}");
     }
 
-    static InputView Field(Page page, string key)
+    static View Field(Page page, string key)
     {
         var all = Tree(page).ToList();
         return all.Select(e => NameScope.GetNameScope(e)?.FindByName(key) as Element)
             .Concat(all.Where(e => e.StyleId == key || e is not Page && e.GetType().GetProperties().Any(p => p.PropertyType == typeof(string) && p.GetIndexParameters().Length == 0
                 && (p.Name.EndsWith("Title") || p.Name.EndsWith("Placeholder")) && Same(p.GetValue(e) as string, key))))
-            .Select(e => e == null ? null : Tree(e).OfType<InputView>().FirstOrDefault())
+            .Select(e => e == null ? null : Tree(e).OfType<View>().FirstOrDefault(v => v is InputView or DatePicker or Picker))
             .FirstOrDefault(f => f != null);
     }
 

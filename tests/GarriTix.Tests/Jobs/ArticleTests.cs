@@ -39,8 +39,8 @@ public class ArticleTests
         Assert.Equal(("ArticleView", "Potty training"), (app.Page, app.Vm<ArticleViewModel>().PageTitle));
         app.Do("back");
 
-        app.Do("set SearchQuery bag");
-        app.Do("do SearchCommand");
+        app.Do("type Search Articles bag");
+        app.Do("key Enter");
         Assert.Equal((false, "Packing the hospital bag", "Search results: 1"), (vm.IsBrowserMode, vm.ArticleHitList.Single().Title, vm.SearchResultCountText));
         app.Do("tap Packing the hospital bag");
         Assert.Equal(("ArticleView", "Packing the hospital bag"), (app.Page, app.Vm<ArticleViewModel>().PageTitle));

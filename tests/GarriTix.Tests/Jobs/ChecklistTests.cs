@@ -28,8 +28,8 @@ public class ChecklistTests
         var list = app.Store.Families[app.Member.FamilyId].Checklists[0];
         Assert.True(list.Items.Single(i => i.Title == "Baby clothes").Done);
 
-        app.Do("set NewTask Slippers");
-        app.Do("do CreateNewTaskCommand");
+        app.Do("type Add New Item Slippers");
+        app.Do("key Enter");
         Assert.Equal("Slippers", vm.ChecklistItems[0].Title);
         app.Do("do DeleteCommand ChecklistItems[0]");
         app.Do("answer Remove");

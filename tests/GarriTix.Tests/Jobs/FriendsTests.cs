@@ -56,7 +56,7 @@ public class FriendsTests
         var profile = app.Vm<MyFriendsProfileViewModel>();
         Assert.Equal(("MyFriendsProfileView", "Bo's first post"), (app.Page, profile.PostItemsList.Single().Text));
 
-        app.Do("do LikesCommand PostItemsList[0]");
+        app.Do("tap Like");
         Assert.Equal([app.Member.Id], post.Likes);
         Assert.Equal(1, profile.PostItemsList.Single().Likes);
         app.Do("do ListItemSelectCommand PostItemsList[0]");
