@@ -23,7 +23,7 @@ sealed class HostPageHandler(IDispatcher ui) : ViewHandler<IView, object>(new Pr
     protected override object CreatePlatformView() => new();
 }
 
-// A scroll view: a scroll request is done at once (nothing native to move).
+// A scroll view or a list: a scroll request is done at once (nothing native to move).
 sealed class HostScrollHandler() : ViewHandler<IView, object>(new PropertyMapper<IView, IViewHandler>(), new CommandMapper<IView, IViewHandler>
 {
     [nameof(IScrollView.RequestScrollTo)] = (h, view, arg) => ((IScrollView)view).ScrollFinished()

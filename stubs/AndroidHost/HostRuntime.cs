@@ -182,7 +182,7 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
             last = page;
             if (page.Handler == null)
                 Attach(page, new HostPageHandler(ui), windowContext);
-            foreach (var view in Tree(page).Where(e => e is ScrollView or WebView && e.Handler == null))
+            foreach (var view in Tree(page).Where(e => e is ScrollView or ItemsView or WebView && e.Handler == null)) // a list without one ignores the app's ScrollTo
                 Attach(view, view is WebView ? new HostWebHandler() : new HostScrollHandler(), windowContext);
             if (page is Shell shell && shell.CurrentItem?.CurrentItem?.CurrentItem is IShellContentController content && content.Page == null)
                 content.GetOrCreateContent();
@@ -374,42 +374,37 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
             Emit($"tap: {key} is not on screen");
             return;
         }
-        // An element that takes no tap itself passes it to the controls on it, as the finger lands on them.
-        if (!TapAt(found) && !Tree(found).Skip(1).Where(Shown).Any(TapAt))
-            Emit($"tap: nothing to tap at {key}");
-
-        bool TapAt(Element found)
+        // An element that takes no tap itself passes it to the controls on it, as the finger lands on them (each up to the page).
+        IEnumerable<Element> Up(Element e) => e == null || e == page.Parent ? [] : new[] { e }.Concat(Up(e.Parent));
+        foreach (var e in Up(found).Concat(Tree(found).Skip(1).Where(Shown).SelectMany(Up)))
         {
-            for (var e = found; e != null && e != page.Parent; e = e.Parent)
+            if (e is VisualElement { IsEnabled: false })
             {
-                if (e is VisualElement { IsEnabled: false })
-                {
-                    Emit($"tap: {key} is disabled");
-                    return true;
-                }
-                if (Transparent(e))
-                    continue; // the touch passes through to the parent
-                var taps = (e as IGestureRecognizers)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() ?? [];
-                switch (e)
-                {
-                    case IButtonController button: button.SendClicked(); return true;
-                    case CheckBox box: box.IsChecked = !box.IsChecked; return true;
-                    case Microsoft.Maui.Controls.Switch toggle: toggle.IsToggled = !toggle.IsToggled; return true;
-                    case RadioButton radio: radio.IsChecked = true; return true;
-                    case IGestureRecognizers when taps.Count > 0: // each tap recognizer of the view (or span) fires, the span's from its label
-                        foreach (var tap in taps)
-                            typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tap, [e as View ?? e.Parent?.Parent, null]);
-                        return true;
-                    case View when e.Parent is SelectableItemsView { SelectionMode: not SelectionMode.None } list: // a tap on a list's item selects it
-                        list.SelectedItem = e.BindingContext;
-                        return true;
-                    case View when e.Parent is ViewCell { Parent: ListView list }:
-                        list.SelectedItem = e.BindingContext;
-                        return true;
-                }
+                Emit($"tap: {key} is disabled");
+                return;
             }
-            return false;
+            if (Transparent(e))
+                continue; // the touch passes through to the parent
+            var taps = (e as IGestureRecognizers)?.GestureRecognizers.OfType<TapGestureRecognizer>().ToList() ?? [];
+            switch (e)
+            {
+                case IButtonController button: button.SendClicked(); return;
+                case CheckBox box: box.IsChecked = !box.IsChecked; return;
+                case Microsoft.Maui.Controls.Switch toggle: toggle.IsToggled = !toggle.IsToggled; return;
+                case RadioButton radio: radio.IsChecked = true; return;
+                case IGestureRecognizers when taps.Count > 0: // each tap recognizer of the view (or span: from its label) fires
+                    foreach (var tap in taps)
+                        typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tap, [e as View ?? e.Parent?.Parent, null]);
+                    return;
+                case View when e.Parent is SelectableItemsView { SelectionMode: not SelectionMode.None } list: // a tap on a list's item selects it
+                    list.SelectedItem = e.BindingContext;
+                    return;
+                case View when e.Parent is ViewCell { Parent: ListView list }:
+                    list.SelectedItem = e.BindingContext;
+                    return;
+            }
         }
+        Emit($"tap: nothing to tap at {key}");
     }
 
     // The links of a web view's page (HTML it was given): address and the text shown.
