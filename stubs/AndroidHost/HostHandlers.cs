@@ -23,10 +23,24 @@ sealed class HostPageHandler(IDispatcher ui) : ViewHandler<IView, object>(new Pr
     protected override object CreatePlatformView() => new();
 }
 
-// A scroll view: a scroll request is done at once (nothing native to move).
+// A scroll view or a list: a scroll request is done at once (nothing native to move).
 sealed class HostScrollHandler() : ViewHandler<IView, object>(new PropertyMapper<IView, IViewHandler>(), new CommandMapper<IView, IViewHandler>
 {
     [nameof(IScrollView.RequestScrollTo)] = (h, view, arg) => ((IScrollView)view).ScrollFinished()
+})
+{
+    protected override object CreatePlatformView() => new();
+}
+
+// A web view: a page it is given loads at once; the load raises Navigating (HTML: about:blank), then Navigated unless the app cancels it.
+sealed class HostWebHandler() : ViewHandler<IView, object>(new PropertyMapper<IView, IViewHandler>
+{
+    [nameof(IWebView.Source)] = (h, view) =>
+    {
+        var url = (view as WebView)?.Source switch { UrlWebViewSource u => u.Url, HtmlWebViewSource => "about:blank", _ => null };
+        if (url != null && !((IWebView)view).Navigating(WebNavigationEvent.NewPage, url))
+            ((IWebView)view).Navigated(WebNavigationEvent.NewPage, url, WebNavigationResult.Success);
+    }
 })
 {
     protected override object CreatePlatformView() => new();
