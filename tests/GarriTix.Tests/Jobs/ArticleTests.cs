@@ -16,11 +16,11 @@ public class ArticleTests
         return app;
     }
 
-    // What the article page's web view does when its page loads, then when the user taps a link.
+    // What the article page's web view does when the user taps a link (the host's web view has raised its page load).
     static void Tap(AppSession app, params string[] urls)
     {
         var vm = app.Vm<ArticleViewModel>();
-        foreach (var url in new[] { "about:blank" }.Concat(urls))
+        foreach (var url in urls)
             app.Host.Run(() => vm.NavigatingCommand.Execute(new WebNavigatingEventArgs(WebNavigationEvent.NewPage, null, url)));
         app.Host.WaitIdle();
     }
@@ -62,7 +62,8 @@ public class ArticleTests
         app.Do("do ShowShareCommand");
         People.Saw(app, $"SHARE Share: {app.Backend.Urls.First()}/site/a/1");
 
-        Tap(app, "https://example.org/more", "tcm:12-999", "relatedarticle:-2");
+        Tap(app, "https://example.org/more", "tcm:12-999");
+        app.Do("tap Packing the hospital bag");
         People.Saw(app, "OPEN https://example.org/more");
         People.Saw(app, "OPEN " + app.Backend.Urls.First() + "/site/component/999");
         Assert.Equal(("ArticleView", "Packing the hospital bag"), (app.Page, app.Vm<ArticleViewModel>().PageTitle));

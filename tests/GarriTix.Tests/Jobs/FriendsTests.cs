@@ -27,8 +27,8 @@ public class FriendsTests
         Assert.Equal(("MyFriendsView", "The GarriTix Is More Fun With Friends"), (app.Page, List(app).TitleEmptyResult));
         var (bo, cia, dag, eva) = (People.Add(app, "Bo"), People.Add(app, "Cia"), People.Add(app, "Dag"), People.Add(app, "Eva"));
 
-        app.Do("set SearchQuery bo");
-        app.Do("do SearchCommand");
+        app.Do("type Search Persons bo");
+        app.Do("key Enter");
         Assert.Equal(("Bo Berg", "bo@example.se"), (List(app).Friends.Single().FullName, List(app).Friends.Single().Email));
         app.Do("tap Add Friend");
         People.Saw(app, "TOAST Successfully Sent Friend Req");
@@ -36,8 +36,8 @@ public class FriendsTests
         Assert.Equal((app.Member.Id, bo.Id), (sent.From, sent.To));
 
         // From a search result's profile.
-        app.Do("set SearchQuery eva");
-        app.Do("do SearchCommand");
+        app.Do("type Search Persons eva");
+        app.Do("key Enter");
         app.Do("tap eva@example.se");
         Assert.Equal(("MyFriendsProfileView", "Send A Friend Request To See Posts And More"), (app.Page, app.Vm<MyFriendsProfileViewModel>().TitleEmptyResult));
         app.Do("tap Add Friend");
