@@ -1,5 +1,6 @@
 // Stand-in for the Android host: starts the MAUI app headless (UI thread, Essentials, handlers, lifecycle) and acts on it as the user does.
 using System.Collections;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Globalization;
@@ -229,10 +230,26 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
         var (source, template) = list switch { ItemsView v => (v.ItemsSource, v.ItemTemplate), ListView l => (l.ItemsSource, l.ItemTemplate), _ => (null, null) };
         if (source == null || template == null)
             return [];
-        if (!realized.TryGetValue(list, out var old)) // first seen: the platform's list follows the app's ScrollTo, and a new source starts at its top
-        {
+        if (!realized.TryGetValue(list, out var old)) // first seen: the platform's list follows the app's ScrollTo, a new source starts at its top,
+        {                                              // and an item replaced in its source is drawn anew
             realized.Add(list, old = new());
-            list.PropertyChanged += (_, e) => { if (e.PropertyName == "ItemsSource") firstInView.Remove(list); };
+            list.PropertyChanged += (_, e) =>
+            {
+                if (e.PropertyName != "ItemsSource")
+                    return;
+                firstInView.Remove(list);
+                Watch();
+            };
+            void Watch() => (Prop(list.GetType(), "ItemsSource").GetValue(list) as INotifyCollectionChanged)?.CollectionChanged += (_, e) =>
+            {
+                foreach (var x in old.Where(x => e.Action == NotifyCollectionChangedAction.Replace && e.OldItems.Contains(x.Item)).ToList())
+                {
+                    old.Remove(x);
+                    if (x.View != null)
+                        list.RemoveLogicalChild(x.View);
+                }
+            };
+            Watch();
             if (list is ItemsView items)
                 items.ScrollToRequested += (_, e) => ScrolledTo(items, e);
         }
@@ -354,11 +371,14 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
 
     void Tap(Page page, string key)
     {
-        // The tab bar belongs to the platform's window, not to the page: a tab is tapped by its title or route.
+        // The tab bar belongs to the platform's window, not to the page: a tab is tapped by its title or route; a hidden tab is not in it.
         if (Window?.Page is Shell shell && shell.Items.SelectMany(i => i.Items).SelectMany(t => t.Items)
                 .FirstOrDefault(c => string.Equals(c.Title, key, StringComparison.OrdinalIgnoreCase) || string.Equals(c.Route, key, StringComparison.OrdinalIgnoreCase)) is { } tab)
         {
-            _ = shell.GoToAsync("//" + tab.Route);
+            if (tab.IsVisible)
+                _ = shell.GoToAsync("//" + tab.Route);
+            else
+                Emit($"tap: {key} is not on screen");
             return;
         }
         // A link in a web view's page: the finger's tap raises the web view's Navigating with the link's address.
@@ -395,6 +415,10 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
                 case IGestureRecognizers when taps.Count > 0: // each tap recognizer of the view (or span: from its label) fires
                     foreach (var tap in taps)
                         typeof(TapGestureRecognizer).GetMethod("SendTapped", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(tap, [e as View ?? e.Parent?.Parent, null]);
+                    return;
+                case View when e.Parent is SelectableItemsView { SelectionMode: SelectionMode.Multiple } list: // on a multi-select list it adds the item or takes it out
+                    if (!list.SelectedItems.Remove(e.BindingContext))
+                        list.SelectedItems.Add(e.BindingContext);
                     return;
                 case View when e.Parent is SelectableItemsView { SelectionMode: not SelectionMode.None } list: // a tap on a list's item selects it
                     list.SelectedItem = e.BindingContext;

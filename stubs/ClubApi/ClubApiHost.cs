@@ -54,7 +54,8 @@ public static partial class ClubApiHost
         var st = new Store(seed.ReadToEnd())
         {
             ServiceModeType = cfg.GetValue("ServiceModeType", 0), ServiceMessage = cfg["ServiceMessage"] ?? "", ServiceMessageId = cfg.GetValue("ServiceMessageId", 0),
-            MinAppVersion = cfg["MinAppVersion"] ?? "1.0.0", Reconsent = cfg.GetValue("Reconsent", false)
+            MinAppVersion = cfg["MinAppVersion"] ?? "1.0.0", Reconsent = cfg.GetValue("Reconsent", false),
+            ModulesAndFunctions = cfg.GetValue("ModulesAndFunctions", 127), LatestAppVersion = cfg["LatestAppVersion"] ?? "4.1.0"
         };
         builder.Services.AddSingleton(st);
         var app = builder.Build();
@@ -69,9 +70,9 @@ public static partial class ClubApiHost
 
         app.MapGet("/api/backendstatus", (HttpContext c) => J(new
         {
-            seviceModeOn = st.ServiceModeType > 0, seviceModeType = st.ServiceModeType, modulesAndFunctions = 127, photobookPrice = 2000, headerTitle = st.ServiceModeType > 0 ? "Service" : "", seviceMessage = st.ServiceMessage, oneTimeMessageId = st.ServiceMessageId, backendVersion = 2,
+            seviceModeOn = st.ServiceModeType > 0, seviceModeType = st.ServiceModeType, modulesAndFunctions = st.ModulesAndFunctions, photobookPrice = 2000, headerTitle = st.ServiceModeType > 0 ? "Service" : "", seviceMessage = st.ServiceMessage, oneTimeMessageId = st.ServiceMessageId, backendVersion = 2,
             apiUrl = new Req(c, null, st).B, siteUrl = new Req(c, null, st).B + "site/", apim = "stand-in", marketKey = c.Request.Query["country"].ToString(),
-            minAppVersion = st.MinAppVersion, latestAppVersion = "4.1.0"
+            minAppVersion = st.MinAppVersion, latestAppVersion = st.LatestAppVersion
         }));
 
         var api = app.MapGroup("/ClubApp.ful/api").AddEndpointFilter(async (ctx, next) =>

@@ -45,10 +45,10 @@ public class Store(string seedText)
     public readonly Dictionary<string, (int User, string Token)> Devices = new();
     public readonly HashSet<string> UsedCodes = new();
     public readonly DateTime Started = Now();
-    // What the backend status answers: maintenance (1 blocks, 2 tells once per message id) and the lowest app version allowed;
-    // whether new members must accept changed terms. Set at start from the settings.
-    public int ServiceModeType, ServiceMessageId;
-    public string ServiceMessage = "", MinAppVersion = "1.0.0";
+    // What the backend status answers: maintenance (1 blocks, 2 tells once per message id), the lowest app version allowed and the latest,
+    // the app's modules and functions (bits); whether new members must accept changed terms. Set at start from the settings.
+    public int ServiceModeType, ServiceMessageId, ModulesAndFunctions = 127;
+    public string ServiceMessage = "", MinAppVersion = "1.0.0", LatestAppVersion = "4.1.0";
     public bool Reconsent;
     // The https address (with a slash) that media and file addresses use.
     public string MediaBase;

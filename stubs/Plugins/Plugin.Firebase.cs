@@ -1,4 +1,5 @@
 // Stand-in for Plugin.Firebase CloudMessaging and Analytics (not served here): no push service; the host delivers taps through SimulateTap.
+// Analytics prints each event and user property as an ANALYTICS line.
 using Plugin.Firebase.CloudMessaging.EventArgs;
 
 namespace Plugin.Firebase.CloudMessaging
@@ -65,12 +66,9 @@ namespace Plugin.Firebase.Analytics
 
     public class FirebaseAnalyticsImplementation : IFirebaseAnalytics
     {
-        public void LogEvent(string eventName, IDictionary<string, object> parameters)
-        {
-        }
+        public void LogEvent(string eventName, IDictionary<string, object> parameters) =>
+            Console.WriteLine($"ANALYTICS {eventName}" + string.Concat(parameters?.Select(p => $" {p.Key}={p.Value}") ?? []));
 
-        public void SetUserProperty(string name, string value)
-        {
-        }
+        public void SetUserProperty(string name, string value) => Console.WriteLine($"ANALYTICS property {name}={value}");
     }
 }

@@ -1,4 +1,4 @@
-// The club's content: the article library, reading an article, offers and benefits (jobs J21, J22, J33).
+// The club's content: the article library, reading an article, offers and benefits (jobs J21, J22, J33; J73, an error the app reports).
 using GarriTix.Tests.App;
 using GarriTix.ViewModels.Article;
 using GarriTix.ViewModels.OffersBenefits;
@@ -26,7 +26,7 @@ public class ArticleTests
     }
 
     [Fact]
-    public void J21_BrowseTheLibraryAndOpenASearchHit()
+    public void J21_J73_BrowseTheLibraryAndOpenASearchHit()
     {
         using var app = More();
         app.Do("do ArticleLibraryTapCommand");
@@ -37,6 +37,7 @@ public class ArticleTests
         Assert.Equal("Potty training", vm.ArticlesList.Single().ArticleItems.Single().ArticleTitle);
         app.Do("tap Potty training");
         Assert.Equal(("ArticleView", "Potty training"), (app.Page, app.Vm<ArticleViewModel>().PageTitle));
+        People.Saw(app, "CRASHLOG Exception: Error missing related article"); // it has none: the log service reports it
         app.Do("back");
 
         app.Do("type Search Articles bag");

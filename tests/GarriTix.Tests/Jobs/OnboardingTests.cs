@@ -3,6 +3,7 @@ using AndroidHost;
 using ClubApi;
 using EvriLia.Shared;
 using EvriLia.Shared.ViewModels;
+using GarriTix.Helpers;
 using GarriTix.Tests.App;
 using GarriTix.ViewModels.OnBoarding;
 using Microsoft.Maui.Networking;
@@ -11,7 +12,7 @@ using Xunit;
 
 namespace GarriTix.Tests.Jobs;
 
-// Jobs J01-J10 (start, log in, onboarding, blocking screens) and J67-J71 (session, lifecycle, push).
+// Jobs J01-J10 (start, log in, onboarding, blocking screens) and J67-J74 (session, lifecycle, push, analytics, the backend's modules).
 [Collection("App")]
 public class OnboardingTests
 {
@@ -340,5 +341,26 @@ public class OnboardingTests
         Assert.Equal(page, app.Page);
         if (shown != null)
             Assert.Equal(shown, app.Vm<ViewModels.Stage.StagesViewModel>().StagePage.Section_Info[0].SectionTitle);
+    }
+
+    [Fact]
+    public void J72_ChoosingTheMarketAndLoggingInAreLogged()
+    {
+        using var app = AppSession.StartLoggedIn();
+        People.Saw(app, "ANALYTICS property SelectedMarket=Sweden");
+        People.Saw(app, "ANALYTICS SelectedMarket Market=Sweden");
+        People.Saw(app, "ANALYTICS RegisterAndLogin ActionName=LoggedIn");
+    }
+
+    [Fact]
+    public void J74_ModulesTheBackendLeavesOutAreNotShown()
+    {
+        using var app = AppSession.Start();
+        app.Store.ModulesAndFunctions = 127 & ~(int)(ModulesAndFunctions.ScanningView | ModulesAndFunctions.PhotobookView | ModulesAndFunctions.DiaperGame);
+        LogIn(app, AddMember(app, 2)); // the market's status is read again as it is chosen
+        Assert.Contains("tap: My Products is not on screen", app.Do("tap My Products"));
+        Assert.Contains("tap: Brivano Points Toolbar is not on screen", app.Do("tap Brivano Points Toolbar"));
+        app.Do("tap More");
+        Assert.Contains("tap: The Poop Game is not on screen", app.Do("tap The Poop Game"));
     }
 }

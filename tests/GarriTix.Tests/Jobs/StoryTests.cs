@@ -165,6 +165,7 @@ public class StoryTests
         app.Do("back");
         Assert.Equal((0, 1), (Post(app, own), Post(app, boPost))); // the post came back to its own card
         Assert.Equal(1, app.Vm<StoryViewModel>().StoryItemsList[Post(app, boPost)].Comments);
+        Assert.Contains("Comment(1)", app.Do("page")); // the card put back is drawn anew
     }
 
     [Fact]
@@ -183,8 +184,7 @@ public class StoryTests
 
         app.Do("set PostMessage Our first ultrasound!");
         app.Do("do TextChangeCommand");
-        app.Host.Run(() => vm.TaggedFamilyMembers.Add(vm.FamilyMembers.Single(f => f.Title == "Bump")));
-        app.Do("do TagSelectedCommand");
+        app.Do("tap Bump");
         foreach (var name in new[] { "a.jpg", "b.jpg" })
         {
             app.Do("pick " + PhotoBookTests.Picture(name, PhotoBookTests.Jpeg(1200, 900)));
