@@ -144,7 +144,7 @@ public static partial class ClubApiHost
     static object PostView(Store st, Member me, Post p)
     {
         var f = st.Families.GetValueOrDefault(p.FamilyId);
-        string Name(int id) => st.Members.Values.FirstOrDefault(m => m.ProfileId == id)?.First ?? f?.Kids.FirstOrDefault(k => k.ProfileId == id)?.Name ?? "";
+        string Name(int id) => st.Members.Values.FirstOrDefault(m => m.ProfileId == id)?.First ?? (f?.Kids.FirstOrDefault(k => k.ProfileId == id) is { } k ? Store.KidName(k) : "");
         return new
         {
             cursorId = $"p{p.Id}", storyType = "userpost", storyId = p.Id, postId = p.Id, createDate = p.Created, date = p.Date, published = p.Created.ToString("yyyy-MM-dd HH:mm"),
