@@ -242,7 +242,9 @@ public sealed class HostRuntime(TextWriter echo = null) : IPlatformApplication, 
             };
             void Watch() => (Prop(list.GetType(), "ItemsSource").GetValue(list) as INotifyCollectionChanged)?.CollectionChanged += (_, e) =>
             {
-                foreach (var x in old.Where(x => e.Action == NotifyCollectionChangedAction.Replace && e.OldItems.Contains(x.Item)).ToList())
+                if (e.Action != NotifyCollectionChangedAction.Replace)
+                    return;
+                foreach (var x in old.Where(x => e.OldItems.Contains(x.Item)).ToList())
                 {
                     old.Remove(x);
                     if (x.View != null)
