@@ -89,28 +89,30 @@ namespace GarriTix
         private static async void Current_NotificationTapped(object? sender, Plugin.Firebase.CloudMessaging.EventArgs.FCMNotificationTappedEventArgs e)
         {
             // The tap is routed to the stage page only for types "9" and "10"; any other type,
-            // including a missing one, goes through the system-change path. A missing "type" key
-            // throws here, before the parsing guard below.
-            bool gotoStage = e.Notification.Data["type"] == "9" || e.Notification.Data["type"] == "10";
+            // including a missing one, goes through the system-change path.
+            e.Notification.Data.TryGetValue("type", out var notificationType);
+            bool gotoStage = notificationType == "9" || notificationType == "10";
 
             int stageValue = 0;
             int periodValue = 0;
             int familyMemberMobileIdValue = 0;
+            bool valuesParsed = false;
 
             try
             {
-                // Convert.ToInt16 limits each value to -32768..32767. An absent key, a non-numeric
-                // value or an out-of-range value throws, and the empty catch leaves the remaining
-                // values at 0. Because parsing stops at the first failure, a bad "period" keeps
-                // the parsed stage but zeroes the period and the child id.
-                stageValue = Convert.ToInt16(e.Notification.Data["stage"]);
-                periodValue = Convert.ToInt16(e.Notification.Data["period"]);
-                familyMemberMobileIdValue = Convert.ToInt16(e.Notification.Data["familyMemberMobileId"]);
+                // Each value is parsed on its own as an int. An absent key or a non-numeric value
+                // leaves that value at 0 and marks the values as not parsed.
+                valuesParsed = (e.Notification.Data.TryGetValue("stage", out var stageText) & int.TryParse(stageText, out stageValue))
+                    & (e.Notification.Data.TryGetValue("period", out var periodText) & int.TryParse(periodText, out periodValue))
+                    & (e.Notification.Data.TryGetValue("familyMemberMobileId", out var familyMemberMobileIdText) & int.TryParse(familyMemberMobileIdText, out familyMemberMobileIdValue));
             }
             catch (Exception)
             {
 
             }
+
+            // Without a valid child, stage and period the tap goes through the system-change path.
+            gotoStage = gotoStage && valuesParsed;
 
             // Navigation needs the AppShell routes, so this waits until the first window shows an
             // AppShell. That may be never if the app stays on a start-up or lockdown page, and
