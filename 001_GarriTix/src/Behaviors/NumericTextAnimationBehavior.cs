@@ -102,8 +102,8 @@ namespace GarriTix.Behaviors
         private static void ValueChanged(BindableObject bindable, object oldValue, object newValue)
         {
             var behavior = (NumericTextAnimationBehavior)bindable;
-            // Decreases are ignored, so the label keeps its old text when the value drops.
-            if ((int)newValue >= (int)oldValue)
+            // Decreases other than a reset to zero are ignored, so the label keeps its old text when the value drops.
+            if ((int)newValue >= (int)oldValue || (int)newValue == 0)
             {
                 behavior.AnimateText();
             }
