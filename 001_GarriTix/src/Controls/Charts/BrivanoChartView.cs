@@ -30,6 +30,8 @@ namespace GarriTix.Controls.Charts
 
         private bool contintueAnimation = true;
 
+        private int animationGeneration;
+
         public BrivanoChartView()
         {
         }
@@ -168,11 +170,17 @@ namespace GarriTix.Controls.Charts
                 float scale = 0.0f;
 
                 this.contintueAnimation = true;
+                int generation = ++this.animationGeneration;
 
                 // Ticks at about 30 fps and adds 0.05 each tick, so it takes roughly 20 ticks,
                 // about two-thirds of a second, to reach full scale.
                 Application.Current.Dispatcher.StartTimer(TimeSpan.FromSeconds(0.03333333333333333), () =>
                 {
+                    if (generation != this.animationGeneration)
+                    {
+                        return false;
+                    }
+
                     scale += 0.05f;
 
                     lineChart.AnimationScale = scale;
