@@ -24,8 +24,9 @@ namespace GarriTix.Helpers
 
             DateTime todaysDate = DateTime.Now;
 
-            // Turns the elapsed ticks into a date from year 1, so the full years are Year minus 1.
-            int years = new DateTime(DateTime.Now.Subtract(bornDate).Ticks).Year - 1;
+            // Full calendar years; one less when this year's birthday has not come yet.
+            int years = todaysDate.Year - bornDate.Year;
+            if (bornDate.AddYears(years) > todaysDate) years--;
 
 	        DateTime passedDate = bornDate.AddYears(years);
 
@@ -133,7 +134,8 @@ namespace GarriTix.Helpers
         {
             try
             {
-                int years = new DateTime(measureDate.Subtract(bornDate).Ticks).Year - 1;
+                int years = measureDate.Year - bornDate.Year;
+                if (bornDate.AddYears(years) > measureDate) years--;
 
                 DateTime passedDate = bornDate.AddYears(years);
 
