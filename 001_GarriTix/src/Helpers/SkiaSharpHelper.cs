@@ -263,7 +263,7 @@ namespace GarriTix.Helpers
                     if (SKFontManager.Default.MatchCharacter(font.Typeface.FamilyName, font.Typeface.FontStyle, null,
                             first_unicode_value) is { } different_typeface)
                     {
-                        totalWidth += useHarfBuzz ? HarfbuzzMeasure(text_for_different_typeface, different_typeface.ToFont(font.Size)) : font.MeasureText(text_for_different_typeface);
+                        totalWidth += useHarfBuzz ? HarfbuzzMeasure(text_for_different_typeface, different_typeface.ToFont(font.Size)) : different_typeface.ToFont(font.Size).MeasureText(text_for_different_typeface);
                     }
                     else
                     {
