@@ -13,8 +13,8 @@ namespace GarriTix.Helpers
         {
 
             var parent = element as Element;
-            var absoluteX = element.X + element.Margin.Top;
-            var absoluteY = element.Y + element.Margin.Left;
+            var absoluteX = element.X + element.Margin.Left;
+            var absoluteY = element.Y + element.Margin.Top;
 
             while (parent.Parent != null)
             {
@@ -22,8 +22,8 @@ namespace GarriTix.Helpers
 
                 if (parent is View parentView)
                 {
-                    absoluteX += parentView.X + parentView.Margin.Top;
-                    absoluteY += parentView.Y + parentView.Margin.Left;
+                    absoluteX += parentView.X + parentView.Margin.Left;
+                    absoluteY += parentView.Y + parentView.Margin.Top;
                 }
             }
 
