@@ -72,9 +72,8 @@ namespace GarriTix.Services.ApiService
                 }
             }
             
-            // A failed add is still returned with the success flag set, so callers must inspect
-            // the response itself.
-            return new Result<Models.Cart>(restcall.GenericResponse, true);
+            // A failed add, or one without a body, is returned as unsuccessful.
+            return new Result<Models.Cart>(restcall.GenericResponse, false);
         }
     }
 }
