@@ -185,9 +185,9 @@ namespace GarriTix.Services.ApiService
             {
                 return new Result<bool>(true, true);
             }
-            // A failed delete is still wrapped with the success flag set, so the server response
-            // must be checked to detect failure.
-            return new Result<bool>(restcall.GenericResponse, true);
+            // A failed delete is wrapped with the success flag cleared, carrying the server
+            // response.
+            return new Result<bool>(restcall.GenericResponse, false);
         }
 
         /// <summary>
