@@ -39,9 +39,9 @@ namespace GarriTix.Services.ApiService
                 }
             }
             
-            // Failure is returned with the success flag set, leaving detection to the server
+            // Failure is returned with the success flag cleared, carrying the server
             // response.
-            return new Result<StringModel>(restcall.GenericResponse, true);
+            return new Result<StringModel>(restcall.GenericResponse, false);
         }
     }
 }
