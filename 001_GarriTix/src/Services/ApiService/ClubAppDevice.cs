@@ -52,8 +52,8 @@ namespace GarriTix.Services.ApiService
                 }
             }
             
-            // A failed registration is also returned with the success flag set.
-            return new Result<Models.DeviceInfoResponse>(restcall.GenericResponse, true);
+            // A failed registration is returned with the success flag cleared.
+            return new Result<Models.DeviceInfoResponse>(restcall.GenericResponse, false);
         }
 
         public async Task<Result<bool>> UnregisterDeviceOnDeviceId(string deviceId)
@@ -68,9 +68,8 @@ namespace GarriTix.Services.ApiService
                 return new Result<bool>(true, true);
             }
             
-            // A failed unregister is returned with the success flag set, like the other delete
-            // calls.
-            return new Result<bool>(restcall.GenericResponse, true);
+            // A failed unregister is returned with the success flag cleared.
+            return new Result<bool>(restcall.GenericResponse, false);
         }
     }
 }
