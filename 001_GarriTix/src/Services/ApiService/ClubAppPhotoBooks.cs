@@ -80,10 +80,9 @@ public class ClubAppPhotoBooks : IClubAppPhotoBooks
 
         if (!resultBook.WasSuccessful || resultBook.Model == null)
         {
-            // When the source book cannot be loaded, the result is still flagged successful. It
-            // carries the source id and the error message in the tuple instead of the generic
-            // response.
-            return new Result<Tuple<int, string>>(new Tuple<int, string>(photobookId, resultBook.ErrorMessage), true);
+            // When the source book cannot be loaded, the result is flagged as failed and carries
+            // the generic response.
+            return new Result<Tuple<int, string>>(resultBook.GenericResponse, false);
         }
 
         foreach (PhotoBookPageV2 pageTemplate in resultBook.Model.Pages)
@@ -218,10 +217,10 @@ public class ClubAppPhotoBooks : IClubAppPhotoBooks
 
         Result<bool> result = await restClient.ExecutePostAsync<bool>("ClubApp.ful/api/v2/photobook/RemovePhotobook", null, urlParameters);
 
-        // A failed removal is still returned with the success flag set to true, and the local
+        // A failed removal is returned with the success flag set to false, and the local
         // files are kept because the method returns before the delete loop.
         if (!result.WasSuccessful)
-            return new Result<bool>(result.GenericResponse, true);
+            return new Result<bool>(result.GenericResponse, false);
 
         //remove local images
         foreach (PhotoBookPageV2 page in book.Pages)
