@@ -30,13 +30,13 @@ public class ClubAppRelatedArticle : IClubAppRelatedArticle
     }
 
     /// <summary>
-    /// pageUrl is placed into the query string as given. On failure the Result carries the
+    /// pageUrl is escaped before it is placed into the query string. On failure the Result carries the
     /// response's ErrorMessage, not its GenericResponse as in the other methods.
     /// </summary>
     public async Task<Result<ArticlePromoResponse>> GetArticlePromoAsync(string pageUrl)
     {
         var response = await restClient.ExecuteGetAsync<ArticlePromoResponse>(
-            $"ClubApp.ful/api/v1/GetArticlePromo?pageUrl={pageUrl}");
+            $"ClubApp.ful/api/v1/GetArticlePromo?pageUrl={Uri.EscapeDataString(pageUrl ?? string.Empty)}");
 
         return response.WasSuccessful && response.Model != null
             ? new Result<ArticlePromoResponse>(response.Model)
