@@ -73,10 +73,8 @@ public static partial class ClubApiHost
             if (p.Likes.Add(x.Me.Id) && p.AuthorId != x.Me.Id) st.Notify(p.AuthorId, 2, $"{st.Name(x.Me)} likes your post", x.Me, p.Id);
             return Done();
         });
-        // The app sends "undo hide" here too (with hidePostId), so this path does both.
-        del("v1/unlike", x => x.Q("hidePostId") != null
-            ? (x.Me.Hidden.Remove(x.QI("hidePostId")) ? J(new { id = x.QI("hidePostId") }) : Err(404, "The post is not hidden."))
-            : Find(st, x, "postId") is not { } p ? Gone("post") : p.Likes.Remove(x.Me.Id) ? Done() : Err(404, "You have not liked this post."));
+        del("v1/unlike", x => Find(st, x, "postId") is not { } p ? Gone("post") : p.Likes.Remove(x.Me.Id) ? Done() : Err(404, "You have not liked this post."));
+        del("v1/unhidepost", x => x.Me.Hidden.Remove(x.QI("hidePostId")) ? J(new { id = x.QI("hidePostId") }) : Err(404, "The post is not hidden."));
         post("v1/hidepost", x =>
         {
             if (Find(st, x, "postId") is not { } p) return Gone("post");

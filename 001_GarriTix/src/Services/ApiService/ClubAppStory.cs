@@ -347,7 +347,7 @@ namespace GarriTix.Services.ApiService
                 { "hidePostId", hidePostId },
             };
 
-            var response = await this.restClient.ExecuteDeleteAsync<HiddenPostResponse>("ClubApp.ful/api/v1/unlike", queryParams, shouldIncludeAuthorizationHeader: true, requestTypeNumber: 1);
+            var response = await this.restClient.ExecuteDeleteAsync<HiddenPostResponse>("ClubApp.ful/api/v1/unhidepost", queryParams, shouldIncludeAuthorizationHeader: true, requestTypeNumber: 1);
             // Unlike the other calls, this one also checks the response itself for null.
             if (response != null && response.WasSuccessful && response.Model != null)
             {
