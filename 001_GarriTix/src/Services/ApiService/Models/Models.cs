@@ -27,6 +27,9 @@ public class PhotoBookPageV2 : ObservableObject, ITemplateBaseTemplateModel
             {
                 IsChanged = true;
                 OnPropertyChanged(nameof(PageNumberText));
+                OnPropertyChanged(nameof(PageTitle));
+                OnPropertyChanged(nameof(PageIsLeftAlignedInBook));
+                OnPropertyChanged(nameof(MarginFlexLayout));
             }
         }
     }
@@ -326,7 +329,7 @@ public class PhotoBookPageV2 : ObservableObject, ITemplateBaseTemplateModel
     public bool IsSelected
     {
         get => _isSelected;
-        set { SetProperty(ref _isSelected, value); }
+        set { if (SetProperty(ref _isSelected, value)) { OnPropertyChanged(nameof(BorderColorSelectTemplate)); } }
     }
     [JsonIgnore]
     public bool IsChanged
