@@ -344,11 +344,12 @@ public class StoryItem : ObservableObject
                 // through to return null, so bindings get no image instead of an exception.
                 try
                 {
-                    // Reads the id between "/embed/" and the first "?"; e.g. ".../embed/abc?x=1"
+                    // Reads the id between "/embed/" and the first "?" (or the end of an embed link
+                    // when there is none); e.g. ".../embed/abc?x=1"
                     // yields "abc". If "/embed/" is absent, IndexOf gives -1, so the start becomes
                     // 6 and the id is replaced by the watch-URL branch below.
                     int startIndex = VideoUrl.IndexOf("/embed/") + 7;
-                    int endIndex = VideoUrl.IndexOf("?");
+                    int endIndex = VideoUrl.IndexOf("?") < 0 && VideoUrl.Contains("/embed/") ? VideoUrl.Length : VideoUrl.IndexOf("?");
                     var imageID = VideoUrl.Substring(startIndex, endIndex - startIndex);
 
                     // Only links in "watch?v=" form are handled here; the id runs to the end of
