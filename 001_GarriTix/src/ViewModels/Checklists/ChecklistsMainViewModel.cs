@@ -85,13 +85,14 @@ public class ChecklistsMainViewModel : BaseViewModel
 
     /// <summary>
     /// Lists are stored per family, so a FamilyId of 0 means no family and no request; IsRefreshing
-    /// then stays as set by the caller.
+    /// is then cleared without loading.
     /// </summary>
     public async Task GetChecklists()
     {
         int num = memberService.GetUserDetails().FamilyDetails.FamilyId;
         if (num == 0)
         {
+            IsRefreshing = false;
             return;
         }
 
@@ -133,6 +134,10 @@ public class ChecklistsMainViewModel : BaseViewModel
                 // harmless.
                 IsRefreshing = false;
             }
+        }
+        else
+        {
+            IsRefreshing = false;
         }
     }
 }
