@@ -62,8 +62,8 @@ public class AdditionalInfoTemplateModel : ObservableObject, ITemplateBaseTempla
             PickerItems.Add(new Country { IsoCode = "fi", Name = "Suomi" });
         }
 
-        // Throws if the country is none of the four listed, since the list is then empty.
-        SelectedPickerItem = PickerItems[0];
+        // Keeps the default selection if the country is none of the four listed, since the list is then empty.
+        if (PickerItems.Count > 0) SelectedPickerItem = PickerItems[0];
     }
 
     #region Properties
