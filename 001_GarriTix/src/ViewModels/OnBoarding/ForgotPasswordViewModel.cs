@@ -39,6 +39,7 @@ namespace GarriTix.ViewModels.OnBoarding
             IsLoading = true;
             if (!_email.Validate())
             {
+                IsLoading = false;
                 await DialogService.ShowAlertAsync(AppResources.Please_Enter_A_Valid_Email, null, AppResources.Ok);
                 return;
             }
