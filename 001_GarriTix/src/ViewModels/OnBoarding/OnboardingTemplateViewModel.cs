@@ -460,6 +460,8 @@ public partial class OnboardingTemplateViewModel : TemplateBaseViewModel
                     {
                         var properties = new Dictionary<string, object> { { "Info", "Error in RegisterFcmTokenIfNeeded" } };
                         LogService.ReportError(ex, properties);
+                        IsLoading = false;
+                        await DialogService.ShowAlertAsync(ex.Message, null, AppResources.Ok);
                     }
 
                 }
@@ -927,10 +929,10 @@ public partial class OnboardingTemplateViewModel : TemplateBaseViewModel
     {
         if (InternetConnectionHelper.InternetAccess(DialogService))
         {
-            // Skipping replaces the shared request with a new empty one. The pregnancy and
-            // children templates still hold the old instance, so entries made on them later are
-            // not seen by CompleteRegister.
-            completeRegisterRequest = new CompleteRegisterRequest();
+            // Skipping clears the pregnancy date on the shared request. The pregnancy and
+            // children templates keep the same instance, so entries made on them later are
+            // seen by CompleteRegister.
+            completeRegisterRequest.PregnencyDate = null;
             return true;
         }
         return false;
