@@ -53,7 +53,7 @@ namespace GarriTix.ViewModels.PhotoBook
             if (result != null)
             {
                 // When sign-on fails or no WebView has been assigned, no navigation starts, so the
-                // progress dialog stays shown and IsLoading stays true.
+                // progress dialog is hidden and IsLoading is cleared below.
                 if (result.WasSuccessful && result.Model != null && WebView != null)
                 {
                     // The handler is attached on each appearance and removed only in CleanUp, so
@@ -63,6 +63,12 @@ namespace GarriTix.ViewModels.PhotoBook
                     WebView.Source = new UrlWebViewSource { Url = result.Model.RedirectUrl };
                 }
 
+            }
+
+            if (result == null || !result.WasSuccessful || result.Model == null || WebView == null)
+            {
+                this.IsLoading = false;
+                this.progressDialog.Hide();
             }
 
              await base.OnAppearingAsync();
