@@ -50,7 +50,7 @@ namespace GarriTix.ViewModels.PhotoBook
             if (result != null)
             {
 
-                // On failure nothing is loaded and the dialog stays shown.
+                // On failure nothing is loaded and the dialog is hidden.
                 if (result.WasSuccessful && result.Model != null && WebView != null)
                 {
                     // Attached on every appearance and detached only in CleanUp, so repeated
@@ -58,6 +58,16 @@ namespace GarriTix.ViewModels.PhotoBook
                     WebView.Navigated += webOnNavigated;
                     WebView.Source = new UrlWebViewSource { Url = result.Model.RedirectUrl };
                 }
+                else
+                {
+                    this.IsLoading = false;
+                    this.progressDialog.Hide();
+                }
+            }
+            else
+            {
+                this.IsLoading = false;
+                this.progressDialog.Hide();
             }
 
              await base.OnAppearingAsync();
