@@ -53,6 +53,7 @@ public class MyProductsCreateTemplateViewModel : TemplateBaseViewModel
     /// pages and never in the middle of a page.
     /// </summary>
     private bool pauseUploadPageImage;
+    private Task? uploadPagesTask;
 
     public ICommand PhotobookTypeSwitchCommand => new RelayCommand(() => { PhotobookTypeSwitchAsync(); });
     public ICommand PickImagesCommand => new RelayCommand<SelectImagesTemplateModel>(async e => { await PickImages(e); });
@@ -129,7 +130,11 @@ public class MyProductsCreateTemplateViewModel : TemplateBaseViewModel
                 pauseUploadPageImage && uploadPhotobookPageState == UploadPhotobookImagesState.Started)
             {
                 pauseUploadPageImage = false;
-                await UploadSelectedImagesForPages();
+                if (uploadPagesTask == null || uploadPagesTask.IsCompleted)
+                {
+                    uploadPagesTask = UploadSelectedImagesForPages();
+                    await uploadPagesTask;
+                }
             }
         });
     }
@@ -428,6 +433,7 @@ public class MyProductsCreateTemplateViewModel : TemplateBaseViewModel
         {
             await DialogService.ShowAlertAsync(resultCreateBook.ErrorMessage, null, AppResources.Ok);
             IsSaving = false;
+            KeepScreenOn(false);
             return;
         }
 
@@ -447,6 +453,7 @@ public class MyProductsCreateTemplateViewModel : TemplateBaseViewModel
         else
         {
             await DialogService.ShowAlertAsync(result.ErrorMessage, AppResources.GarriTix, AppResources.Ok);
+            KeepScreenOn(false);
             await GoBack();
         }
     }
@@ -482,10 +489,13 @@ public class MyProductsCreateTemplateViewModel : TemplateBaseViewModel
         {
             await DialogService.ShowAlertAsync(resultCreateBook.ErrorMessage, null, AppResources.Ok);
             IsSaving = false;
+            KeepScreenOn(false);
+            await GoBack();
             return;
         }
 
-        await UploadSelectedImagesForPages();
+        uploadPagesTask = UploadSelectedImagesForPages();
+        await uploadPagesTask;
     }
 
     /// <summary>
@@ -651,10 +661,11 @@ public class MyProductsCreateTemplateViewModel : TemplateBaseViewModel
         {
             // The stream is opened twice: reading the codec consumes the first one, so decoding
             // needs a fresh stream.
-            image = fileResult != null ? await fileResult.OpenReadAsync() : await mediaFile.OpenReadAsync();
-            var codec = TmSkiaSharpHelper.CodecFromStream(image);
-            image = fileResult != null ? await fileResult.OpenReadAsync() : await mediaFile.OpenReadAsync();
-            var bitmap = SKBitmap.Decode(image);
+            using var codecStream = fileResult != null ? await fileResult.OpenReadAsync() : await mediaFile.OpenReadAsync();
+            using var codec = TmSkiaSharpHelper.CodecFromStream(codecStream);
+            using var decodeStream = fileResult != null ? await fileResult.OpenReadAsync() : await mediaFile.OpenReadAsync();
+            using var decodedBitmap = SKBitmap.Decode(decodeStream);
+            var bitmap = decodedBitmap;
 
             if (bitmap == null)
             {
@@ -676,6 +687,8 @@ public class MyProductsCreateTemplateViewModel : TemplateBaseViewModel
                 bitmap = TmSkiaSharpHelper.AutoOrient(bitmap, codec.EncodedOrigin);
             }
 
+            using var orientedBitmap = ReferenceEquals(bitmap, decodedBitmap) ? null : bitmap;
+
             var printProductImageData = PdfGeneratorService.GetPrintProductImageData(page.ImageFormatType,
                 page.PageTemplateType, new BookTemplateTypeMetaData(book.ProductType, PrintSize.Standard, false));
 
@@ -689,7 +702,8 @@ public class MyProductsCreateTemplateViewModel : TemplateBaseViewModel
             }
 
             // Re-encodes as JPEG at quality 80 to shrink the upload.
-            image = SKImage.FromBitmap(bitmap).Encode(SKEncodedImageFormat.Jpeg, 80).AsStream();
+            using var skImage = SKImage.FromBitmap(bitmap);
+            image = skImage.Encode(SKEncodedImageFormat.Jpeg, 80).AsStream(true);
         }
         else
         {
@@ -699,6 +713,7 @@ public class MyProductsCreateTemplateViewModel : TemplateBaseViewModel
 
         using var ms = new MemoryStream();
         await image.CopyToAsync(ms);
+        image.Dispose();
         var base64 = Convert.ToBase64String(ms.ToArray());
         var resultSavePage = await _clubAppPhotoBook.SavePhotoBookPage(page, base64);
 
