@@ -44,6 +44,7 @@ public class MyProductsOrderViewModel : BaseViewModel
     private int fakeCurrentPageNr = 1;
     private int cartItemsCount = -1;
     private bool showCartIsVisible = true;
+    private Task orderRun = Task.CompletedTask;
 
 
     private UploadPhotobookState uploadPhotobookState;
@@ -103,7 +104,25 @@ public class MyProductsOrderViewModel : BaseViewModel
                 case UploadPhotobookState.Started or UploadPhotobookState.CoverExported or UploadPhotobookState.PagesExported or UploadPhotobookState.CoverUploaded:
                     pauseUploading = false;
                     LogService.ConsoleWriteLineDebug( "Log Photobook: App resume from pause. current done state " + UploadPhotobookState.ToString() + " " + DateTime.Now.ToShortTimeString() + " ");
-                    await GoToWebOrder();
+                    if (!orderRun.IsCompleted)
+                    {
+                        // A run still in flight either goes on now that the pause flag is cleared
+                        // or is stopping at the pause; only the latter needs a new run.
+                        var running = orderRun;
+                        await running;
+                        if (orderRun != running || pauseUploading ||
+                            UploadPhotobookState == UploadPhotobookState.NotStarted ||
+                            UploadPhotobookState == UploadPhotobookState.PagesUploadedAllDone)
+                        {
+                            break;
+                        }
+                    }
+                    orderRun = GoToWebOrder();
+                    await orderRun;
+                    if (orderRun.IsCompleted)
+                    {
+                        KeepScreenOn(false);
+                    }
                     break;
             }
            
@@ -243,7 +262,7 @@ public class MyProductsOrderViewModel : BaseViewModel
     {
         // Starting an order clears every bit of resume state so no handle, offset or rendered file
         // from an earlier attempt is reused.
-        UploadPhotobookState = UploadPhotobookState.Started;
+        UploadPhotobookState = UploadPhotobookState.NotStarted;
         fileHandlerResult = null;
         position = 0;
         totalBytesRead = 0;
@@ -252,7 +271,12 @@ public class MyProductsOrderViewModel : BaseViewModel
         result = null;
         resultPages = null;
 
-        await GoToWebOrder();
+        orderRun = GoToWebOrder();
+        await orderRun;
+        if (orderRun.IsCompleted)
+        {
+            KeepScreenOn(false);
+        }
     }
 
     private void CancelUpload()
@@ -323,6 +347,7 @@ public class MyProductsOrderViewModel : BaseViewModel
         {
             if (resultGeneratePdf.Item2 != "Cancel")
             {
+                ShowProgressStatus = false;
                 await DialogService.ShowAlertAsync(resultGeneratePdf.Item2, AppResources.GarriTix,
                     AppResources.Ok);
                 
@@ -386,6 +411,11 @@ public class MyProductsOrderViewModel : BaseViewModel
             }
         }
 
+        if (UploadPhotobookState == UploadPhotobookState.NotStarted)
+        {
+            UploadPhotobookState = UploadPhotobookState.Started;
+        }
+
         var logFirebase = DateTime.Now;
 
         KeepScreenOn(true);
@@ -416,6 +446,7 @@ public class MyProductsOrderViewModel : BaseViewModel
             {
                 if (result.Item2 != "Cancel")
                 {
+                    ShowProgressStatus = false;
                     await DialogService.ShowAlertAsync(result.Item2, AppResources.GarriTix, AppResources.Ok);
                     
                     var createValueDictionary = new Dictionary<string, object> { { "Error", result.Item2 } };
@@ -463,6 +494,7 @@ public class MyProductsOrderViewModel : BaseViewModel
                 // against reporting an error when the cover step was skipped or cleared.
                 if (result != null && resultPages.Item2 != "Cancel")
                 {
+                    ShowProgressStatus = false;
                     await DialogService.ShowAlertAsync(resultPages.Item2, AppResources.GarriTix, AppResources.Ok);
                     
                     var createValueDictionary = new Dictionary<string, object> { { "Error", resultPages.Item2 } };
