@@ -553,7 +553,9 @@ namespace GarriTix.ViewModels.PhotoBook
 
             if(SelectedPageRangeItem.StageNumber - 1 >= PhotoBook.Pages.Min(x => x.PageNumber))
             {
-                SelectedPageRangeItem = PageRange.StageRanges.First(x => x.StageNumber == SelectedPageRangeItem.StageNumber - 1);
+                var previousItem = PageRange.StageRanges.LastOrDefault(x => x.StageNumber < SelectedPageRangeItem.StageNumber);
+                if (previousItem != null)
+                    SelectedPageRangeItem = previousItem;
             }
         }
 
@@ -572,7 +574,9 @@ namespace GarriTix.ViewModels.PhotoBook
 
             if(SelectedPageRangeItem.StageNumber + 1 <= PhotoBook.Pages.Max(x => x.PageNumber))
             {
-                SelectedPageRangeItem = PageRange.StageRanges.First(x => x.StageNumber == SelectedPageRangeItem.StageNumber + 1);
+                var nextItem = PageRange.StageRanges.FirstOrDefault(x => x.StageNumber > SelectedPageRangeItem.StageNumber);
+                if (nextItem != null)
+                    SelectedPageRangeItem = nextItem;
             }
         }
 
@@ -695,9 +699,9 @@ namespace GarriTix.ViewModels.PhotoBook
                     if (save)
                     {
                         // SavePageAsync returns false both when it is busy and when the image is
-                        // too small. Either way the caller is allowed to navigate.
+                        // too small. Either way the caller has to stay on the page.
                         if (!await SavePageAsync())
-                            return false;
+                            return true;
                     }
                     else
                     {
@@ -785,6 +789,7 @@ namespace GarriTix.ViewModels.PhotoBook
             // A page with id 0 has not been loaded yet, so nothing is drawn.
             if (PhotoBookPage.PhotoBookPageId == 0)
             {
+                redrawForSaveDone = true;
                 isRendering = false;
                 return;
             }
@@ -981,12 +986,14 @@ namespace GarriTix.ViewModels.PhotoBook
                         LogService.ConsoleWriteLineDebug("InvalidateSurface 3");
                         SkiaCanvasView.InvalidateSurface();
                     }
+                    else
+                        redrawForSaveDone = true;
                 });
 
                 // Spins until the paint handler that this method just queued has encoded the
                 // preview and set redrawForSaveDone back to true. If a paint returns early because
-                // isRendering is already set, or because PhotoBookPageId is 0, the flag is never
-                // reset and this loop never ends.
+                // isRendering is already set, the paint still running resets the flag. A page id
+                // of 0 or a missing canvas view sets the flag back without a preview.
                 while(!redrawForSaveDone)
                 {
                     await Task.Delay(300);
