@@ -303,7 +303,8 @@ namespace GarriTix.ViewModels.PhotoBook
                 default: break;
             }
             // Takes this progress page out of the back stack so Back from the next view skips it.
-            RemovePreviousPage();
+            if (myProductProgressNavNextType != MyProductProgressNavNextType.FromDownloadToExportPreview)
+                RemovePreviousPage();
 
             return true;
         }
