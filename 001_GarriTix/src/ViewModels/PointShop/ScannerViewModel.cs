@@ -505,6 +505,7 @@ public class ScannerViewModel : BaseViewModel
 		}
 		catch (Exception)
 		{
+			base.IsLoading = false;
 			await base.DialogService.ShowAlertAsync(AppResources.Error, AppResources.Code_Not_Registered, AppResources.Ok);
 			return false;
 		}
