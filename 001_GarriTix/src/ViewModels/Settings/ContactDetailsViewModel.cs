@@ -312,9 +312,9 @@ namespace GarriTix.ViewModels.Settings
             PostalCode.Value = memberService.GetUserDetails().AddressForm.PostalCode;
             City.Value = memberService.GetUserDetails().AddressForm.City;
             Address.Value = memberService.GetUserDetails().AddressForm.StreetAddress1;
-            // The member's stored country code must match one of the picker items built for the
-            // user's country, or First throws and the screen keeps showing as loading.
-            SelectedPickerItem = PickerItems.First(x => x.IsoCode == memberService.GetUserDetails().CountryIsoCode);
+            // The member's stored country code is looked up among the picker items built for the
+            // user's country; when it is not among them, no country is selected.
+            SelectedPickerItem = PickerItems.FirstOrDefault(x => x.IsoCode == memberService.GetUserDetails().CountryIsoCode);
             // The title is refreshed after the selection changes, so the view shows the current
             // country.
             OnPropertyChanged(nameof(PickerTitle));
@@ -347,7 +347,7 @@ namespace GarriTix.ViewModels.Settings
                             PostalCode = PostalCode.Value ?? "",
                             City = City.Value ?? "",
                             CellPhone = CellPhone.Value ?? "",
-                            CountryIsoCode = SelectedPickerItem.IsoCode
+                            CountryIsoCode = SelectedPickerItem?.IsoCode
                         };
                         var updateContactDetailsResult = await clubAppSettings.UpdateContactDetails(contactDetails);
                         // On failure the user stays on this screen with the entered values kept,
