@@ -112,9 +112,14 @@ public class PrivacyViewModel : EvriLia.Shared.ViewModels.BaseViewModel
 
         IsRefreshing = true;
 
-        // First throws when no item is selected, for example when loading failed and the list is
+        // Nothing is saved when no item is selected, for example when loading failed and the list is
         // empty.
-        var readPrivacy = AvailableReadPrivaciesList.First(x => x.IsSelected);
+        var readPrivacy = AvailableReadPrivaciesList.FirstOrDefault(x => x.IsSelected);
+        if (readPrivacy == null)
+        {
+            IsRefreshing = false;
+            return;
+        }
         // If the read setting is saved but the comments setting fails, the first save stays in
         // place. The settings are not written atomically.
         var readPrivacyResponse = await clubAppSettings.SetReadPrivacySettings(familyId, readPrivacy.Type.ToString());
