@@ -85,6 +85,7 @@ namespace GarriTix.ViewModels.Stage
                         // The picked bitmap is replaced first, because CreatePhotoWithOverlay
                         // reads PickedPhotoBitmap.
                         UpdateBitMap(m.Value.ByteArray, true);
+                        MainThread.BeginInvokeOnMainThread(() => { SkiaCanvasView?.InvalidateSurface(); });
                         var data = CreatePhotoWithOverlay();
 
                         if (data != null)
@@ -348,9 +349,16 @@ namespace GarriTix.ViewModels.Stage
 
         private async Task ExecuteShareVideoCommand()
         {
-            using var fileHelper = new ImageDownloader();
-            var arr = await fileHelper.DownloadImage(StageShareTypeHolder.VideoUrl);
-            ServiceHelper.GetService<IStageShareService>().ShareVideo(arr);
+            try
+            {
+                using var fileHelper = new ImageDownloader();
+                var arr = await fileHelper.DownloadImage(StageShareTypeHolder.VideoUrl);
+                ServiceHelper.GetService<IStageShareService>().ShareVideo(arr);
+            }
+            catch (Exception e)
+            {
+                LogService.ReportError(e, "ComposeShareViewModel error share video");
+            }
         }
 
         private void ExecuteSharePolaroidCommand()
