@@ -272,11 +272,19 @@ public class ContractionTimerViewModel : EvriLia.Shared.ViewModels.BaseViewModel
     }
 
     /// <summary>
-    /// Writes the whole visible list to settings as JSON after every change.
+    /// Writes the whole visible list, together with other members' saved entries, to settings as
+    /// JSON after every change.
     /// </summary>
     private void SaveContractionListItems()
     {
-        var jsonString = JsonSerializer.Serialize(_contractionItems);
+        var userId = memberService.GetUserDetails().GbwUserId;
+        var savedJson = settingsService.SavedContractionItems;
+        var otherItems = string.IsNullOrEmpty(savedJson)
+            ? Enumerable.Empty<ContractionModel>()
+            : JsonSerializer.Deserialize<ObservableCollection<ContractionModel>>(savedJson)
+                .Where(item => item.GbwUserId != 0 && item.GbwUserId != userId);
+
+        var jsonString = JsonSerializer.Serialize(_contractionItems.Concat(otherItems).ToList());
 
         settingsService.SavedContractionItems = jsonString;
     }
