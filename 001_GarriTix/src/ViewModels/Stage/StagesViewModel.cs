@@ -249,12 +249,12 @@ public class StagesViewModel : BaseViewModel
     {
         var childOrPregnancyText = AppResources.Add_Pregnancy; ;
 
-        // When any stored child's birth date equals the pregnancy due date, the text is cleared
-        // and no action sheet is shown at all.
+        // When any stored child's birth date equals the pregnancy due date, the text is emptied,
+        // so the action sheet offers only "Add child".
         if(memberService.GetUserDetails().PregnancyDueDate != null &&  memberService.GetUserDetails().Children.Count > 0
             &&  memberService.GetUserDetails().Children.Any(x => x.BirthDate.Equals(memberService.GetUserDetails().PregnancyDueDate)))
         {
-            childOrPregnancyText = null;
+            childOrPregnancyText = "";
         }
         //no pregnancy, point where given to add child
         if (childOrPregnancyText != null)
@@ -533,8 +533,6 @@ public class StagesViewModel : BaseViewModel
         {
             // Hidden children are left out, and the newest birth date comes first in the menu.
             var children = memberService.GetUserDetails().Children.Where(x=> x.Hidden == false).OrderByDescending(s => s.BirthDate).ToList();
-
-            if (children.Count==0) return;
 
             if (children.Count > 0)
             {
