@@ -226,7 +226,7 @@ public class StagesViewModelV2 : BaseViewModel
     {
         string? addPregnancy = AppResources.Add_Pregnancy;
         // The add-pregnancy option is hidden when a child already has a birth date equal to the
-        // pregnancy due date, so only "Add child" remains and the sheet is then skipped entirely.
+        // pregnancy due date, so only "Add child" remains and the sheet then offers only that option.
         if (memberService.GetUserDetails().PregnancyDueDate.HasValue &&
             memberService.GetUserDetails().Children.Count > 0 &&
             memberService.GetUserDetails().Children.Any(x => x.BirthDate.Equals(memberService.GetUserDetails().PregnancyDueDate)))
@@ -245,6 +245,15 @@ public class StagesViewModelV2 : BaseViewModel
             else if (response.Equals(AppResources.Add_Pregnancy))
             {
                 await GoToAsync("PregnancyView");
+            }
+        }
+        else
+        {
+            string response = await DialogService.ShowActionSheetAsync(AppResources.Add_Family_Member, AppResources.Cancel, null, AppResources.Add_Child);
+
+            if (response.Equals(AppResources.Add_Child))
+            {
+                await GoToAsync("ChildView");
             }
         }
 
@@ -480,9 +489,8 @@ public class StagesViewModelV2 : BaseViewModel
             List<Children> dbChildrens = memberService.GetUserDetails().Children.Where(x => x.Hidden == false).OrderByDescending(s => s.BirthDate).ToList();
             if (dbChildrens.Count == 0)
             {
-                // If every child is hidden the method returns before replacing Children, so the
-                // menu keeps its previous contents and no placeholder is added.
-                return;
+                // If every child is hidden no entries are added here, so the placeholder below is
+                // used.
             }
 
             if (dbChildrens.Count > 0)
