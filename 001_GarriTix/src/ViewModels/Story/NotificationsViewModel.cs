@@ -203,10 +203,11 @@ namespace GarriTix.ViewModels.Story
                         }
                         else
                         {
-                            // For a failed friend accept the message is only logged. No toast is
-                            // shown, and the Saving state is left as it is because no refresh
-                            // runs.
+                            // For a failed friend accept the message is shown as a toast and
+                            // logged, and the view returns to the main state.
                             message = retApiResult.ErrorMessage ?? string.Empty;
+                            DialogService.ShowToast(message);
+                            SetCurrentState(TsViewState.MainView);
                             logService.ConsoleWriteLineDebug(message);
                         }
                         await System.Threading.Tasks.Task.FromResult(true);
@@ -240,6 +241,7 @@ namespace GarriTix.ViewModels.Story
                             // string when it is null.
                             message = retApiResult.ErrorMessage ?? string.Empty;
                             DialogService.ShowToast(message);
+                            SetCurrentState(TsViewState.MainView);
                             logService.ConsoleWriteLineDebug(message);
                         }
                         await System.Threading.Tasks.Task.FromResult(true);
@@ -270,6 +272,7 @@ namespace GarriTix.ViewModels.Story
                         {
                             message = retApiResult.ErrorMessage ?? string.Empty;
                             DialogService.ShowToast(message);
+                            SetCurrentState(TsViewState.MainView);
                             logService.ConsoleWriteLineDebug(retApiResult.ErrorMessage ?? string.Empty);
                         }
                         await System.Threading.Tasks.Task.FromResult(true);
@@ -282,8 +285,8 @@ namespace GarriTix.ViewModels.Story
         }
         /// <summary>
         /// Declines a friend request, family invite or family request. An alert is always shown
-        /// afterwards. On failure its message stays empty and the Saving state remains, since no
-        /// refresh runs.
+        /// afterwards. On failure it carries the error message and the view returns to the main
+        /// state.
         /// </summary>
         public async System.Threading.Tasks.Task InitIgnoreCommand(object e)
         {
@@ -307,6 +310,8 @@ namespace GarriTix.ViewModels.Story
                         }
                         else
                         {
+                            message = retApiResult.ErrorMessage ?? string.Empty;
+                            SetCurrentState(TsViewState.MainView);
                             logService.ConsoleWriteLineDebug(retApiResult.ErrorMessage ?? string.Empty);
                         }
                         // The alert is shown after the refresh, so the list is already updated
@@ -335,6 +340,8 @@ namespace GarriTix.ViewModels.Story
                         }
                         else
                         {
+                            message = retApiResult.ErrorMessage ?? string.Empty;
+                            SetCurrentState(TsViewState.MainView);
                             logService.ConsoleWriteLineDebug(retApiResult.ErrorMessage ?? string.Empty);
                         }
                         await DialogService.ShowAlertAsync(message, AppResources.Family_request, AppResources.Ok);
@@ -361,6 +368,8 @@ namespace GarriTix.ViewModels.Story
                         }
                         else
                         {
+                            message = retApiResult.ErrorMessage ?? string.Empty;
+                            SetCurrentState(TsViewState.MainView);
                             logService.ConsoleWriteLineDebug(retApiResult.ErrorMessage ?? string.Empty);
                         }
                         await DialogService.ShowAlertAsync(message, AppResources.Family_request, AppResources.Ok);
