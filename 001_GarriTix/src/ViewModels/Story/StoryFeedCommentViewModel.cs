@@ -693,6 +693,7 @@ public class StoryFeedCommentViewModel : BaseViewModel
                 parameters.Add("Info", "Error when Adding a comment in StoryFeedComment view");
                 LogService.ReportError(ex,
                     parameters);
+                IsLoading = false;
             }
         }
     }
@@ -802,7 +803,9 @@ public class StoryFeedCommentViewModel : BaseViewModel
                         // The first image is downloaded only to read its aspect ratio and size the
                         // carousel.
                         var imageStream = await fileHelper.DownloadImage(url);
-                        SKBitmap bitmap = SKBitmap.Decode(imageStream);
+                        SKBitmap bitmap = imageStream != null ? SKBitmap.Decode(imageStream) : null;
+                        if (bitmap != null)
+                        {
                         // Width over height, e.g. 1200x800 gives 1.5.
                         double ratio = (double)bitmap.Width / (double)bitmap.Height;
                         bitmap.Dispose();
@@ -812,6 +815,7 @@ public class StoryFeedCommentViewModel : BaseViewModel
                         // height of 240.
                         ImageWidthRequest = (DeviceDisplay.MainDisplayInfo.Width - 32) / DeviceDisplay.MainDisplayInfo.Density;
                         ImageHeightRequest = (DeviceDisplay.MainDisplayInfo.Width) / DeviceDisplay.MainDisplayInfo.Density / ratio;
+                        }
                     }
                 }
             }
@@ -886,6 +890,7 @@ public class StoryFeedCommentViewModel : BaseViewModel
             parameters.Add("Info", "Error when Like a Post in StoryFeedCommentView");
             LogService.ReportError(ex,
                 parameters);
+            IsLoading = false;
         }
     }
 
