@@ -403,6 +403,10 @@ public partial class StoryPostViewModel : BaseViewModel
             {
                 await RemoveModalPageAsync();
             }
+            else
+            {
+                closePressed = false;
+            }
         }
         else
         {
@@ -412,18 +416,18 @@ public partial class StoryPostViewModel : BaseViewModel
 
     /// <summary>
     /// Publishes a new post or updates an existing one, then tells the story feed to refresh. The
-    /// guard is checked inside the try so a second tap while a save is running, or a tap while
+    /// guard is checked before the try so a second tap while a save is running, or a tap while
     /// publishing is disabled, does nothing.
     /// </summary>
     private async Task PublishPostAsync()
     {
+        if (IsLoading || !CanPublish)
+        {
+            return;
+        }
         try
         {
             using ProgressDialog progressDialog = (ProgressDialog)DialogService.GetProgress(AppResources.Saving);
-            if (IsLoading || !CanPublish)
-            {
-                return;
-            }
 
             Dictionary<string, object> parametersAnalytics = [];
             bool includesFamilyMemberTagging = false;
@@ -787,6 +791,7 @@ public partial class StoryPostViewModel : BaseViewModel
             }
 
             await PopulateThumbnails();
+            FirstEmptySlot = FindFirstEmptySlot();
         }
         catch (Exception e)
         {
