@@ -314,7 +314,7 @@ public class WeightHeightAddEditViewModel : BaseViewModel
                         ChildId = SelectedChild.Id,
                         Height = ValueFromString(_height.Value),
                         Weight = ValueFromString(_weight.Value),
-                        Date = DateTime.SpecifyKind(_date, DateTimeKind.Utc)
+                        Date = saveDate
                     };
 
                     // Grams apply only in metric mode. For example, 3500 entered in grams is sent
@@ -347,7 +347,7 @@ public class WeightHeightAddEditViewModel : BaseViewModel
                         ChildId = SelectedChild.Id,
                         Height = ValueFromString(_height.Value),
                         Weight = ValueFromString(_weight.Value),
-                        Date = DateTime.SpecifyKind(_date, DateTimeKind.Utc)
+                        Date = saveDate
                     };
 
                     // This is the same unit handling as the add branch, so both requests always
