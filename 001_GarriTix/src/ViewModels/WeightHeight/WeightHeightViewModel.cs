@@ -668,6 +668,10 @@ public class WeightHeightViewModel : BaseViewModel
                 }
 
             }
+            else
+            {
+                ShowProductRecommendation = false;
+            }
         }
 
         IsLoading = false;
