@@ -213,8 +213,8 @@ public partial class MyFriendsProfileView : BaseContentPage
                                         {
                                             // This frame uses the same IsFriend colour rule and
                                             // the same 120 by 34 rounded shape as the button
-                                            // frame. Because it is added after frame2 to the
-                                            // absolute layout, it is drawn above it.
+                                            // frame. Because it is inserted before frame2 in the
+                                            // absolute layout, it is drawn below it.
                                             Frame frame3 = new Frame
                                             {
                                                 HasShadow = false,
@@ -241,7 +241,7 @@ public partial class MyFriendsProfileView : BaseContentPage
                                             frame3.CornerRadius = 17;
                                             frame3.IsClippedToBounds = true;
 
-                                            absoluteLayout.Add(frame3);
+                                            absoluteLayout.Insert(0, frame3);
                                             {
                                                 // RecycleElement reuses cell views while scrolling,
                                                 // so every value a cell shows must come from
@@ -481,7 +481,7 @@ public partial class MyFriendsProfileView : BaseContentPage
                                                         }
                                                     },
                                                     RowHeight = 200,
-                                                    Rotation = 180d,
+                                                    Rotation = 0d,
                                                     HasUnevenRows = false,
                                                     SeparatorVisibility = SeparatorVisibility.None
                                                 };
