@@ -28,6 +28,10 @@ public partial class MyProductsCreateTemplateView : TemplateBaseContentPage
         {
 
           TemplateNameLabel.TextFields.Clear();
+          TemplateQrCode.TextFields.Clear();
+          TemplateFromLabel.TextFields.Clear();
+          TemplateToLabel.TextFields.Clear();
+          TemplateBirthday.TextFields.Clear();
 
           foreach ( var field in templateModel.textFields )
           {
