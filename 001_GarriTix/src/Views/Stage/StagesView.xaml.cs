@@ -156,6 +156,8 @@ public partial class StagesView : EvriLia.Maui.Views.BaseContentPage
                 // Stepping back turns the PregnantIsNotCurrent item into Current, so the next
                 // backward tap finds no PregnantIsNotCurrent item and falls through to the Current
                 // branch instead.
+                if (pregnantIsCurrentItem is not null)
+                    pregnantIsCurrentItem.StageType = Enums.StageType.FutureStage;
                 pregnantIsNotCurrentItem.StageType = Enums.StageType.Current;
                 viewModel.SelectedStageItem = pregnantIsNotCurrentItem;
                 // A new list instance is assigned so that bindings on StageRanges see a changed
@@ -188,8 +190,10 @@ public partial class StagesView : EvriLia.Maui.Views.BaseContentPage
 			var futureStageItem = viewModel.StagesRange.StageRanges.SingleOrDefault(x => x.StageType == Enums.StageType.FutureStage);
 			if (futureStageItem is not null)
 			{
-				// Mirror of the previous-stage logic: a FutureStage item becomes Current, and only
-				// when none exists is the Current item relabelled PregnantIsNotCurrent.
+				// Mirror of the previous-stage logic: a FutureStage item becomes Current and the
+				// Current item is relabelled PregnantIsNotCurrent; when none exists only the relabel happens.
+				if (pregnantIsCurrentItem is not null)
+					pregnantIsCurrentItem.StageType = Enums.StageType.PregnantIsNotCurrent;
 				futureStageItem.StageType = Enums.StageType.Current;
 				viewModel.SelectedStageItem = futureStageItem;
 				viewModel.StagesRange.StageRanges = new List<StageRangeItem>(viewModel.StagesRange.StageRanges);
