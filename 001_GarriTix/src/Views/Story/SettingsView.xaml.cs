@@ -379,10 +379,10 @@ public partial class StoryView : BaseContentPage
                 }
             }
         }
-        // scrollX is passed as the horizontal position and the title offset as the vertical one,
-        // without animation.
-        _mainCardScrollView.ScrollToAsync(scrollX,
-            focusedStoryItemTitleOffset, false);
+        // The card distance plus the title offset is passed as the vertical position, without
+        // animation.
+        _mainCardScrollView.ScrollToAsync(0,
+            scrollX + focusedStoryItemTitleOffset, false);
     }
 
     public async Task UpdateScrollViewForOneOrLessChild(StoryItemModel focusedStoryItem)
@@ -460,7 +460,8 @@ public partial class StoryView : BaseContentPage
             ? storyItems.IndexOf(alreadyFocusedStoryItem)
             : storyItems.IndexOf(storyItems.FocusedStoryItem);
 
-        int lastFocusedItemIndex = focusedItemIndex - 1;
+        int lastFocusedItemIndex = storyItems.IndexOf(
+            (alreadyFocusedStoryItem ?? storyItems.FocusedStoryItem)?.LastFocusedItem);
 
         if (lastFocusedItemIndex == focusedItemIndex)
         {
@@ -938,12 +939,11 @@ public partial class StoryView : BaseContentPage
     private void ChildrenScrollView_Scrolled(
         object? sender, ScrolledEventArgs e)
     {
-        // Reduces to content width minus twice the viewport width. Example: 1800 wide content in a
-        // 600 wide viewport gives 600, so the right arrow shows while ScrollX is below 600.
+        // Reduces to content width minus the viewport width. Example: 1800 wide content in a
+        // 600 wide viewport gives 1200, so the right arrow shows while ScrollX is below 1200.
         double maxOffset = 
-            (((ChildrenCardItemsControl.Width - ChildrenScrollView.Width) / 
-            ChildrenScrollView.Width) * ChildrenScrollView.Width) - 
-            ChildrenScrollView.Width;
+            ((ChildrenCardItemsControl.Width - ChildrenScrollView.Width) / 
+            ChildrenScrollView.Width) * ChildrenScrollView.Width;
 
         _timelineLeftArrowVisibility 
             = ChildrenScrollView.ScrollX 
