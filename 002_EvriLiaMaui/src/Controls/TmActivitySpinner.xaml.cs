@@ -148,7 +148,7 @@ public partial class TmActivitySpinner : ContentView
         nameof(IsRunning),
         typeof(bool),
         typeof(TmActivitySpinner),
-        defaultValue: true,
+        defaultValue: false,
         defaultBindingMode: BindingMode.OneWay,
         propertyChanged: IsRunningPropertyChanged);
 
@@ -176,9 +176,8 @@ public partial class TmActivitySpinner : ContentView
     {
         InitializeComponent();
 
-        // Starts hidden even though IsRunning defaults to true; because that default never
-        // changes, IsRunningPropertyChanged does not run at construction, so without this line the
-        // overlay would show on creation.
+        // Starts hidden to match the IsRunning default of false; IsRunningPropertyChanged does not
+        // run at construction, so this line sets the initial visibility.
         IsVisible = false;
 
         // Register messages
