@@ -20,22 +20,22 @@ namespace EvriLia.Maui.Controls
         /// <summary>
         /// Stores property of Style to be applied to the control
         /// </summary>
-        public static readonly BindableProperty ControlStyleProperty = BindableProperty.Create(nameof(ControlStyle), typeof(Style), typeof(TmButton), null, BindingMode.OneWayToSource, null, ControlStylePropertyChanged);
+        public static readonly BindableProperty ControlStyleProperty = BindableProperty.Create(nameof(ControlStyle), typeof(Style), typeof(TmButton), null, BindingMode.OneWay, null, ControlStylePropertyChanged);
 
         /// <summary>
         /// Stores property of Style to be applied to the button border
         /// </summary>
-        public static readonly BindableProperty BorderStyleProperty = BindableProperty.CreateAttached(nameof(BorderStyle), typeof(Style), typeof(TmButton), null, BindingMode.OneWayToSource, null, BorderStylePropertyChanged);
+        public static readonly BindableProperty BorderStyleProperty = BindableProperty.CreateAttached(nameof(BorderStyle), typeof(Style), typeof(TmButton), null, BindingMode.OneWay, null, BorderStylePropertyChanged);
 
         /// <summary>
         /// Stores property of Style to be applied to the title label
         /// </summary>
-        public static readonly BindableProperty TitleStyleProperty = BindableProperty.CreateAttached(nameof(TitleStyle), typeof(Style), typeof(TmButton), null, BindingMode.OneWayToSource, null, TitleStylePropertyChanged);
+        public static readonly BindableProperty TitleStyleProperty = BindableProperty.CreateAttached(nameof(TitleStyle), typeof(Style), typeof(TmButton), null, BindingMode.OneWay, null, TitleStylePropertyChanged);
 
         /// <summary>
         /// Stores property of Style to be applied to the icon label
         /// </summary>
-        public static readonly BindableProperty IconFontStyleProperty = BindableProperty.CreateAttached(nameof(IconFontStyle), typeof(Style), typeof(TmButton), null, BindingMode.OneWayToSource, null, IconFontStylePropertyChanged);
+        public static readonly BindableProperty IconFontStyleProperty = BindableProperty.CreateAttached(nameof(IconFontStyle), typeof(Style), typeof(TmButton), null, BindingMode.OneWay, null, IconFontStylePropertyChanged);
 
         /// <summary>
         /// Stores property of ICommand to be fired on button tap event
@@ -166,7 +166,7 @@ namespace EvriLia.Maui.Controls
             button.IconLabelCtl.Text = newValue?.ToString() ?? string.Empty;
             button.ButtonGridCtl.ColumnSpacing = string.IsNullOrEmpty(button.TitleCtl.Text) && string.IsNullOrEmpty(button.FontIcon) ? 0 : 10;
             button.IconLabelCtl.Margin = new Thickness(10, 0, 0, 0);
-            button.TitleCtl.Margin = !string.IsNullOrWhiteSpace(button.IconLabelCtl.Text) && button.TitleText.Length > 0 ?
+            button.TitleCtl.Margin = !string.IsNullOrWhiteSpace(button.IconLabelCtl.Text) && !string.IsNullOrEmpty(button.TitleText) ?
                                         new Thickness(0, 0, 10, 0) : new Thickness(0, 0, 0, 0);
         }
 
