@@ -268,7 +268,7 @@ public partial class TmCalendarSheet : ContentView
 
         // This assigns the field directly, bypassing the SelectedDayItem setter. No
         // OnSelectedDayCellChanged event is raised and IsSelectedDate is not set here.
-        if (_selectedItem != null)
+        if (_selectedItem != null || selectedItem != null)
         {
             // Notify bindings of the selected item.
             OnPropertyChanged(nameof(SelectedDayItem));
@@ -282,7 +282,7 @@ public partial class TmCalendarSheet : ContentView
     {
         // The old item is unmarked before the new one is assigned, because the setter only ever
         // sets IsSelectedDate to true.
-        if (SelectedDayItem != null)
+        if (SelectedDayItem != null && (sender as View)?.BindingContext != SelectedDayItem)
             SelectedDayItem.IsSelectedDate = false;
         
         // The tapped cell's BindingContext is expected to be its day model. If it is anything
