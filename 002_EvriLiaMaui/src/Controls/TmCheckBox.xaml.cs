@@ -270,10 +270,9 @@ public partial class TmCheckBox : ContentView
     {
         TmCheckBox tmOpenSlideIssueDropDown = (TmCheckBox)bindable;
         TimeSpan timeSpan = DateTime.Now - tmOpenSlideIssueDropDown.lastClickCheckboxTime;
-        // The box only redraws when more than 500 ms have passed since the last recorded checkbox
-        // tap. A change made within that window, by a tap or a binding, updates IsChecked but
-        // leaves the colour and tick as they were.
-        if (timeSpan.TotalMilliseconds > 500.0 && tmOpenSlideIssueDropDown != null && newValue != null)
+        // The box redraws on every change, whether made by a tap or a binding, so the colour and
+        // tick always match IsChecked.
+        if (tmOpenSlideIssueDropDown != null && newValue != null)
         {
             if ((bool)newValue)
             {
@@ -299,9 +298,8 @@ public partial class TmCheckBox : ContentView
     private void ActionClick_Tapped(object sender, EventArgs e)
     {
         // The state is flipped before lastClickCheckboxTime is updated, so
-        // HandleIsCheckedPropertyChanged still measures against the previous tap. Moving the flip
-        // after the timestamp would make every tap look less than 500 ms old and the box would
-        // never redraw.
+        // HandleIsCheckedPropertyChanged still measures against the previous tap. The redraw does
+        // not depend on this timestamp, so it happens on every tap.
         IsChecked = !IsChecked;
         // The command runs with no parameter, so handlers must read IsChecked through the binding
         // to learn the new state.
