@@ -37,7 +37,7 @@ public partial class TmDateDayCell : ContentView
             returnType: typeof(Style),
             declaringType: typeof(TmDateDayCell),
             defaultValue: default(Style),
-            defaultBindingMode: BindingMode.OneWayToSource,
+            defaultBindingMode: BindingMode.OneWay,
             propertyChanged: DayNrLabelStylePropertyChanged);
 
     public object DayItem
