@@ -97,7 +97,7 @@ public partial class TmDatePicker : ContentView
         propertyChanged: HandleEntryErrorTextPropertyChanged);
 
     public static BindableProperty ShowValidationMessagesProperty = BindableProperty.Create(
-        nameof(ShowValidationMessages), typeof(bool), typeof(ContentView), false, BindingMode.OneWayToSource,
+        nameof(ShowValidationMessages), typeof(bool), typeof(ContentView), false, BindingMode.OneWay,
         propertyChanged: HandleShowValidationMessagesPropertyChanged);
 
     public static BindableProperty HasFocusProperty = BindableProperty.CreateAttached(
@@ -437,7 +437,8 @@ public partial class TmDatePicker : ContentView
 
     public Style DateEntryStyle
     {
-        get; set;
+        get => (Style)GetValue(DateEntryStyleProperty);
+        set => SetValue(DateEntryStyleProperty, value);
     }
 
     private static void DateEntryStylePropertyChanged(BindableObject bindable, object oldValue, object newValue)
