@@ -248,15 +248,15 @@ public partial class TmDatePickerSheet
 		int currentMonth = ((DateOnly)oldValue).Month;
 		int newMonth = ((DateOnly)newValue).Month;
 
-		// The month name comes from the current culture and is cut to three characters, so every
-		// full name in that culture must have at least three characters or Substring throws.
-		string month = ((DateOnly)newValue).ToString("MMMM").Substring(0, 3);
+		// The month name comes from the current culture and is cut to at most three characters.
+		string month = ((DateOnly)newValue).ToString("MMMM");
+		month = month.Substring(0, Math.Min(3, month.Length));
 		var textCaseConverter = new TextCaseConverter();
 		picker.CtlMonthLabel.Text = textCaseConverter.ConvertFrom(month, TextCaseType.FirstUpperRestLower, null);
 
-		// A change that keeps the month number only updates the label. Count 0 forces the first
+		// A change that keeps the month and year only updates the label. Count 0 forces the first
 		// draw once the day sizes are set.
-		if (currentMonth != newMonth || picker.MonthDays.Count == 0)
+		if (currentMonth != newMonth || ((DateOnly)oldValue).Year != ((DateOnly)newValue).Year || picker.MonthDays.Count == 0)
 		{
 			picker.DrawMonthDays(picker);
 		}
