@@ -1114,7 +1114,7 @@ public partial class TmEntry : ContentView
         // code units.
         if (maxLength > 0 && maxLength < 1000)
         {
-            MaxCharLabel.Text = $"({Text.Length}/{EntryCtl.MaxLength})";
+            MaxCharLabel.Text = $"({(Text?.Length ?? 0)}/{EntryCtl.MaxLength})";
         }
 
         // Execute textchange command
