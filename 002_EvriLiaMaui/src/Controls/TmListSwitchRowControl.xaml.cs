@@ -132,8 +132,8 @@ public class TmListSwitchRowControl : ContentView
     #region ControlStyle
 
     /// <summary>
-    /// The style properties use OneWayToSource as their default binding mode, so a binding with no
-    /// mode set pushes the value from the control to the source instead of reading from it.
+    /// This style property uses OneWay as its default binding mode, so a binding with no mode set
+    /// reads the value from the source and applies it to the control.
     /// </summary>
     public static readonly BindableProperty ControlStyleProperty =
         BindableProperty.Create(
@@ -141,7 +141,7 @@ public class TmListSwitchRowControl : ContentView
             typeof(Style),
             typeof(TmListSwitchRowControl),
             defaultValue: null,
-            defaultBindingMode: BindingMode.OneWayToSource,
+            defaultBindingMode: BindingMode.OneWay,
             validateValue: null,
             propertyChanged: ControlStylePropertyChanged);
 
