@@ -221,7 +221,7 @@ public partial class TmMenuItem : ContentView
     /// </summary>
     public static BindableProperty BorderBackgroundColorProperty =
      BindableProperty.Create("BorderBackgroundColor", typeof(Color), typeof(ContentView),
-         AppColors.Primary400Color, BindingMode.OneWayToSource, propertyChanged: BorderBackgroundColorPropertyChanged);
+         AppColors.Primary400Color, BindingMode.OneWay, propertyChanged: BorderBackgroundColorPropertyChanged);
 
     public Color BorderBackgroundColor
     {
