@@ -252,9 +252,9 @@ public partial class TmOtpControl : ContentView
             // being blocked by MaxLength="1".
             TxtCode1.Focus();
             TxtCode1.CursorPosition = 0;
-            // This relies on TxtCode1.Text being non-null here. A box that has never been typed
-            // into may still hold null.
-            TxtCode1.SelectionLength = TxtCode1.Text.Length;
+            // A box that has never been typed into may still hold null, which counts as an
+            // empty selection.
+            TxtCode1.SelectionLength = TxtCode1.Text?.Length ?? 0;
         }
 
 
@@ -271,7 +271,7 @@ public partial class TmOtpControl : ContentView
         {
             TxtCode2.Focus();
             TxtCode2.CursorPosition = 0;
-            TxtCode2.SelectionLength = TxtCode2.Text.Length;
+            TxtCode2.SelectionLength = TxtCode2.Text?.Length ?? 0;
         }
 
 
@@ -288,7 +288,7 @@ public partial class TmOtpControl : ContentView
         {
             TxtCode3.Focus();
             TxtCode3.CursorPosition = 0;
-            TxtCode3.SelectionLength = TxtCode3.Text.Length;
+            TxtCode3.SelectionLength = TxtCode3.Text?.Length ?? 0;
         }
 
 
@@ -305,7 +305,7 @@ public partial class TmOtpControl : ContentView
         {
             TxtCode4.Focus();
             TxtCode4.CursorPosition = 0;
-            TxtCode4.SelectionLength = TxtCode4.Text.Length;
+            TxtCode4.SelectionLength = TxtCode4.Text?.Length ?? 0;
         }
 
         UpdateOtpCodeResult();
@@ -320,7 +320,7 @@ public partial class TmOtpControl : ContentView
 
             TxtCode5.Focus();
             TxtCode5.CursorPosition = 0;
-            TxtCode5.SelectionLength = TxtCode5.Text.Length;
+            TxtCode5.SelectionLength = TxtCode5.Text?.Length ?? 0;
         }
 
         UpdateOtpCodeResult();
