@@ -112,7 +112,7 @@ namespace EvriLia.Maui.Controls
             typeof(bool),
             typeof(ContentView),
             false,
-            BindingMode.OneWayToSource,
+            BindingMode.OneWay,
             propertyChanged: HandleShowValidationMessagesPropertyChanged);
 
         /// <summary>
@@ -643,8 +643,8 @@ namespace EvriLia.Maui.Controls
 
         public Style PickerEntryStyle
         {
-            set;
-            get;
+            set => SetValue(PickerEntryStyleProperty, value);
+            get => (Style)GetValue(PickerEntryStyleProperty);
         }
 
         /// <summary>
