@@ -47,7 +47,7 @@ public partial class TmProfileImageView : ContentView
             typeof(int),
             typeof(ContentView),
             DefaultImageSize,
-            BindingMode.OneWayToSource,
+            BindingMode.OneWay,
             propertyChanged: HandleImageSizePropertyChanged);
 
     public static BindableProperty ShowCameraProperty =
@@ -56,7 +56,7 @@ public partial class TmProfileImageView : ContentView
             typeof(bool),
             typeof(ContentView),
             defaultValue: false,
-            defaultBindingMode: BindingMode.OneWayToSource,
+            defaultBindingMode: BindingMode.OneWay,
             propertyChanged: HandleShowCameraPropertyChanged);
 
     public static BindableProperty FontImageProperty =
@@ -65,7 +65,7 @@ public partial class TmProfileImageView : ContentView
             typeof(string),
             typeof(ContentView),
             defaultValue: "",
-            defaultBindingMode: BindingMode.OneWayToSource,
+            defaultBindingMode: BindingMode.OneWay,
             propertyChanged: HandleFontImagePropertyChanged);
 
     public static BindableProperty DefaultFontImageProperty =
@@ -308,7 +308,9 @@ public partial class TmProfileImageView : ContentView
         if (string.IsNullOrEmpty(newValue?.ToString()) && !string.IsNullOrEmpty(defaultFontImageSource))
         {
             control.DefaultIconLabelCtl.Text = defaultFontImageSource;
+            control.DefaultIconLabelCtl.IsVisible = true;
             control.DefaultIconBkgEllipseCtl.IsVisible = true;
+            control.ProfileImageCtl.IsVisible = false;
         }
         else if (string.IsNullOrEmpty(newValue?.ToString()) && !string.IsNullOrEmpty(defaultImageSource))
         {
