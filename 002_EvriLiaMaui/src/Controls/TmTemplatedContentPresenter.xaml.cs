@@ -66,7 +66,7 @@ public partial class TmTemplatedContentPresenter : ContentView
     /// Registered with the property name suffix and ContentView as the declaring type. The setter
     /// writes only when the value actually changes.
     /// </summary>
-    public static BindableProperty SelectFirstInputControlProperty = BindableProperty.CreateAttached(propertyName: nameof(SelectFirstInputControlProperty), returnType: typeof(bool), declaringType: typeof(ContentView), defaultValue: false, defaultBindingMode: BindingMode.OneWayToSource);
+    public static BindableProperty SelectFirstInputControlProperty = BindableProperty.CreateAttached(propertyName: nameof(SelectFirstInputControlProperty), returnType: typeof(bool), declaringType: typeof(ContentView), defaultValue: false, defaultBindingMode: BindingMode.OneWay);
 
     static void BaseGridPropertyChanged(BindableObject bindable, object oldValue, object newValue)
     {
