@@ -364,7 +364,7 @@ namespace EvriLia.Maui.Controls
             control.SetTitleTextMargin();
         }
 
-        protected static readonly BindableProperty NavigationBackTextProperty =
+        public static readonly BindableProperty NavigationBackTextProperty =
             BindableProperty.Create(propertyName: nameof(NavigationBackText),
                 returnType: typeof(string),
                 declaringType: typeof(TmTitleView),
