@@ -28,7 +28,7 @@ public class TmCustomShellHandler : ShellRenderer
     protected override
         IShellBottomNavViewAppearanceTracker CreateBottomNavViewAppearanceTracker(ShellItem shellItem)
     {
-        var tracker = new TmCustomShellBottomNavViewAppearanceTracker(this, (ShellItem)shellItem.CurrentItem!);
+        var tracker = new TmCustomShellBottomNavViewAppearanceTracker(this, shellItem);
         return tracker;
     }
 }
