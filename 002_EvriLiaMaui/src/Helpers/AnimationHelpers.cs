@@ -44,7 +44,7 @@ public static class AnimationHelpers
                 {
                     await MainThread.InvokeOnMainThreadAsync(async () =>
                     {
-                        await control.TranslateTo(control.Height, 0, 150);
+                        await control.TranslateTo(0, -control.Height, 150);
                     });
                     break;
                 }
