@@ -47,7 +47,7 @@ public static class GlobalExceptionHandler
             // Marking the exception handled keeps the runtime from tearing down the app, even when
             // the event has no subscriber.
             args.Handled = true;
-            if (sender is not null)
+            if (UnhandledException is not null)
             {
                 UnhandledException?.Invoke(sender, new UnhandledExceptionEventArgs(args.Exception, true));
             }                
