@@ -121,8 +121,7 @@ namespace EvriLia.Maui.Services
                 if (c != null && c.MoveToNext())
                 {
                     var status = c.GetInt(c.GetColumnIndex(DownloadManager.ColumnStatus));
-                    var filePath = c.GetString(c.GetColumnIndex(DownloadManager.ColumnLocalUri)).Replace("file://", "");
-                    var fi1 = new FileInfo(filePath);
+                    var filePath = c.GetString(c.GetColumnIndex(DownloadManager.ColumnLocalUri))?.Replace("file://", "") ?? string.Empty;
                     var title = c.GetString(c.GetColumnIndex(DownloadManager.ColumnTitle));
                     var fileName = string.Empty;
 
@@ -130,6 +129,7 @@ namespace EvriLia.Maui.Services
                     {
                         if (status == DownloadManager.StatusSuccessful)
                         {
+                            var fi1 = new FileInfo(filePath);
                             // The trailing slash is harmless, since Path.Combine adds the file
                             // name after it.
                             var internalDir = Path.Combine(Microsoft.Maui.Storage.FileSystem.AppDataDirectory, "media/");
