@@ -178,7 +178,7 @@ public class PlatformFunctions : IPlatformFunctions
                         return;
                     }
                     RunCleanUp(navigationPage.CurrentPage);
-                    await navigationPage.Navigation.PopAsync();
+                    await navigationPage.Navigation.PopModalAsync();
                 }
             }
 
