@@ -761,6 +761,7 @@ public class PhotoCroppingViewModel : BaseViewModel
         catch (Exception e)
         {
             LogService.ReportError(e, "PhotoCroppingViewModel SaveCommandAsync");
+            SpinnerOn = false;
             await DialogService.ShowAlertAsync(e.Message, "Error", TmResources.Ok);
         }
     }
