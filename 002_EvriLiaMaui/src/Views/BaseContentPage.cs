@@ -114,11 +114,11 @@ public class BaseContentPage : ContentPage
             });
 		}
 
-		if (BindingContext != null)
+		if (BindingContext is BaseViewModel appearingVm)
 		{
 			// The async hook finishes before the sync OnAppearing is queued on the main thread; a
-			// non-BaseViewModel context throws here from an async void method.
-			await ((BaseViewModel) BindingContext).OnAppearingAsync();
+			// non-BaseViewModel context skips both hooks.
+			await appearingVm.OnAppearingAsync();
 			MainThread.BeginInvokeOnMainThread(() => { (BindingContext as BaseViewModel)?.OnAppearing(); });
 		}
 
@@ -130,9 +130,9 @@ public class BaseContentPage : ContentPage
 		// The base call comes first here, unlike OnAppearing, where it runs only after the view
 		// model hooks.
 		base.OnDisappearing();
-		if (BindingContext != null)
+		if (BindingContext is BaseViewModel disappearingVm)
 		{
-			await ((BaseViewModel) BindingContext).OnDisappearingAsync();
+			await disappearingVm.OnDisappearingAsync();
 			MainThread.BeginInvokeOnMainThread(() => { (BindingContext as BaseViewModel)?.OnDisappearing(); });
 		}
 	}
