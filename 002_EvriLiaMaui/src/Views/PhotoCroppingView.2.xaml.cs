@@ -184,7 +184,7 @@ public partial class PhotoCroppingView : BaseContentPage
 			TextColor = AppColors.WhiteColor
 		};
 		Grid.SetColumn(rotateLabel, 1);
-		Grid.SetColumnSpan(rotateLabel, 0);
+		Grid.SetColumnSpan(rotateLabel, 1);
 		var rotateTap = new TapGestureRecognizer { CommandParameter = "90" };
 		rotateTap.SetBinding(TapGestureRecognizer.CommandProperty, new Binding(nameof(PhotoCroppingViewModel.RotatePhotoCommand)));
 		rotateLabel.GestureRecognizers.Add(rotateTap);
