@@ -111,7 +111,7 @@ public class BackendStatusService : IBackendStatusService
             {
                 // A value holding several lines is split into one query pair per line, repeating
                 // the key; e.g. key "id" with "a" and "b" gives "&id=a&id=b".
-                var stringArray = item.Value.Split(Convert.ToChar(Environment.NewLine));
+                var stringArray = item.Value.Split(Environment.NewLine);
                 if (stringArray.Count() > 1)
                 {
                     foreach (var value in stringArray)
@@ -128,7 +128,7 @@ public class BackendStatusService : IBackendStatusService
             }
             else
             {
-                var stringArray = item.Value.Split(Convert.ToChar(Environment.NewLine));
+                var stringArray = item.Value.Split(Environment.NewLine);
                 if (stringArray.Count() > 1)
                 {
                     foreach (var value in stringArray)
