@@ -1085,6 +1085,7 @@ namespace GarriTix.ViewModels.Story
                 LogService.ReportError(ex, new Dictionary<string, object> { { "Info", "Error when Like a Post in StoryFeed" } });
 
                 IsLoading = false;
+                isLiking = false;
             }
 
             await Task.FromResult(true);
