@@ -390,11 +390,13 @@ public class ChecklistTasksViewModel : BaseViewModel
         int memberId = memberService.GetUserDetails().FamilyDetails.FamilyId;
         if (memberId == 0)
         {
+            IsRefreshing = false;
             return;
         }
 
         if (!InternetConnectionHelper.InternetAccess(DialogService))
         {
+            IsRefreshing = false;
             return;
         }
 
