@@ -584,7 +584,7 @@ public partial class TmEditor : ContentView
         // "(37/200)".
         if (mLength > 0 && mLength < 1000)
         {
-            MaxCharLabel.Text = "(" + Text.Length.ToString() + "/" + EditorCtrl.MaxLength.ToString() + ")";
+            MaxCharLabel.Text = "(" + (Text?.Length ?? 0).ToString() + "/" + EditorCtrl.MaxLength.ToString() + ")";
         }
 
         // Both commands are run with a null parameter, and CanExecute is checked with null as
