@@ -181,6 +181,27 @@ public class OnboardingTests
     }
 
     [Fact]
+    public void J06_ChildrenEnteredAfterSkippingThePregnancyAreRegistered()
+    {
+        using var app = AppSession.Start();
+        var m = AddMember(app, 1);
+        LogIn(app, m);
+        app.Do("do TemplateNextCommand");
+        app.Do("do TemplateSkipCommand");
+        Assert.Equal(OnboardingTemplateTypeEnum.Children, Step(app));
+        app.Do($"set {T}Children[0].ChildName Lisa");
+        app.Do($"set {T}Children[0].BirthDate {DateTime.Today.AddYears(-2):yyyy-MM-dd}");
+        app.Do("do TemplateNextCommand");
+        app.Do("do TemplateSkipCommand");
+        app.Do($"set {T}Address.Value Storgatan 1");
+        app.Do($"set {T}PostalCode.Value 11122");
+        app.Do($"set {T}City.Value Stockholm");
+        app.Do("do TemplateNextCommand");
+        Assert.Equal(OnboardingTemplateTypeEnum.Notification, Step(app));
+        Assert.Equal("Lisa", app.Store.Fam(m).Kids.Single().Name);
+    }
+
+    [Fact]
     public void J07_TurningOnNotificationsRegistersTheDeviceAndOpensTheTabs()
     {
         using var app = AppSession.Start();
@@ -332,6 +353,7 @@ public class OnboardingTests
     [InlineData("type=9 stage=1 period=20 familyMemberMobileId=1000", "StagesView", "Week 20")]
     [InlineData("type=10 stage=2 period=5 familyMemberMobileId={0}", "StagesView", "Month 5")]
     [InlineData("type=3", "NotificationsView", null)]
+    [InlineData("stage=1 period=20", "NotificationsView", null)]
     public void J71_TappedPushOpensStagesOrNotifications(string data, string page, string shown)
     {
         using var app = AppSession.StartLoggedIn();

@@ -46,10 +46,13 @@ public class ContractionRulesTests(LoggedInApp session) : IClassFixture<LoggedIn
     }
 
     [Fact]
-    public void EntriesOfAnotherMemberAreNotShown()
+    public void EntriesOfAnotherMemberAreNotShownButKept()
     {
         var vm = Open((Me, 100, 10), (Me + 1, 200, 10), (0, 300, 10));
         Assert.Equal(2, vm.ContractionItems.Count);
+        session.App.Ui(() => vm.DeleteCommand.Execute(vm.ContractionItems[0]));
+        session.App.Do("answer Remove");
+        Assert.Contains(JsonSerializer.Deserialize<List<ContractionModel>>(session.Service<ISettingsService>().SavedContractionItems), c => c.GbwUserId == Me + 1);
     }
 
     [Fact]
