@@ -141,9 +141,9 @@ public partial class TmCheckBox : ContentView
 
     private static void ControlStylePropertyChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        TmCheckBox tmOpenSlideIssueDropDown = (TmCheckBox)bindable;
+        TmCheckBox checkBox = (TmCheckBox)bindable;
         // This sets the style on the whole control, from the x:Name root of the XAML.
-        tmOpenSlideIssueDropDown.TmCheckBoxCtl.Style = (Style)newValue;
+        checkBox.TmCheckBoxCtl.Style = (Style)newValue;
     }
 
     public Style GridStyle
@@ -154,10 +154,10 @@ public partial class TmCheckBox : ContentView
 
     private static void GridStylePropertyChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        TmCheckBox tmOpenSlideIssueDropDown = (TmCheckBox)bindable;
-        if (tmOpenSlideIssueDropDown.GridCtl != null)
+        TmCheckBox checkBox = (TmCheckBox)bindable;
+        if (checkBox.GridCtl != null)
         {
-            tmOpenSlideIssueDropDown.GridCtl.Style = (Style)newValue;
+            checkBox.GridCtl.Style = (Style)newValue;
         }
     }
 
@@ -169,10 +169,10 @@ public partial class TmCheckBox : ContentView
 
     private static void BorderStylePropertyChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        TmCheckBox tmOpenSlideIssueDropDown = (TmCheckBox)bindable;
-        if (tmOpenSlideIssueDropDown.BorderCtl != null)
+        TmCheckBox checkBox = (TmCheckBox)bindable;
+        if (checkBox.BorderCtl != null)
         {
-            tmOpenSlideIssueDropDown.BorderCtl.Style = (Style)newValue;
+            checkBox.BorderCtl.Style = (Style)newValue;
         }
     }
 
@@ -184,11 +184,11 @@ public partial class TmCheckBox : ContentView
 
     private static void TitleStylePropertyChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        TmCheckBox tmOpenSlideIssueDropDown = (TmCheckBox)bindable;
-        tmOpenSlideIssueDropDown.CtlCheckBoxTitle.Style = (Style)newValue;
+        TmCheckBox checkBox = (TmCheckBox)bindable;
+        checkBox.CtlCheckBoxTitle.Style = (Style)newValue;
         // TitleStyle styles both the title and the link label. CheckBoxTitleStyle restyles only
         // the title, and whichever is set last wins for the title.
-        tmOpenSlideIssueDropDown.CtlClickableLabel.Style = (Style)newValue;
+        checkBox.CtlClickableLabel.Style = (Style)newValue;
     }
 
     public Style IconFontStyle
@@ -199,8 +199,8 @@ public partial class TmCheckBox : ContentView
 
     private static void IconFontStylePropertyChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        TmCheckBox tmOpenSlideIssueDropDown = (TmCheckBox)bindable;
-        tmOpenSlideIssueDropDown.ImgCheckBox.Style = (Style)newValue;
+        TmCheckBox checkBox = (TmCheckBox)bindable;
+        checkBox.ImgCheckBox.Style = (Style)newValue;
     }
 
     public System.Windows.Input.ICommand ClickableLabelCommand
@@ -217,21 +217,21 @@ public partial class TmCheckBox : ContentView
 
     private static void HandleClickableTitlePropertyChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        TmCheckBox tmOpenSlideIssueDropDown = (TmCheckBox)bindable;
+        TmCheckBox checkBox = (TmCheckBox)bindable;
         // A null title leaves the label's current text and visibility untouched. Only a string,
         // including an empty one, is applied.
-        if (tmOpenSlideIssueDropDown != null && newValue != null)
+        if (checkBox != null && newValue != null)
         {
-            tmOpenSlideIssueDropDown.CtlClickableLabel.Text = (string)newValue;
+            checkBox.CtlClickableLabel.Text = (string)newValue;
             // An empty title hides the link label, so no underlined gap is left after the checkbox
             // title.
-            if (String.IsNullOrEmpty(tmOpenSlideIssueDropDown.CtlClickableLabel.Text))
+            if (String.IsNullOrEmpty(checkBox.CtlClickableLabel.Text))
             {
-                tmOpenSlideIssueDropDown.CtlClickableLabel.IsVisible = false;
+                checkBox.CtlClickableLabel.IsVisible = false;
             }
             else
             {
-                tmOpenSlideIssueDropDown.CtlClickableLabel.IsVisible = true;
+                checkBox.CtlClickableLabel.IsVisible = true;
             }
         }
     }
@@ -268,23 +268,23 @@ public partial class TmCheckBox : ContentView
 
     private static void HandleIsCheckedPropertyChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        TmCheckBox tmOpenSlideIssueDropDown = (TmCheckBox)bindable;
-        TimeSpan timeSpan = DateTime.Now - tmOpenSlideIssueDropDown.lastClickCheckboxTime;
+        TmCheckBox checkBox = (TmCheckBox)bindable;
+        TimeSpan timeSpan = DateTime.Now - checkBox.lastClickCheckboxTime;
         // The box redraws on every change, whether made by a tap or a binding, so the colour and
         // tick always match IsChecked.
-        if (tmOpenSlideIssueDropDown != null && newValue != null)
+        if (checkBox != null && newValue != null)
         {
             if ((bool)newValue)
             {
                 // The checked look is a Primary500 box with the tick glyph shown. The unchecked
                 // look is a white box with the glyph hidden.
-                tmOpenSlideIssueDropDown.BorderCtl.BackgroundColor = EvriLia.Maui.Resources.Theming.AppColors.Primary500Color;
-                tmOpenSlideIssueDropDown.ImgCheckBox.IsVisible = true;
+                checkBox.BorderCtl.BackgroundColor = EvriLia.Maui.Resources.Theming.AppColors.Primary500Color;
+                checkBox.ImgCheckBox.IsVisible = true;
             }
             else
             {
-                tmOpenSlideIssueDropDown.BorderCtl.BackgroundColor = EvriLia.Maui.Resources.Theming.AppColors.WhiteColor;
-                tmOpenSlideIssueDropDown.ImgCheckBox.IsVisible = false;
+                checkBox.BorderCtl.BackgroundColor = EvriLia.Maui.Resources.Theming.AppColors.WhiteColor;
+                checkBox.ImgCheckBox.IsVisible = false;
             }
         }
     }
@@ -334,8 +334,8 @@ public partial class TmCheckBox : ContentView
 
     private static void HandleCheckBoxTitleStylePropertyChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        TmCheckBox tmOpenSlideIssueDropDown = (TmCheckBox)bindable;
-        tmOpenSlideIssueDropDown.CtlCheckBoxTitle.Style = (Style)newValue;
+        TmCheckBox checkBox = (TmCheckBox)bindable;
+        checkBox.CtlCheckBoxTitle.Style = (Style)newValue;
     }
     public string CheckBoxTitle
     {
@@ -345,11 +345,11 @@ public partial class TmCheckBox : ContentView
 
     private static void HandleCheckBoxTitlePropertyChanged(BindableObject bindable, object oldValue, object newValue)
     {
-        TmCheckBox tmOpenSlideIssueDropDown = (TmCheckBox)bindable;
+        TmCheckBox checkBox = (TmCheckBox)bindable;
         // A null title leaves the previous text in place.
-        if (tmOpenSlideIssueDropDown != null && newValue != null)
+        if (checkBox != null && newValue != null)
         {
-            tmOpenSlideIssueDropDown.CtlCheckBoxTitle.Text = (string)newValue;
+            checkBox.CtlCheckBoxTitle.Text = (string)newValue;
         }
     }
 }
