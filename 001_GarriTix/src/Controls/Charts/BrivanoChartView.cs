@@ -28,7 +28,7 @@ namespace GarriTix.Controls.Charts
         public static readonly BindableProperty SelectedBirthDateProperty =
          BindableProperty.Create(nameof(SelectedBirthDate), typeof(DateTime), typeof(BrivanoChartView), default(DateTime));
 
-        private bool contintueAnimation = true;
+        private bool continueAnimation = true;
 
         private int animationGeneration;
 
@@ -169,7 +169,7 @@ namespace GarriTix.Controls.Charts
                 // from empty.
                 float scale = 0.0f;
 
-                this.contintueAnimation = true;
+                this.continueAnimation = true;
                 int generation = ++this.animationGeneration;
 
                 // Ticks at about 30 fps and adds 0.05 each tick, so it takes roughly 20 ticks,
@@ -187,11 +187,11 @@ namespace GarriTix.Controls.Charts
                     this.InvalidateSurface();
                     if (scale >= 1.0f)
                     {
-                        this.contintueAnimation = false;
+                        this.continueAnimation = false;
                     }
 
                     // Returning false stops the dispatcher timer.
-                    return this.contintueAnimation;
+                    return this.continueAnimation;
                 });
             }
         }
