@@ -373,8 +373,8 @@ public partial class TmDatePicker : ContentView
     {
             // TmDatePickerCtl is the x:Name of this ContentView itself, so ControlStyle styles the
             // whole control and not an inner part.
-            var tmLabel = (TmDatePicker)bindable;
-            tmLabel.TmDatePickerCtl.Style = (Style)newValue;
+            var tmDatePicker = (TmDatePicker)bindable;
+            tmDatePicker.TmDatePickerCtl.Style = (Style)newValue;
         }
 
     public Style TitleLabelStyle

@@ -342,7 +342,7 @@ namespace EvriLia.Maui.Controls
 
         private static void HandleEntryInfoTextPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var tmEntry = (TmPicker)bindable;
+            var tmPicker = (TmPicker)bindable;
 
             // Null and empty text are treated alike: the info row is collapsed to zero height and
             // hidden, not just left blank.
@@ -350,16 +350,16 @@ namespace EvriLia.Maui.Controls
             {
                 // The text is cleared as well as hidden, so showing the label later without new
                 // text leaves it empty.
-                tmEntry.EntryInfoLabel.Text = string.Empty;
-                tmEntry.EntryInfoLabel.HeightRequest = 0;
-                tmEntry.EntryInfoLabel.IsVisible = false;
+                tmPicker.EntryInfoLabel.Text = string.Empty;
+                tmPicker.EntryInfoLabel.HeightRequest = 0;
+                tmPicker.EntryInfoLabel.IsVisible = false;
             }
             else
             {
-                tmEntry.EntryInfoLabel.Text = (string)newValue;
+                tmPicker.EntryInfoLabel.Text = (string)newValue;
                 // -1 restores automatic height, so long info text can wrap over several lines.
-                tmEntry.EntryInfoLabel.HeightRequest = -1;
-                tmEntry.EntryInfoLabel.IsVisible = true;
+                tmPicker.EntryInfoLabel.HeightRequest = -1;
+                tmPicker.EntryInfoLabel.IsVisible = true;
             }
         }
 
@@ -385,13 +385,13 @@ namespace EvriLia.Maui.Controls
         /// </summary>
         private static void HandleShowValidationMessagesPropertyChanged(BindableObject bindable, object oldValue, object newValue)
         {
-            var tmEntry = (TmPicker)bindable;
+            var tmPicker = (TmPicker)bindable;
             if (!(bool)newValue)
             {
-                tmEntry.EntryErrorLabel.HeightRequest = 0;
-                tmEntry.EntryErrorLabel.IsVisible = false;
-                tmEntry.ImgOkNotify.IsVisible = false;
-                tmEntry.ImgErrorNotify.IsVisible = false;
+                tmPicker.EntryErrorLabel.HeightRequest = 0;
+                tmPicker.EntryErrorLabel.IsVisible = false;
+                tmPicker.ImgOkNotify.IsVisible = false;
+                tmPicker.ImgErrorNotify.IsVisible = false;
             }
         }
 
