@@ -33,13 +33,13 @@ namespace GarriTix.Views.PhotoBook
             var resources = new ResourceDictionary();
             Resources = resources;
 
-            var photobookOverviewTemplate = new DataTemplate(new fv { root = this }.LoadDataTemplate);
+            var photobookOverviewTemplate = new DataTemplate(new PhotoBookItemTemplate { root = this }.LoadDataTemplate);
             resources.Add("PhotobookOverviewTemplate", photobookOverviewTemplate);
 
-            var addProductOverviewTemplate = new DataTemplate(new fw { root = this }.LoadDataTemplate);
+            var addProductOverviewTemplate = new DataTemplate(new AddProductItemTemplate { root = this }.LoadDataTemplate);
             resources.Add("AddProductOverviewTemplate", addProductOverviewTemplate);
 
-            var nameTagOverviewTemplate = new DataTemplate(new fx { root = this }.LoadDataTemplate);
+            var nameTagOverviewTemplate = new DataTemplate(new NameTagItemTemplate { root = this }.LoadDataTemplate);
             resources.Add("NameTagOverviewTemplate", nameTagOverviewTemplate);
 
             var printProductOverviewTemplateSelector = new PrintProductOverviewTemplateSelector
@@ -95,7 +95,7 @@ namespace GarriTix.Views.PhotoBook
             productsTabMenu.SelectionMode = SelectionMode.Single;
             productsTabMenu.VerticalOptions = LayoutOptions.Start;
             productsTabMenu.HorizontalScrollBarVisibility = ScrollBarVisibility.Never;
-            productsTabMenu.ItemTemplate = new DataTemplate(new fy { root = this }.LoadDataTemplate);
+            productsTabMenu.ItemTemplate = new DataTemplate(new TabItemTemplate { root = this }.LoadDataTemplate);
             pageGrid.Children.Add(productsTabMenu);
 
             var choosenProductsScrollView = new ScrollView
@@ -289,25 +289,25 @@ namespace GarriTix.Views.PhotoBook
         private MyProductsView PhotoBooksViewPage;
 
         // The loaders of the page's data templates: the photo book card, the add-product tile, the name-tag card and the tab item.
-        private sealed class fv
+        private sealed class PhotoBookItemTemplate
         {
             internal MyProductsView root;
             internal object LoadDataTemplate() => root.CreatePhotoBookItemView();
         }
 
-        private sealed class fw
+        private sealed class AddProductItemTemplate
         {
             internal MyProductsView root;
             internal object LoadDataTemplate() => root.CreateAddProductItemView();
         }
 
-        private sealed class fx
+        private sealed class NameTagItemTemplate
         {
             internal MyProductsView root;
             internal object LoadDataTemplate() => root.CreateNameTagItemView();
         }
 
-        private sealed class fy
+        private sealed class TabItemTemplate
         {
             internal MyProductsView root;
 
