@@ -159,7 +159,7 @@ public partial class StoryView : BaseContentPage
         return grid;
     }
 
-    // ---- StoryView.12: the true/false card
+    // ---- StoryView.TrueFalseCard: the true/false card
 
     /// <summary>
     /// Builds one feed cell for a true-or-false story; each cell gets its own fresh view tree,
@@ -346,7 +346,7 @@ public partial class StoryView : BaseContentPage
         return new HorizontalStackLayout { Children = { check, optionLabel } };
     }
 
-    // ---- StoryView.11: the result card (a true/false card also says the member's answer)
+    // ---- StoryView.ResultsCard: the result card (a true/false card also says the member's answer)
 
     private View CreateResultView(bool trueFalse)
     {
@@ -435,7 +435,7 @@ public partial class StoryView : BaseContentPage
         return grid;
     }
 
-    // ---- StoryView.14: the stage card, its child row from StoryView.15
+    // ---- StoryView.StageCard: the stage card, its child row from StoryView.ChildImageTemplate
 
     /// <summary>
     /// Builds one story item: a six-row grid holding, in order, the child row, title, text, Read
@@ -542,7 +542,7 @@ public partial class StoryView : BaseContentPage
         });
     }
 
-    // ---- StoryView.2: the "my child is born" card
+    // ---- StoryView.ChildIsBornCard: the "my child is born" card
 
     /// <summary>
     /// Builds the due-date card as six auto-sized rows: icon, heading, hint, change button, hide
@@ -721,7 +721,7 @@ public partial class StoryView : BaseContentPage
         });
     }
 
-    // ---- StoryView.6: a campaign or offer with a picture
+    // ---- StoryView.ImageCampaignCard: a campaign or offer with a picture
 
     /// <summary>
     /// Builds a fresh cell for every call, so no views are shared between rows.
@@ -794,7 +794,7 @@ public partial class StoryView : BaseContentPage
         return grid;
     }
 
-    // ---- StoryView.7: a campaign or offer without a picture
+    // ---- StoryView.TextCampaignCard: a campaign or offer without a picture
 
     private DataTemplate CreateCampaignItemTemplate()
     {
@@ -875,7 +875,7 @@ public partial class StoryView : BaseContentPage
         });
     }
 
-    // ---- StoryView.8: the video campaign
+    // ---- StoryView.VideoCampaignCard: the video campaign
 
     private DataTemplate CreateStoryVideoItemTemplate()
     {
@@ -961,7 +961,7 @@ public partial class StoryView : BaseContentPage
         });
     }
 
-    // ---- StoryView.13: an article post
+    // ---- StoryView.ArticleCard: an article post
 
     private View CreateArticleView()
     {
@@ -1066,11 +1066,11 @@ public partial class StoryView : BaseContentPage
         return grid;
     }
 
-    // ---- StoryView.19: an article list; StoryView.21: the offers carousel
+    // ---- StoryView.ArticleStrip: an article list; StoryView.OfferStrip: the offers carousel
 
     /// <summary>
     /// Row 0 scrolls the story's tiles (ArticleList or OfferList) horizontally; row 1 holds the
-    /// separator below it. The offers carousel (StoryView.21) runs edge to edge.
+    /// separator below it. The offers carousel (StoryView.OfferStrip) runs edge to edge.
     /// </summary>
     private View CreateTileStripView(string itemsPath, string command, bool edgeToEdge)
     {
@@ -1129,7 +1129,7 @@ public partial class StoryView : BaseContentPage
         return tile;
     }
 
-    // ---- StoryView.5: a member's post with pictures (StoryView.xaml.sg); StoryView.4: without
+    // ---- StoryView.MediaPostCard: a member's post with pictures (StoryView.xaml.sg); StoryView.TextPostCard: without
 
     /// <summary>
     /// Builds one story row as a seven-row grid: header, text, tags, separator, media strip,
@@ -1375,7 +1375,7 @@ public partial class StoryView : BaseContentPage
         return itemGrid;
     }
 
-    // ---- StoryView.16: the tip of the week; StoryView.17: a fun fact; StoryView.18: did you know (with likes)
+    // ---- StoryView.WeeklyTipCard: the tip of the week; StoryView.FunFactCard: a fun fact; StoryView.DidYouKnow: did you know (with likes)
 
     private DataTemplate CreateTipOfTheWeekTemplate() => new DataTemplate(() =>
     {
@@ -1712,7 +1712,7 @@ public partial class StoryView : BaseContentPage
         });
     }
 
-    // ---- StoryView.22: the article strip's last tile, which opens the article library
+    // ---- StoryView.ArticleLibraryTile: the article strip's last tile, which opens the article library
 
     private DataTemplate CreateArticleLibraryTemplate() => new DataTemplate(() =>
     {
