@@ -119,10 +119,7 @@ public class MyProductsOrderViewModel : BaseViewModel
                     }
                     orderRun = GoToWebOrder();
                     await orderRun;
-                    if (orderRun.IsCompleted)
-                    {
-                        KeepScreenOn(false);
-                    }
+                    KeepScreenOn(false);
                     break;
             }
            
@@ -273,10 +270,7 @@ public class MyProductsOrderViewModel : BaseViewModel
 
         orderRun = GoToWebOrder();
         await orderRun;
-        if (orderRun.IsCompleted)
-        {
-            KeepScreenOn(false);
-        }
+        KeepScreenOn(false);
     }
 
     private void CancelUpload()
