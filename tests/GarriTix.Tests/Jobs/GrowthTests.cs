@@ -32,6 +32,7 @@ public class GrowthTests
 
         app.Do("do ShowHeightCommand");
         Assert.Equal(BrivanoEntryValueType.Height, vm.ValueType);
+        Assert.Equal<object>(BrivanoEntryValueType.Height, vm.ChartView.ValueType);
         Assert.Equal([50f, 62f], chart.BrivanoEntries.Select(e => e.Value));
         Assert.Equal("Diapers size 3 (5-9 kg)", vm.SelectedCarouselItem.Name);
         app.Do("do GoToDiaperWebCommand");

@@ -42,9 +42,9 @@ namespace GarriTix.Controls.Charts
             set { SetValue(ItemsSourceProperty, value); }
         }
 
-        public IEnumerable ValueType
+        public BrivanoEntryValueType ValueType
         {
-            get { return (IEnumerable)GetValue(ValueTypeProperty); }
+            get { return (BrivanoEntryValueType)GetValue(ValueTypeProperty); }
             set { SetValue(ValueTypeProperty, value); }
         }
 

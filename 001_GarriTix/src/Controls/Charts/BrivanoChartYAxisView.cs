@@ -32,13 +32,9 @@ public class BrivanoChartYAxisView : ChartView
     }
 
     
-    /// <summary>
-    /// The value stored here is a BrivanoEntryValueType, even though this property is typed as
-    /// IEnumerable.
-    /// </summary>
-    public System.Collections.IEnumerable ValueType
+    public BrivanoEntryValueType ValueType
     {
-        get => (System.Collections.IEnumerable)GetValue(ValueTypeProperty);
+        get => (BrivanoEntryValueType)GetValue(ValueTypeProperty);
         set => SetValue(ValueTypeProperty, value);
     }
 
