@@ -2,9 +2,11 @@
 using System.Net.Http.Headers;
 using ClubApi;
 using CommunityToolkit.Mvvm.Messaging;
+using GarriTix.Services;
 using GarriTix.Services.ApiService.Models;
 using GarriTix.Tests.App;
 using GarriTix.ViewModels.Story;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace GarriTix.Tests.Jobs;
@@ -268,6 +270,20 @@ public class StoryTests
         app.Host.WaitIdle();
         Assert.Equal(("StoryFeedCommentView", "Lovely"), (app.Page, app.Vm<StoryFeedCommentViewModel>().CommentsList.Single().Text));
         Assert.All(app.Store.Notes.Where(n => n.UserId == app.Member.Id), n => Assert.True(n.Read));
+    }
+
+    // Marking chosen notifications as read sends their ids, so the others stay unread.
+    [Fact]
+    public async Task OnlyTheChosenNotificationsAreMarkedAsRead()
+    {
+        var (app, bo, _, own) = Feed();
+        using var _app = app;
+        foreach (var text in new[] { "Lovely", "Sweet" })
+            await People.Call(app, bo, $"v1/addcomment?parentPostId={own.Id}", $"{{\"Comment\":\"{text}\"}}");
+        var notes = app.Store.Notes.Where(n => n.UserId == app.Member.Id).ToList();
+        var service = app.Host.Services.GetRequiredService<IInAppNotificationService>();
+        Assert.True(await app.Host.Run(() => service.MarkNotificationsAsRead([notes[0].Id])));
+        Assert.Equal([true, false], notes.Select(n => n.Read));
     }
 
     // Error path: the like is shown at once and taken back when the backend refuses it.

@@ -49,13 +49,9 @@ public class ClubAppNotification : IClubAppNotification
 
         return new Result<bool>(true, true);
     }
-    /// <summary>
-    /// The notifications list is not sent with the request, so the server decides which
-    /// notifications are marked.
-    /// </summary>
     public async Task<Result<bool>> MarkNotificationsAsRead(List<int> notifications)
     {
-        var result = await restClient.ExecutePostAsync<GenericResponse>("ClubApp.ful/api/v1/notification/marknotificationsasread");
+        var result = await restClient.ExecutePostAsync<GenericResponse>("ClubApp.ful/api/v1/notification/marknotificationsasread", notifications);
 
         if (!result.WasSuccessful)
         {
