@@ -165,6 +165,7 @@ public static partial class ClubApiHost
             if (x.Fam.Kids.FirstOrDefault(k => k.ProfileId == x.I("FamilyProfileId")) is not { } k) return Gone("family member");
             if (!string.IsNullOrWhiteSpace(x.S("Name"))) k.Name = x.S("Name");
             if (Dt(x.R, "BirthDate") is var d && d != DateTime.MinValue) k.BirthDate = d;
+            k.SkinTone = x.R["SkinTone"]?.GetValue<int>() ?? k.SkinTone;
             k.Image = Bo(x.R, "RemoveProfileImage") ? "" : st.SaveImage(S(x.R["Media"], "Image"), x.M, k.Image);
             if (k.ChildId == 1000 && !Bo(x.R, "IsPregnancy")) k.ChildId = st.NewId(); // the child is born
             return Done();
@@ -312,7 +313,7 @@ public static partial class ClubApiHost
         {
             var preg = Bo(k, "IsPregnancy");
             if (preg) f.Kids.RemoveAll(x => x.ChildId == 1000);
-            f.Kids.Add(new Kid { ChildId = preg ? 1000 : st.NewId(), ProfileId = st.NewId(), Name = S(k, "ChildName") ?? "", BirthDate = Dt(k, "BirthDate"), Image = st.SaveImage(S(k, "Image"), b) });
+            f.Kids.Add(new Kid { ChildId = preg ? 1000 : st.NewId(), ProfileId = st.NewId(), Name = S(k, "ChildName") ?? "", BirthDate = Dt(k, "BirthDate"), Image = st.SaveImage(S(k, "Image"), b), SkinTone = k["SkinTone"]?.GetValue<int>() });
         }
     }
 }

@@ -15,7 +15,7 @@ public class Member
     public List<object> History = new();
 }
 public class Family { public int Id, OwnerId, ReadPrivacy = 2; public string Name, Image = ""; public bool AllowComments = true; public List<Kid> Kids = new(); public List<Checklist> Checklists; }
-public class Kid { public int ChildId, ProfileId; public string Name = "", Image = ""; public DateTime BirthDate; }
+public class Kid { public int ChildId, ProfileId; public string Name = "", Image = ""; public DateTime BirthDate; public int? SkinTone; }
 public class Invite { public int Id, From, Type; public string To; public DateTime Date = DateTime.Now; public bool For(Member m) => Store.Eq(To, m.Email) || (m.Phone.Length > 0 && Store.Eq(To, m.Phone)); }
 public class FriendRequest { public int Id, From, To; public DateTime Date = DateTime.Now; }
 public class Note { public int Id, UserId, Type, PostId, From; public string Title, Message = ""; public DateTime Date = DateTime.Now; public bool Read; }
@@ -107,7 +107,7 @@ public class Store(string seedText)
         {
             gbwUserId = m.Id, email = m.Email, firstname = m.First, lastname = m.Last, profileImageUrl = m.Image, bdpUserStatus = m.Status, isAccountInactivated = m.Inactive,
             membershipNumber = $"{m.Id:D8}", countryIsoCode = m.Country, familyMemberProfileId = m.ProfileId, pregnancyDueDate = f.Kids.FirstOrDefault(k => k.ChildId == 1000)?.BirthDate,
-            children = f.Kids.Select(k => new { childId = k.ChildId, familyMemberProfileId = k.ProfileId, childName = KidName(k), birthDate = k.BirthDate, profileImageUrl = k.Image, birthdayVerified = true }),
+            children = f.Kids.Select(k => new { childId = k.ChildId, familyMemberProfileId = k.ProfileId, childName = KidName(k), birthDate = k.BirthDate, profileImageUrl = k.Image, birthdayVerified = true, skinTone = k.SkinTone }),
             familyDetails = FamilyView(f),
             coParentDetails = partner == null ? null : new { firstname = partner.First, profileImageUrl = partner.Image },
             familyInviteDetails = Invites.Where(i => i.From == m.Id).Select(i => new { id = i.Id, inviteType = i.Type, toEmail = i.To })

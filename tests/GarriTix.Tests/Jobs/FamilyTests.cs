@@ -143,9 +143,12 @@ public class FamilyTests
 
         app.Do("do AddPregnancyCommand");
         app.Do("set ChildDate " + DateTime.Today.AddDays(200).ToString("yyyy-MM-dd"));
+        app.Do("do SelectSkinToneCommand");
+        app.Do("do SelectSkinToneCommand Options[1]");
+        app.Do("do UpdatePregnancyCommand");
         app.Do("do AddPregnancyCommand");
         Assert.True(app.Vm<MyFamilyViewModel>().PregnancyExist);
-        Assert.Equal(1000, Kids(app).Single().ChildId);
+        Assert.Equal((1000, (int)SkinTone.Light), (Kids(app).Single().ChildId, Kids(app).Single().SkinTone));
     }
 
     [Fact]
@@ -159,6 +162,9 @@ public class FamilyTests
         app.Do("do UpdatePregnancyCommand");
         var vm = app.Vm<PregnancyViewModel>();
         Assert.Equal((SkinTone.Dark, "Dark Skin Tone"), (vm.SelectedSkinTone, vm.SelectSkinToneTitle));
+        app.Do("do AddPregnancyCommand");
+        app.Do("do EditPregnancyCommand");
+        Assert.Equal(SkinTone.Dark, app.Vm<PregnancyViewModel>().SelectedSkinTone);
     }
 
     [Fact]

@@ -129,7 +129,7 @@ public class ClubAppSettings:IClubAppSettings
     /// A null media leaves Media unset on the request; removing an existing picture needs
     /// removeProfileImage set to true instead.
     /// </summary>
-    public async Task<Result<bool>> UpdateFamilyProfile(int familyProfileId, string childName, DateTime childDob, string? media, bool isPregnancy = false, bool removeProfileImage = false)
+    public async Task<Result<bool>> UpdateFamilyProfile(int familyProfileId, string childName, DateTime childDob, string? media, bool isPregnancy = false, bool removeProfileImage = false, SkinTone? skinTone = null)
     {
         Media? mediaImage = null;
         // Only wraps the image when one is given, so an unchanged picture is not resent.
@@ -148,7 +148,8 @@ public class ClubAppSettings:IClubAppSettings
             BirthDate = childDob,
             Media = mediaImage,
             IsPregnancy = isPregnancy,
-            RemoveProfileImage = removeProfileImage
+            RemoveProfileImage = removeProfileImage,
+            SkinTone = skinTone
         };
 
         var outcome = await restClient.ExecutePatchAsync<GenericResponse>("ClubApp.ful/api/v1/settings/updatefamilyprofile", updateFamilyProfile, null, true, 1);

@@ -21,9 +21,9 @@ namespace GarriTix.Services.ApiService
         Task<Result<bool>> UpdateAccountDetails(string firstName, string lastName, string media);
         /// <summary>
         /// The two flags default to false, so existing calls keep the pregnancy flag off and leave
-        /// the profile image in place.
+        /// the profile image in place. A null skin tone is not sent.
         /// </summary>
-        Task<Result<bool>> UpdateFamilyProfile(int familyProfileId, string childName, DateTime childDob, string media, bool isPregnancy = false, bool removeProfileImage = false);
+        Task<Result<bool>> UpdateFamilyProfile(int familyProfileId, string childName, DateTime childDob, string media, bool isPregnancy = false, bool removeProfileImage = false, SkinTone? skinTone = null);
         Task<Result<bool>> InActivateUserAccount();
         Task<Result<bool>> RemoveUserAccount();
         Task<Result<bool>> UpdateContactDetails(ContactDetails contactDetails);

@@ -549,14 +549,14 @@ public class PregnancyViewModel : EvriLia.Shared.ViewModels.BaseViewModel
                 {
                     // The local date is only relabelled as UTC, not converted, so the calendar
                     // date the user picked is the one sent.
-                    var response = await clubAppSettings.UpdateFamilyProfile(child.FamilyMemberProfileId, child.ChildName, DateTime.SpecifyKind(_childDate, DateTimeKind.Utc), image, true, deleteImage);
+                    var response = await clubAppSettings.UpdateFamilyProfile(child.FamilyMemberProfileId, child.ChildName, DateTime.SpecifyKind(_childDate, DateTimeKind.Utc), image, true, deleteImage, SelectedSkinTone);
                     success = response.WasSuccessful;
                     errorMessage = response.ErrorMessage;
                 }
                 else
                 {
                     var addChildRequestList = new List<AddChildRequest>();
-                    addChildRequestList.Add(new AddChildRequest { BirthDate = DateTime.SpecifyKind(_childDate, DateTimeKind.Utc), IsPregnancy = true });
+                    addChildRequestList.Add(new AddChildRequest { BirthDate = DateTime.SpecifyKind(_childDate, DateTimeKind.Utc), IsPregnancy = true, SkinTone = SelectedSkinTone });
                     // The request is verified without the image, and the image is attached only
                     // after verification passes. A failed verify returns before anything is added.
                     var verifyResult = await clubAppMembers.VerifyChildren(addChildRequestList);

@@ -161,9 +161,7 @@ public class SelectSkinToneViewModel : BaseViewModel
                 {
                     if (child != null)
                     {
-                        // The selected skin tone is not passed to this call; only the child's
-                        // name, birth date and fixed pregnancy flags are sent.
-                        var result = await clubAppSettings.UpdateFamilyProfile(child.FamilyMemberProfileId, child.ChildName, child.BirthDate, shortDescription, pregnancyMode, isArchived);
+                        var result = await clubAppSettings.UpdateFamilyProfile(child.FamilyMemberProfileId, child.ChildName, child.BirthDate, shortDescription, pregnancyMode, isArchived, Options.FirstOrDefault(o => o.IsSelected)?.SkinTone);
                         success = result.WasSuccessful;
                         errorMessage = result.ErrorMessage;
                     }

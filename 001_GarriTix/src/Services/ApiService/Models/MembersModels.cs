@@ -143,6 +143,7 @@ public class AddChildRequest
     public bool IsPregnancy { get; set; }
     public bool IsPartnerPregnant { get; set; }
     public string Image { get; set; }
+    public SkinTone? SkinTone { get; set; }
     public bool ShowRemove { get; set; }
 }
 

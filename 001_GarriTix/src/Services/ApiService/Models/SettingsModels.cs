@@ -33,4 +33,5 @@ public class UpdateFamilyProfile
     public Media Media { get; set; }
     public bool IsPregnancy { get; set; }
     public bool RemoveProfileImage { get; set; }
+    public SkinTone? SkinTone { get; set; }
 }
