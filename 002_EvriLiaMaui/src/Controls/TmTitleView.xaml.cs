@@ -1012,12 +1012,13 @@ namespace EvriLia.Maui.Controls
 
         /// <summary>
         /// Handles taps on the first right action. A tap runs the command only if the command is
-        /// set, its CanExecute(null) is true, and more than 1000 ms have passed since the last tap
-        /// that reached the time check. The command is always run with a null parameter.
+        /// set, its CanExecute(ActionRightCommandParameter) is true, and more than 1000 ms have
+        /// passed since the last tap that reached the time check. The command is run with
+        /// ActionRightCommandParameter.
         /// </summary>
         private void ActionRight_Tapped(object? sender, EventArgs e)
         {
-            if (ActionRightCommand != null && ActionRightCommand.CanExecute(null))
+            if (ActionRightCommand != null && ActionRightCommand.CanExecute(ActionRightCommandParameter))
             {
                 // Taps inside the window are dropped, but they still reset lastClickTimeRight
                 // below. Steady taps every 600 ms therefore never pass this check after the first
@@ -1025,7 +1026,7 @@ namespace EvriLia.Maui.Controls
                 // the previous tap is over 1000 ms: 600 fails, and 1700 − 600 = 1100 passes.
                 if ((DateTime.Now - lastClickTimeRight).TotalMilliseconds > 1000)
                 {
-                    ActionRightCommand.Execute(null);
+                    ActionRightCommand.Execute(ActionRightCommandParameter);
 
                     // This disables the whole title view, not only this action. For one second the
                     // back button and the other actions also ignore taps, so a quick second tap
