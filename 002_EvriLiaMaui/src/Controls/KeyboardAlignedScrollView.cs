@@ -41,11 +41,29 @@ public class KeyboardAlignedScrollView : ScrollView
         mActivity = Platform.CurrentActivity;
         var content = (FrameLayout)Platform.CurrentActivity.FindViewById(Android.Resource.Id.Content);
         mChildOfContent = content.GetChildAt(0);
-        // Every layout pass of the window content triggers a recheck.
-        mChildOfContent.ViewTreeObserver.GlobalLayout += (sender, e) => PossiblyResizeChildOfContent();
+        // Every layout pass of the window content triggers a recheck, until the view is torn down.
+        mChildOfContent.ViewTreeObserver.GlobalLayout += OnGlobalLayout;
         frameLayoutParams = (FrameLayout.LayoutParams)mChildOfContent.LayoutParameters;
 #endif
     }
+
+#if ANDROID
+    private void OnGlobalLayout(object? sender, EventArgs e) => PossiblyResizeChildOfContent();
+
+    /// <summary>
+    /// The content root outlives this view, so its layout handler is dropped when the view loses
+    /// its handler, and added again when it gets one.
+    /// </summary>
+    protected override void OnHandlerChanging(HandlerChangingEventArgs args)
+    {
+        base.OnHandlerChanging(args);
+        mChildOfContent.ViewTreeObserver.GlobalLayout -= OnGlobalLayout;
+        if (args.NewHandler != null)
+        {
+            mChildOfContent.ViewTreeObserver.GlobalLayout += OnGlobalLayout;
+        }
+    }
+#endif
 
     /// <summary>
     /// Reading or writing false clears the top and bottom margins; the left and right margins are
@@ -97,10 +115,11 @@ public class KeyboardAlignedScrollView : ScrollView
                 int usableHeightSansKeyboard = mChildOfContent.RootView.Height;
                 int heightDifference = usableHeightSansKeyboard - usableHeightNow;
 
-                // A drop of more than a quarter of the root height counts as the keyboard. With a
+                // With AlignedScrollView off no keyboard margin is added. Otherwise a drop of more
+                // than a quarter of the root height counts as the keyboard. With a
                 // root of 2000 px, 1100 px visible, 120 px of soft keys and a density of 2.625,
                 // the bottom margin is (900 - 120) / 2.625 ≈ 297 units.
-                if (heightDifference > (usableHeightSansKeyboard / 4))
+                if (AlignedScrollView && heightDifference > (usableHeightSansKeyboard / 4))
                 {
                     // keyboard probably just became visible
                     Margin = new Thickness(Margin.Left, Margin.Top, Margin.Right, (heightDifference - heightRemovedByVirtualKeys) / DeviceDisplay.MainDisplayInfo.Density);
