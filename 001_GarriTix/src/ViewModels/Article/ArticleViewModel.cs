@@ -470,9 +470,10 @@ public class ArticleViewModel : BaseViewModel
 
             // Reuses the result when it is already an array, to avoid enumerating it twice.
             var tmpLocales = locales as Locale[] ?? locales.ToArray();
-            // The first installed locale is the fallback. The First calls below throw when the
-            // country's language is missing, and the catch block then keeps this value.
-            var locale = tmpLocales.First();
+            // The first installed locale is the fallback, or none (the default voice) when no locale
+            // is installed. The First calls below throw when the country's language is missing,
+            // and the catch block then keeps this value.
+            var locale = tmpLocales.FirstOrDefault();
 
             try
             {
