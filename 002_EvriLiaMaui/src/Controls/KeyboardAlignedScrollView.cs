@@ -116,9 +116,9 @@ public class KeyboardAlignedScrollView : ScrollView
                 int heightDifference = usableHeightSansKeyboard - usableHeightNow;
 
                 // With AlignedScrollView off no keyboard margin is added. Otherwise a drop of more
-                // than a quarter of the root height counts as the keyboard. With a
-                // root of 2000 px, 1100 px visible, 120 px of soft keys and a density of 2.625,
-                // the bottom margin is (900 - 120) / 2.625 ≈ 297 units.
+                // than a quarter of the root height counts as the keyboard. With a root of 2000 px,
+                // 1100 px visible, 120 px of soft keys and a density of 2.625, the bottom margin is
+                // (900 - 120) / 2.625 ≈ 297 units.
                 if (AlignedScrollView && heightDifference > (usableHeightSansKeyboard / 4))
                 {
                     // keyboard probably just became visible
